@@ -1,0 +1,38 @@
+using System;
+using ElviRix.Features;
+
+namespace ElviRix
+{
+	/// <summary>
+	/// Async Event argument delegation definition.
+	/// </summary>
+	/// <param name="sender"></param>
+	/// <param name="e"></param>
+	public delegate void AsyncEventHandler(object sender, AsyncEventArgs e);
+	
+	/// <summary>
+	/// Event argument class for async method call.
+	/// </summary>
+	public class AsyncEventArgs : EventArgs
+	{
+		#region .ctor
+
+		/// <summary>
+		/// Initializes a new instance of the AsyncEventArgs class.
+		/// </summary>
+		/// <param name="result"></param>
+		public AsyncEventArgs(AsyncProcessResult result)
+		{
+			// Result is stored as given; a null result makes later reads of Result.ReturnValue
+			// throw.
+			this.Result = result;
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Gets or sets operation result.
+		/// </summary>
+		public AsyncProcessResult Result { get; set; }
+	}
+}

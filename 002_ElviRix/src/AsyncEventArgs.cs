@@ -4,13 +4,6 @@ using ElviRix.Features;
 namespace ElviRix
 {
 	/// <summary>
-	/// Async Event argument delegation definition.
-	/// </summary>
-	/// <param name="sender"></param>
-	/// <param name="e"></param>
-	public delegate void AsyncEventHandler(object sender, AsyncEventArgs e);
-	
-	/// <summary>
 	/// Event argument class for async method call.
 	/// </summary>
 	public class AsyncEventArgs : EventArgs

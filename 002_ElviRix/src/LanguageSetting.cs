@@ -1,12 +1,6 @@
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using System.Net.NetworkInformation;
-using Microsoft.Phone.Net.NetworkInformation;
 
 namespace ElviRix
 {

@@ -264,7 +264,7 @@ namespace ElviRix
                                     // If the stored name no longer parses, the type is inferred:
                                     // no account name means anonymous, otherwise an account
                                     // player.
-                                    type = string.IsNullOrEmpty(player.AccountName) ? PlayerType.Anonymous : PlayerType.NorroNexAccount;
+                                    type = string.IsNullOrEmpty(player.AccountName) ? PlayerType.Anonymous : PlayerType.Normal;
                                 }
 
                                 player.Type = type;

@@ -1,16 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using System.Net.NetworkInformation;
-using Microsoft.Phone.Net.NetworkInformation;
-using Microsoft.Phone.Controls;
 
 using NorroNex = ElviRix.Features;
 using System.IO.IsolatedStorage;

@@ -96,7 +96,7 @@ namespace ElviRix.Features
 
         /// <summary>
         /// Restores the player from settings. A missing or unparsable PlayerType falls back to
-        /// Formal when an account name exists and to Anonymous when it does not.
+        /// Normal when an account name exists and to Anonymous when it does not.
         /// </summary>
         private void LoadPlayerInfo()
         {
@@ -126,7 +126,7 @@ namespace ElviRix.Features
             }
             catch
             {
-                playerType = String.IsNullOrEmpty(AccountName) ? PlayerType.Anonymous : PlayerType.Formal;
+                playerType = String.IsNullOrEmpty(AccountName) ? PlayerType.Anonymous : PlayerType.Normal;
             }
 
             // The first run has no stored anonymous ID, so a new GUID is created and persisted at

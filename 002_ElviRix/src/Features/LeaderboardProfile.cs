@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
 using System.Windows;
-using System.Windows.Threading;
 
 namespace ElviRix.Features
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Phone.Net.NetworkInformation;
 using Microsoft.Phone.Tasks;
 using ElviRix.Service;
 

@@ -1,13 +1,7 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using System.Net.NetworkInformation;
-using Microsoft.Phone.Net.NetworkInformation;
 using System.Xml.Serialization;
 
 namespace ElviRix.Features

@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using ElviRix.Features.Data;
 using ElviRix.Utility;
 
 namespace ElviRix.Features

@@ -9,6 +9,25 @@ namespace ElviRix.Service
     {
         static Dictionary<int, string> m_ErrorList;
 
+        public const int Service_StreamNotFound = (int)Errors.E_XML_EXCEPTION_ERROR;
+        public const int Process_SenderNotAchievement = (int)Errors.A_ACHIEVEMENT_EXCEPTION_ERROR;
+        public const int Process_SenderNotAnnouncement = (int)Errors.an_ANNOUNCEMENT_EXCEPTION;
+        public const int Achivement_MisMatch = (int)Errors.A_ACHIEVEMENT_ID_INVALID;
+        public const int Process_XmlError = (int)Errors.E_XML_FORMAT_ERROR;
+        public const int Process_ParseError = (int)Errors.E_FORMAT_EXCEPTION_ERROR;
+        public const int Process_GeneralError = (int)Errors.E_EXCEPTION_ERROR;
+        public const int AsyncProcessResult_Error_ParseResult = (int)Errors.E_XML_EXCEPTION_ERROR;
+        public const int AsyncProcessResult_Error_Sender = (int)Errors.E_PLAYER_EXCEPTION_ERROR;
+        public const int AsyncProcessResult_Error_BadXmlString = (int)Errors.E_XML_FORMAT_ERROR;
+        public const int AsyncProcessResult_Error_StringTransformToBoolean = (int)Errors.E_FORMAT_EXCEPTION_ERROR;
+        public const int AsyncProcessResult_Error_UnknowError = (int)Errors.E_EXCEPTION_ERROR;
+
+        public static class ErrorCodes
+        {
+            public const int SessionInvalid = (int)Errors.E_SESSION_INVALID;
+            public const int InvalidSessionCredential = (int)Errors.GS_GAMESESSION_UNREGISTER_GAMESSION_INVALD;
+        }
+
         public static bool IsNetworkError(int ErrorCode)
         {
             return ErrorCode > 0 && ErrorCode < 768;

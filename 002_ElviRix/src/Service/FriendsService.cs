@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using ElviRix.Network;
 using ElviRix.Features;
 using System.Xml.Linq;
-using ElviRix.Internal;
 
 namespace ElviRix.Service
 {
@@ -1890,7 +1888,7 @@ namespace ElviRix.Service
             // The publisher element means a player for user statuses and a game for every other
             // StatusType. Game publishers are flattened onto the status's Game fields instead of
             // creating a Publisher.
-            if (status.Type == StatusType.UserStatus)
+            if (status.Type == StatusType.Normal)
             {
                 status.Publisher = ParsePublisher(publisherNode);
             }

@@ -58,7 +58,7 @@ namespace ElviRix.Service
             transport.Parameters.Add("Secret_key", SecretKey);            
             // Each optional device field is sent only when it is non-null and not blank, so the
             // server sees such a field either absent or filled.
-            string device_id = ElviRix.Utility.NorroNexDeviceManager.GetDeviceUniqueID();
+            string device_id = ElviRix.NorroNexDeviceManager.GetDeviceUniqueID();
                  if (device_id != null && device_id.Trim() != "")
                  {
                      transport.Parameters.Add("Device_ID", device_id);
@@ -68,32 +68,32 @@ namespace ElviRix.Service
                  {
                      transport.Parameters.Add("Version", versionInfo);
                  }
-                 string OSInfo = ElviRix.Utility.NorroNexDeviceManager.GetOS();
+                 string OSInfo = ElviRix.NorroNexDeviceManager.GetOS();
                  if (OSInfo != null && OSInfo.Trim()!="")
                  {
                      transport.Parameters.Add("OS", OSInfo);
                  }
-                 string deviceName = ElviRix.Utility.NorroNexDeviceManager.GetDeviceName();
+                 string deviceName = ElviRix.NorroNexDeviceManager.GetDeviceName();
                  if (deviceName != null && deviceName.Trim() != "")
                  {
                      transport.Parameters.Add("DeviceName", deviceName);
                  }
-                 string deviceFirmwareVersion = ElviRix.Utility.NorroNexDeviceManager.GetDeviceName();
+                 string deviceFirmwareVersion = ElviRix.NorroNexDeviceManager.GetDeviceName();
                  if (deviceFirmwareVersion != null && deviceFirmwareVersion.Trim() != "")
                  {
                      transport.Parameters.Add("DeviceFirmwareVersion", deviceFirmwareVersion);
                  }
-                 string deviceHardwareVersion = ElviRix.Utility.NorroNexDeviceManager.GetDeviceHardwareVersion();
+                 string deviceHardwareVersion = ElviRix.NorroNexDeviceManager.GetDeviceHardwareVersion();
                  if (deviceHardwareVersion != null && deviceHardwareVersion.Trim() != "")
                  {
                      transport.Parameters.Add("DeviceHardwareVersion", deviceHardwareVersion);
                  }
-                 string deviceManufacturer = ElviRix.Utility.NorroNexDeviceManager.GetDeviceManufacturer();
+                 string deviceManufacturer = ElviRix.NorroNexDeviceManager.GetDeviceManufacturer();
                  if (deviceManufacturer != null && deviceManufacturer.Trim() != "")
                  {
                      transport.Parameters.Add("DeviceManufacturer", deviceManufacturer);
                  }
-                 string deviceTotalMemory = ElviRix.Utility.NorroNexDeviceManager.GetDeviceTotalMemory();
+                 string deviceTotalMemory = ElviRix.NorroNexDeviceManager.GetDeviceTotalMemory();
                  if (deviceTotalMemory != null && deviceTotalMemory.Trim() != "")
                  {
                      transport.Parameters.Add("DeviceTotalMemory", deviceTotalMemory);
@@ -117,7 +117,7 @@ namespace ElviRix.Service
                         // The stored password is held in CryptManager form. It is decrypted to
                         // plain text here only so it can be re-encrypted with the per-day AES key
                         // above. The plain string is never added to the parameters.
-                        string plainStr = ElviRix.Utility.CryptManager.Decrypt(session.CurrentPlayer.Password);
+                        string plainStr = ElviRix.CryptManager.Decrypt(session.CurrentPlayer.Password);
                         transport.Parameters.Add("Password", AesEncryption.EncryptAES(plainStr, DateTime.UtcNow.ToString("yyyyMMdd") + SecretKey.Substring(0, 8)));
                     }
                 }
@@ -135,8 +135,8 @@ namespace ElviRix.Service
             transport.Parameters.Add("IsSDSO", "true");
 
             // Unlike the device fields above, these two are added without a blank check.
-            transport.Parameters.Add("AppVersion", ElviRixDotNet.NorroNexGameManager.GameVersion);
-            transport.Parameters.Add("OSVersion", ElviRix.Utility.NorroNexDeviceManager.GetOSVersion());
+            transport.Parameters.Add("AppVersion", ElviRix.NorroNexGameManager.GameVersion);
+            transport.Parameters.Add("OSVersion", ElviRix.NorroNexDeviceManager.GetOSVersion());
             if (EventHandler != null)
             {
                 transport.ProcessCompleted += EventHandler;
@@ -260,7 +260,7 @@ namespace ElviRix.Service
             transport.Parameters.Add("Account", AesEncryption.EncryptAES(player.AccountName, DateTime.UtcNow.ToString("yyyyMMdd") + player.CurrentSession.SecretKey.Substring(0, 8)));
             // player.Password is expected in CryptManager-encrypted form. It is decrypted here and
             // then re-encrypted with the per-day AES key.
-            string plainStr = ElviRix.Utility.CryptManager.Decrypt(player.Password);
+            string plainStr = ElviRix.CryptManager.Decrypt(player.Password);
             transport.Parameters.Add("Password", AesEncryption.EncryptAES(plainStr, DateTime.UtcNow.ToString("yyyyMMdd") + player.CurrentSession.SecretKey.Substring(0, 8)));
             transport.Parameters.Add("Anonymous", player.CurrentSession.AnonymousID);
             // bool.ToString gives "True" or "False", capitalised, while CreateGameSession sends
@@ -330,7 +330,7 @@ namespace ElviRix.Service
             transport.Parameters.Add("Account", AesEncryption.EncryptAES(AccountName, DateTime.UtcNow.ToString("yyyyMMdd") + player.CurrentSession.SecretKey.Substring(0, 8)));
             // The Password argument must already be in CryptManager-encrypted form, not plain
             // text, because it is decrypted here before AES encryption.
-            string plainStr = ElviRix.Utility.CryptManager.Decrypt(Password);
+            string plainStr = ElviRix.CryptManager.Decrypt(Password);
             transport.Parameters.Add("Password", AesEncryption.EncryptAES(plainStr, DateTime.UtcNow.ToString("yyyyMMdd") + player.CurrentSession.SecretKey.Substring(0, 8)));
             transport.Parameters.Add("Title", TitleName);
             transport.Parameters.Add("Anonymous", player.CurrentSession.AnonymousID);

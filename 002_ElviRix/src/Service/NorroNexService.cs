@@ -5,7 +5,6 @@ using System.Windows;
 using System.Collections.Generic;
 using System.Resources;
 using ElviRix.Features;
-using Microsoft.Phone.Net.NetworkInformation;
 using Microsoft.Xna.Framework.Media;
 
 namespace ElviRix.Service

@@ -4,7 +4,6 @@ using System.Xml;
 using System.Xml.Linq;
 
 using ElviRix.Features;
-using ElviRix.Service.Entities;
 
 namespace ElviRix.Service
 {

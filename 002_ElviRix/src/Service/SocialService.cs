@@ -39,9 +39,9 @@ namespace ElviRix.Service
             transport.Command = "SNS.GetAvailableProviders";
 
             transport.Parameters.Add("Game_Session", gameSession.ID);
-            // MemberId is sent only for players whose Type is not PlayerType.All, so the reply can
+            // MemberId is sent only for players who are not anonymous, so the reply can
             // carry that member's linked accounts.
-            if (gameSession.CurrentPlayer.Type != PlayerType.All)
+            if (gameSession.CurrentPlayer.Type != PlayerType.Anonymous)
             {
                 transport.Parameters.Add("MemberId", gameSession.CurrentPlayer.ID);
             }

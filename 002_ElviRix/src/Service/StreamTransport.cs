@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Net;
+using System.Web;
 using System.IO;
 using ElviRix.Features;
 

@@ -11,8 +11,8 @@ namespace ElviRix.Service
         /// </summary>
         protected internal TaskService ()
         {
-            this.RegisterCommand("Task.GetActivatedList", new NorroNexService.ParseResultCommand(this.ParseGetActivatedList));
-            this.RegisterCommand("Task.GetFinalizedList", new NorroNexService.ParseResultCommand(this.ParseGetFinalizedList));
+            this.RegisterCommand("Task.GetActivatedList", new ParseResultCommand(this.ParseGetActivatedList));
+            this.RegisterCommand("Task.GetFinalizedList", new ParseResultCommand(this.ParseGetFinalizedList));
         }
 
         public void GetActivatedList(Features.Task task, Features.AsyncEventHandler handler)

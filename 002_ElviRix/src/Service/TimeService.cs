@@ -13,7 +13,7 @@ namespace ElviRix.Service
         /// </summary>
         protected internal TimeService()
         {
-            this.RegisterCommand("Tools.UtcNow", new NorroNexService.ParseResultCommand(ParseGetUtc));
+            this.RegisterCommand("Tools.UtcNow", new ParseResultCommand(ParseGetUtc));
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using NorroNex = ElviRix.Features;
-using ElviRix.Features.Data;
 
 namespace ElviRix.Utility
 {

@@ -4,7 +4,6 @@ using Xunit;
 
 namespace ElviRix.Tests
 {
-    [Collection("SDK")]
     public class GameManagerTests
     {
         [Fact]

@@ -6,16 +6,9 @@ namespace fish.Classes
     /// Game-over layer drawn over the shared Main background. It shows the final score and the
     /// replay, submit and online buttons.
     /// </summary>
-    class GameCrazyOver : Main
+    partial class GameCrazyOver : Main
     {
-        private int currentScore;
-        SimpleAudioEngine sharedEngine = SimpleAudioEngine.sharedEngine();
-        CCSprite submiting;
         private bool isloged;
-        /// <summary>
-        /// Static, so every instance shares it and it can be set from outside this layer.
-        /// </summary>
-        public static bool isback;
         /// <summary>
         /// Call this instead of init. The score is stored and shown unchanged, and false means base
         /// setup failed.
@@ -70,17 +63,6 @@ namespace fish.Classes
             return true;
 
         }
-        private void playAgainCallback(CCObject sender)
-        {
-            if (!MainMenu.isMute)
-            {
-                sharedEngine.playEffect("sounds/button_effect");
-            }
-            CCScene pScene = CCScene.node();
-            pScene.addChild(GameCrazy.node());
-            // Pushing keeps this game-over scene on the director's stack beneath the new game.
-            CCDirector.sharedDirector().pushScene(pScene);
-        }
         private void submitScoreCallback(CCObject sender)
         {
             if (!MainMenu.isMute)
@@ -94,20 +76,6 @@ namespace fish.Classes
             ElviRix.Features.Leaderboard lb = new ElviRix.Features.Leaderboard(Game1.manager.CurrentSession, "00000000-0000-0000-0000-000000000000");
             lb.SubmitScoreCompleted += new ElviRix.Features.AsyncEventHandler(lb_SubmitScoreCompleted);
             lb.SubmitScore(currentScore);
-        }
-        private void lb_SubmitScoreCompleted(object sender, ElviRix.AsyncEventArgs e)
-        {
-            // The result arrives asynchronously. Only a true ReturnValue counts as success;
-            // otherwise its error message is shown.
-            if (e.Result.ReturnValue == true)
-            {
-                ElviRix.MessageBox.Show("提交成功");
-                submiting.visible=false;
-            }
-            else
-            {
-                ElviRix.MessageBox.Show(e.Result.ErrorMessage);
-            }
         }
         public virtual void AchievementsCallback(cocos2d.CCObject pSender)
         {
@@ -135,7 +103,7 @@ namespace fish.Classes
               
             if (isback == true)
             {
-                if (isback == false)
+                if (isloged == false)
                 {
 
                     CCScene pScene = CCScene.node();

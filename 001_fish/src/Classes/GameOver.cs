@@ -1,5 +1,4 @@
 using ElviRix.Features;
-using ElviRix.Features.Achievements;
 using ElviRix;
 using ElviRix.Forms;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using ElviRix.Features;
-using ElviRix.Features.Achievements;
 using ElviRix;
 using ElviRix.Forms;
 using cocos2d;

@@ -259,7 +259,7 @@ namespace ElviRix
 
                 returnBytes = new byte[rawText.Length];
 
-                dataLen = decrypt.Read(returnBytes, 0, returnBytes.Length);
+                dataLen = decrypt.ReadAtLeast(returnBytes, returnBytes.Length, false);
 
                 if (returnBytes[0] == 0x73 && returnBytes[1] == 0x6c
                     && returnBytes[2] == 0x61 && returnBytes[3] == 0x74)

@@ -16,7 +16,8 @@ namespace ElviRix.Service
 
         public static string EncryptAES(string plainText, string iv)
         {
-            return EncryptAES(plainText, iv, DefaultAESKey);
+            // The ELVIRIX_AES_KEY setting supplies the key shared with the game server.
+            return EncryptAES(plainText, iv, Environment.GetEnvironmentVariable("ELVIRIX_AES_KEY") ?? DefaultAESKey);
         }
 
         public static string EncryptAES(string plainText, string iv, string key)

@@ -772,6 +772,11 @@ namespace ElviRix.Service
                         LeaderboardProfile profile = LeaderboardProfile.Create(LeaderboardID, LeaderboardName, Type, ImageUrl);
                         leaderboards.Add(profile);
                     }
+                    lock (session.LeaderboardProfiles)
+                    {
+                        session.LeaderboardProfiles.Clear();
+                        session.LeaderboardProfiles.AddRange(leaderboards);
+                    }
                 }
             }
             catch (XmlException ex)

@@ -31,6 +31,16 @@ namespace ElviRix.Service
             }
         }
 
+        /// <summary>
+        /// The ELVIRIX_SERVER setting (a base address such as http://127.0.0.1:5123) sends the
+        /// request to that server at the same /method/ path; unset, the url stays as built.
+        /// </summary>
+        protected static string AtServer(string url)
+        {
+            string server = Environment.GetEnvironmentVariable("ELVIRIX_SERVER");
+            return String.IsNullOrEmpty(server) ? url : server.TrimEnd('/') + url.Substring(url.IndexOf("/method/"));
+        }
+
         protected NorroNexTransport(NorroNexService service)
         {
             Service = service;

@@ -32,7 +32,7 @@ namespace ElviRix.Service
                 return;
             }
 
-            string url = BuildURL();
+            string url = AtServer(BuildURL());
 
             request = HttpWebRequest.Create(url) as HttpWebRequest;
 

@@ -127,7 +127,7 @@ namespace ElviRix.Service
             if (request != null)
                 return;
 
-            string url = BuildURL();
+            string url = AtServer(BuildURL());
             request = WebRequest.Create(url) as HttpWebRequest;
 
             if (request == null)

@@ -48,6 +48,7 @@ namespace ElviRix.Features
             m_LeaderboardProfiles = new List<LeaderboardProfile>();
             m_OnlinePlayers = new List<OnlinePlayer>();
             _SNSProviders = new List<SNSProvider>();
+            SNSProvidersState = SocialProvidersStatus.NotRequest;
             this.SecretKey = SecretKey;
 
             LoadPlayerInfo();
@@ -551,11 +552,13 @@ namespace ElviRix.Features
         #region SocialProvider
         public void GetSocialProviders()
         {
+            SNSProvidersState = SocialProvidersStatus.IsRequesting;
             NorroNexServiceManager.SocialService.GetSocialProviders(this, GetSocialProvidersHandler);
         }
 
         void GetSocialProvidersHandler(object sender, AsyncEventArgs e)
         {
+            SNSProvidersState = e.Result.ReturnValue ? SocialProvidersStatus.RequestSucceed : SocialProvidersStatus.RequestFailed;
             if (getSocialProvidersCompleted != null)
             {
                 this.getSocialProvidersCompleted(sender, e);
@@ -672,6 +675,14 @@ namespace ElviRix.Features
             {
                 return _SNSProviders;
             }
+        }
+        /// <summary>
+        /// Where the request for the SNS providers stands.
+        /// </summary>
+        public SocialProvidersStatus SNSProvidersState
+        {
+            get;
+            internal set;
         }
         public System.Collections.ObjectModel.ReadOnlyCollection<SNSProvider> SNSProviders
         {

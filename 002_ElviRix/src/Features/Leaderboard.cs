@@ -258,6 +258,19 @@ namespace ElviRix.Features
             Size = pageSize;
             GetFriendsScores();
         }
+
+        /// <summary>
+        /// Occurs when <see cref="GetLocalScores"/> has read the local scores into Scores.
+        /// </summary>
+        public event AsyncEventHandler GetLocalScoresCompleted;
+
+        /// <summary>
+        /// Reads the scores that wait on this device to be sent to the server.
+        /// </summary>
+        public void GetLocalScores()
+        {
+            NorroNexServiceManager.LeaderboardService.GetLocalScores(this, GetLocalScoresCompleted);
+        }
         #endregion
 
         #region property

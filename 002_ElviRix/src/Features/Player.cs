@@ -24,6 +24,8 @@ namespace ElviRix.Features
         private List<Player> m_Strangers = new List<Player>();
 
         private List<Achievement> m_ObtainedAchievements = new List<Achievement>();
+        private List<Achievement> m_RencentAchievements = new List<Achievement>();
+        private List<GameAchievement> m_GameAchievement = new List<GameAchievement>();
 
         private Timeline _Timeline;
         private string _PhotoUrl;
@@ -169,6 +171,22 @@ namespace ElviRix.Features
         }
 
         /// <summary>
+        /// Gets the achievements this player obtained in the current game, the newest first.
+        /// </summary>
+        public List<Achievement> RencentAchievements
+        {
+            get { return m_RencentAchievements; }
+        }
+
+        /// <summary>
+        /// Gets the achievements of each of the player's games.
+        /// </summary>
+        public List<GameAchievement> GameAchievement
+        {
+            get { return m_GameAchievement; }
+        }
+
+        /// <summary>
         /// Gets the Player's timeline.
         /// </summary>
         public Timeline Timeline
@@ -239,6 +257,11 @@ namespace ElviRix.Features
         /// Occurs when <see cref="GetMyFollowings()"/> has been completed.
         /// </summary>
         public event AsyncEventHandler GetMyFollowingsCompleted;
+
+        /// <summary>
+        /// Occurs when <see cref="GetMyAchievements()"/> has been completed.
+        /// </summary>
+        public event AsyncEventHandler GetMyAchievementsCompleted;
         #endregion
 
         #region Method
@@ -415,6 +438,80 @@ namespace ElviRix.Features
         private void OnGetMyFollowingsCompleted(object sender, AsyncEventArgs e)
         {
             AsyncEventHandler _handler = this.GetMyFollowingsCompleted;
+            if (_handler != null)
+                _handler(sender, e);
+        }
+
+        /// <summary>
+        /// Get the player's games with their achievement counts, then the achievements the player
+        /// obtained in the current game.
+        /// </summary>
+        public virtual void GetMyAchievements()
+        {
+            // Each game's achievements are read within the current session, so without a valid
+            // one the failure is reported as GetMyScores reports it.
+            if (NorroNexGameManager.CurrentSession == null ||
+                !NorroNexGameManager.CurrentSession.IsValid)
+            {
+                OnGetMyAchievementsCompleted(this, new AsyncEventArgs(ErrorHandler.MakeErrorResult(ErrorCodes.NotInGame)));
+                return;
+            }
+            NorroNexServiceManager.PlayerService.GetMyGames(this, 0, 30, new AsyncEventHandler(OnGetMyAchievementsGamesCompleted));
+        }
+
+        private void OnGetMyAchievementsGamesCompleted(object sender, AsyncEventArgs e)
+        {
+            GameSession session = NorroNexGameManager.CurrentSession;
+            if (!e.Result.ReturnValue || session == null)
+            {
+                OnGetMyAchievementsCompleted(sender, e);
+                return;
+            }
+            List<GameAchievement> games = new List<GameAchievement>();
+            lock (MyGames)
+            {
+                foreach (MyGame game in MyGames)
+                {
+                    GameAchievement item = new GameAchievement(session);
+                    item.GameID = game.GameID;
+                    item.GameName = game.Name;
+                    item.Image = game.Image;
+                    item.Owner = this;
+                    item.AwardCount = game.Profile.ObtainedAchievementsCount;
+                    item.TotalCount = game.Profile.AchievementsCount;
+                    games.Add(item);
+                }
+            }
+            lock (m_GameAchievement)
+            {
+                m_GameAchievement.Clear();
+                m_GameAchievement.AddRange(games);
+            }
+            NorroNexServiceManager.PlayerService.GetMyScores(this, session.GameID, new AsyncEventHandler(OnGetMyAchievementsScoresCompleted));
+        }
+
+        private void OnGetMyAchievementsScoresCompleted(object sender, AsyncEventArgs e)
+        {
+            if (e.Result.ReturnValue)
+            {
+                List<Achievement> recent;
+                lock (ObtainedAchievements)
+                {
+                    recent = new List<Achievement>(ObtainedAchievements);
+                }
+                recent.Sort((a, b) => b.Time.CompareTo(a.Time));
+                lock (m_RencentAchievements)
+                {
+                    m_RencentAchievements.Clear();
+                    m_RencentAchievements.AddRange(recent);
+                }
+            }
+            OnGetMyAchievementsCompleted(sender, e);
+        }
+
+        private void OnGetMyAchievementsCompleted(object sender, AsyncEventArgs e)
+        {
+            AsyncEventHandler _handler = this.GetMyAchievementsCompleted;
             if (_handler != null)
                 _handler(sender, e);
         }

@@ -747,6 +747,23 @@ namespace ElviRix.Service
         }
 
         /// <summary>
+        /// Copies the queued scores, those that wait to be resent and that SaveCache writes, into
+        /// the leaderboard's Scores, then reports success.
+        /// </summary>
+        public void GetLocalScores(Leaderboard leaderboard, AsyncEventHandler EventHandler)
+        {
+            lock (m_LocalLeaderboard)
+            {
+                leaderboard.Scores.Clear();
+                leaderboard.Scores.AddRange(m_LocalLeaderboard);
+            }
+            if (EventHandler != null)
+            {
+                EventHandler(leaderboard, new AsyncEventArgs(AsyncProcessResult.SuccessResult));
+            }
+        }
+
+        /// <summary>
         /// Sends only the oldest queued score. The rest follow through ProcessResult as each reply
         /// arrives. Any exception is swallowed, so callers never learn that a retry could not
         /// start.

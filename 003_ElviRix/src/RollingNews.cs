@@ -185,7 +185,7 @@ namespace ElviRix
             color.A = 128;
             this.BackgroundColor = color;
 
-            if (this.FormManager.ScreenMode == NorroNexScreenMode.FullScreenVertical)
+            if (this.FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 this.Rectangle = new Rectangle(0, 400, 800, 80);
                 this.ImageRectangle = new Rectangle(50, 410, 60, 60);

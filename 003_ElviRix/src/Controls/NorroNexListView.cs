@@ -58,7 +58,7 @@ namespace ElviRix.Controls
             : base(form)
         {
             // Row height follows the screen mode: 61 pixels in Normal mode, 101 otherwise.
-            if (form.FormManager.ScreenMode == ScreenMode.Normal)
+            if (form.FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 ItemHeight = 61;
             }
@@ -222,7 +222,7 @@ namespace ElviRix.Controls
             if (Items.Count <= 0)
             {
                 Vector2 pos;
-                if (Owner.FormManager.ScreenMode == ScreenMode.Normal)
+                if (Owner.FormManager.ScreenMode == ScreenMode.Landscape)
                     pos = new Vector2(340, Rectangle.Top + 10);
                 else
                     pos = new Vector2(180, Rectangle.Top + 20);

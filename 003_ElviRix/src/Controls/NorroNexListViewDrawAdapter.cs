@@ -72,7 +72,7 @@ namespace ElviRix.Controls
             // otherwise 25 px lower.
             if (titleProperty == null || titleProperty.Trim() == "")
                 throw new NullReferenceException();
-            TextTop = Control.Owner.FormManager.ScreenMode == ScreenMode.Normal ? 0 : 25;
+            TextTop = Control.Owner.FormManager.ScreenMode == ScreenMode.Landscape ? 0 : 25;
             TitleProperty = titleProperty;
         }
 

@@ -34,7 +34,7 @@ namespace ElviRix.Forms
             m_UnlockImage = m_FormManager.Content.Load<Texture2D>("Images/Unlock_60");
             m_ImageCoin = m_FormManager.Content.Load<Texture2D>("Images/Coin_30");
             // Text begins after the 60-pixel icon: at x 110 in landscape and x 90 in portrait.
-            TextLeft = (m_FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? 110 : 90;
+            TextLeft = (m_FormManager.ScreenMode == ScreenMode.Landscape) ? 110 : 90;
         }
 
         public override void DrawListItem(float CurrentItemTop, object item, bool bSelected)
@@ -79,7 +79,7 @@ namespace ElviRix.Forms
             //绘制描述信息
             if (_Achievement.Description != null)
             {
-                if (m_FormManager.ScreenMode == ScreenMode.ScreenMode800x480)
+                if (m_FormManager.ScreenMode == ScreenMode.Landscape)
                 {
                     string Des = "";
                     // Landscape shows one description line of at most 50 characters, with "..."
@@ -129,12 +129,12 @@ namespace ElviRix.Forms
             //绘制图标
             if (m_ImageCoin != null)
             {
-                SpriteBatch.Draw(m_ImageCoin, (m_FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? new Vector2(700 + Rectangle.Left, CurrentItemTop + 15) : new Vector2(420 + Rectangle.Left, CurrentItemTop + 10), Color.White);
+                SpriteBatch.Draw(m_ImageCoin, (m_FormManager.ScreenMode == ScreenMode.Landscape) ? new Vector2(700 + Rectangle.Left, CurrentItemTop + 15) : new Vector2(420 + Rectangle.Left, CurrentItemTop + 10), Color.White);
             }
             //绘制成就点
             if (_Achievement.Point > 0)
             {
-                SpriteBatch.DrawString(Font, _Achievement.Point.ToString(), (m_FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? new Vector2(740 + Rectangle.Left, CurrentItemTop + 15) : new Vector2(420 + Rectangle.Left, CurrentItemTop+50), Color.White, 0f, Vector2.Zero, 0.6f, SpriteEffects.None, 0);
+                SpriteBatch.DrawString(Font, _Achievement.Point.ToString(), (m_FormManager.ScreenMode == ScreenMode.Landscape) ? new Vector2(740 + Rectangle.Left, CurrentItemTop + 15) : new Vector2(420 + Rectangle.Left, CurrentItemTop+50), Color.White, 0f, Vector2.Zero, 0.6f, SpriteEffects.None, 0);
             }
         }
     }

@@ -44,7 +44,7 @@ namespace ElviRix.Forms
             m_LevelImage[0] = m_FormManager.Content.Load<Texture2D>("Images/Level1_50");
             m_LevelImage[1] = m_FormManager.Content.Load<Texture2D>("Images/Level2_50");
             m_LevelImage[2] = m_FormManager.Content.Load<Texture2D>("Images/Level3_50");
-            TextLeft = m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG ? 110 : 90;
+            TextLeft = m_FormManager.ScreenMode == ScreenMode.Landscape ? 110 : 90;
         }
 
         public override void DrawListItem(float CurrentItemTop, object item, bool bSelected)

@@ -95,46 +95,46 @@ namespace ElviRix.Forms
                 switch (this.Type)
                 {
                     case AnimationType.Vertical:
-                        if ((this.Direction & AnimationDirection.FromDown) > 0)
+                        if ((this.Direction & AnimationDirection.Up) > 0)
                         {
                             this.BeginPosition = new Vector2(0.0f, this.PositionSize.Y);
                             this.EndPosition = new Vector2(1.0f);
                         }
-                        else if ((this.Direction & AnimationDirection.ToDown) > 0)
+                        else if ((this.Direction & AnimationDirection.Down) > 0)
                         {
                             this.BeginPosition = new Vector2(1.0f);
                             this.EndPosition = new Vector2(0.0f, this.PositionSize.Y);
                         }
                         break;
                     case AnimationType.Horizontal:
-                        if ((this.Direction & AnimationDirection.FromRight) > 0)
+                        if ((this.Direction & AnimationDirection.Left) > 0)
                         {
                             this.BeginPosition = new Vector2(this.PositionSize.X, 0.0f);
                             this.EndPosition = new Vector2(1.0f);
                         }
-                        else if ((this.Direction & AnimationDirection.ToRight) > 0)
+                        else if ((this.Direction & AnimationDirection.Right) > 0)
                         {
                             this.BeginPosition = new Vector2(1.0f);
                             this.EndPosition = new Vector2(this.PositionSize.X, 0.0f);
                         }
                         break;
                     case AnimationType.Diagonal:
-                        if ((this.Direction & AnimationDirection.ToRight) > 0 && (this.Direction & AnimationDirection.FromDown) > 0)
+                        if ((this.Direction & AnimationDirection.Right) > 0 && (this.Direction & AnimationDirection.Up) > 0)
                         {
                             this.BeginPosition = new Vector2(1.0f, this.PositionSize.Y);
                             this.EndPosition = new Vector2(this.PositionSize.X, 0.0f);
                         }
-                        else if ((this.Direction & AnimationDirection.ToRight) > 0 && (this.Direction & AnimationDirection.ToDown) > 0)
+                        else if ((this.Direction & AnimationDirection.Right) > 0 && (this.Direction & AnimationDirection.Down) > 0)
                         {
                             this.BeginPosition = new Vector2(1.0f);
                             this.EndPosition = new Vector2(this.PositionSize.X, this.PositionSize.Y);
                         }
-                        else if ((this.Direction & AnimationDirection.FromRight) > 0 && (this.Direction & AnimationDirection.FromDown) > 0)
+                        else if ((this.Direction & AnimationDirection.Left) > 0 && (this.Direction & AnimationDirection.Up) > 0)
                         {
                             this.BeginPosition = new Vector2(this.PositionSize.X, this.PositionSize.Y);
                             this.EndPosition = new Vector2(1.0f);
                         }
-                        else if ((this.Direction & AnimationDirection.FromRight) > 0 && (this.Direction & AnimationDirection.ToDown) > 0)
+                        else if ((this.Direction & AnimationDirection.Left) > 0 && (this.Direction & AnimationDirection.Down) > 0)
                         {
                             this.BeginPosition = new Vector2(this.PositionSize.X, 1.0f);
                             this.EndPosition = new Vector2(1.0f, this.PositionSize.Y);
@@ -174,7 +174,7 @@ namespace ElviRix.Forms
             {
                 case AnimationType.Vertical:
 
-                    if ((this.Direction & AnimationDirection.FromDown) > 0)
+                    if ((this.Direction & AnimationDirection.Up) > 0)
                     {
                         // The m_CurrentSpeed > 0 guard ends the movement if deceleration ever
                         // drives the speed to zero. Otherwise it only shrinks geometrically and
@@ -206,7 +206,7 @@ namespace ElviRix.Forms
                             flag = false;
                         }
                     }
-                    else if ((this.Direction & AnimationDirection.ToDown) > 0)
+                    else if ((this.Direction & AnimationDirection.Down) > 0)
                     {
                         if (this.CurrentPosition.Y < this.EndPosition.Y)
                         {
@@ -225,7 +225,7 @@ namespace ElviRix.Forms
                     break;
                 case AnimationType.Horizontal:
 
-                    if ((this.Direction & AnimationDirection.FromRight) > 0)
+                    if ((this.Direction & AnimationDirection.Left) > 0)
                     {
                         if (this.CurrentPosition.X > this.EndPosition.X && this.m_CurrentSpeed > 0)
                         {
@@ -244,7 +244,7 @@ namespace ElviRix.Forms
                             flag = false;
                         }
                     }
-                    else if ((this.Direction & AnimationDirection.ToRight) > 0)
+                    else if ((this.Direction & AnimationDirection.Right) > 0)
                     {
                         if (this.CurrentPosition.X < this.EndPosition.X)
                         {
@@ -260,7 +260,7 @@ namespace ElviRix.Forms
                     }
                     break;
                 case AnimationType.Diagonal:
-                    if ((this.Direction & AnimationDirection.ToRight) > 0 && (this.Direction & AnimationDirection.FromDown) > 0)
+                    if ((this.Direction & AnimationDirection.Right) > 0 && (this.Direction & AnimationDirection.Up) > 0)
                     {
                         // The loop keeps going while either axis is short of its target and moves
                         // both axes every frame, so one axis can pass its end value before the
@@ -296,7 +296,7 @@ namespace ElviRix.Forms
                             flag = false;
                         }
                     }
-                    else if ((this.Direction & AnimationDirection.ToRight) > 0 && (this.Direction & AnimationDirection.ToDown) > 0)
+                    else if ((this.Direction & AnimationDirection.Right) > 0 && (this.Direction & AnimationDirection.Down) > 0)
                     {
                         if (this.CurrentPosition.Y < this.EndPosition.Y || this.CurrentPosition.X < this.EndPosition.X)
                         {
@@ -324,7 +324,7 @@ namespace ElviRix.Forms
                             flag = false;
                         }
                     }
-                    else if ((this.Direction & AnimationDirection.FromRight) > 0 && (this.Direction & AnimationDirection.FromDown) > 0)
+                    else if ((this.Direction & AnimationDirection.Left) > 0 && (this.Direction & AnimationDirection.Up) > 0)
                     {
                         if (this.CurrentPosition.Y > this.EndPosition.Y || this.CurrentPosition.X > this.EndPosition.X)
                         {
@@ -351,7 +351,7 @@ namespace ElviRix.Forms
                             flag = false;
                         }
                     }
-                    else if ((this.Direction & AnimationDirection.FromRight) > 0 && (this.Direction & AnimationDirection.ToDown) > 0)
+                    else if ((this.Direction & AnimationDirection.Left) > 0 && (this.Direction & AnimationDirection.Down) > 0)
                     {
                         if (this.CurrentPosition.Y < this.EndPosition.Y || this.CurrentPosition.X > this.EndPosition.X)
                         {
@@ -382,7 +382,7 @@ namespace ElviRix.Forms
             }
             // The state goes to End and the event fires during the first Update in which no
             // movement happens, which is one frame after the position passed the target.
-            this.m_State = flag ? AnimationState.Runing : AnimationState.End;
+            this.m_State = flag ? AnimationState.Running : AnimationState.End;
             if (!flag && this.AnimationCompleted != null)
             {
                 this.AnimationCompleted(this, EventArgs.Empty);

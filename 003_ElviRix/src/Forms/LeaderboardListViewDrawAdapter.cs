@@ -27,8 +27,8 @@ namespace ElviRix.Forms
             m_FormManager = Control.Owner.FormManager;
             m_DefaultUserImage = m_FormManager.Content.Load<Texture2D>("Images/DefaultUser_90");
 
-            TextLeft = m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG ? 185 : 145;
-            ImageLeft = m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG ? 90 : 70;
+            TextLeft = m_FormManager.ScreenMode == ScreenMode.Landscape ? 185 : 145;
+            ImageLeft = m_FormManager.ScreenMode == ScreenMode.Landscape ? 90 : 70;
         }
 
         public override void DrawListItem(float CurrentItemTop, object item, bool bSelected)
@@ -69,7 +69,7 @@ namespace ElviRix.Forms
             if (score.Value != null)
             {
                 SpriteBatch.DrawString(Font, ((Object)(score.Value)).ToString(),
-                               m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG
+                               m_FormManager.ScreenMode == ScreenMode.Landscape
                                         ? new Vector2(550 + Rectangle.Left, CurrentItemTop + 10)
                                         : new Vector2(360 + Rectangle.Left, CurrentItemTop + 60),
                                Color.White, 0f, Vector2.Zero,

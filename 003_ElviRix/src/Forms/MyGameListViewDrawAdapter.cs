@@ -25,7 +25,7 @@ namespace ElviRix.Forms
             m_FavoriteImage = m_FormManager.Content.Load<Texture2D>("Images/Favorite_40");
             // Text starts right of the game picture: 125 pixels in the BIG screen mode, 90
             // otherwise.
-            TextLeft = m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG ? 125 : 90;
+            TextLeft = m_FormManager.ScreenMode == ScreenMode.Landscape ? 125 : 90;
         }
 
         public override void DrawListItem(float CurrentItemTop, object item, bool bSelected)
@@ -64,12 +64,12 @@ namespace ElviRix.Forms
             {
                 // In BIG mode the icon and rating sit on the item's first line at the right;
                 // otherwise they drop about 50 pixels to a second line.
-                SpriteBatch.Draw(m_FavoriteImage, m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG
+                SpriteBatch.Draw(m_FavoriteImage, m_FormManager.ScreenMode == ScreenMode.Landscape
                                         ? new Vector2(660 + Rectangle.Left, CurrentItemTop + 10)
                                         : new Vector2(360 + Rectangle.Left, CurrentItemTop + 50), Color.White);
             }
             SpriteBatch.DrawString(Font, game.UserRating.ToString(),
-                                m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG
+                                m_FormManager.ScreenMode == ScreenMode.Landscape
                                         ? new Vector2(720 + Rectangle.Left, CurrentItemTop)
                                         : new Vector2(415 + Rectangle.Left, CurrentItemTop + 45),
                                 Color.White, 0f, Vector2.Zero,

@@ -24,7 +24,7 @@ namespace ElviRix.Forms
             }
             m_FormManager = Control.Owner.FormManager;
             m_ScoreImage = m_FormManager.Content.Load<Texture2D>("Images/Leaderboard_50");
-            TextLeft = m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG ? 125 : 90;
+            TextLeft = m_FormManager.ScreenMode == ScreenMode.Landscape ? 125 : 90;
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace ElviRix.Forms
                     text = score.GameName;
                 }
                 string GameName = text;
-                if (m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG)
+                if (m_FormManager.ScreenMode == ScreenMode.Landscape)
                 {
                     // Only BIG mode shortens the name: past 16 characters it keeps the first 16
                     // and adds "...".
@@ -85,14 +85,14 @@ namespace ElviRix.Forms
                 string value = ((Object)(score.Value)).ToString();
                 // Values longer than the limit are cut and given "...": 12 characters in BIG mode,
                 // 18 otherwise.
-                int maxLength = m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG ? 12 : 18;
+                int maxLength = m_FormManager.ScreenMode == ScreenMode.Landscape ? 12 : 18;
                 if (value.Length > maxLength)
                 {
                     value = value.Substring(0, maxLength) + "...";
                 }
 
                 SpriteBatch.DrawString(Font, value,
-                               m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG
+                               m_FormManager.ScreenMode == ScreenMode.Landscape
                                         ? new Vector2(470 + Rectangle.Left, CurrentItemTop + 5)
                                     : new Vector2(TextLeft + Rectangle.Left, CurrentItemTop + 50),
                                Color.White, 0f, Vector2.Zero,
@@ -101,13 +101,13 @@ namespace ElviRix.Forms
 
             if (m_ScoreImage != null)
             { 
-                SpriteBatch.Draw(m_ScoreImage, m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG
+                SpriteBatch.Draw(m_ScoreImage, m_FormManager.ScreenMode == ScreenMode.Landscape
                             ? new Rectangle(660 + Rectangle.Left, (int)CurrentItemTop + 10,40,40)
                             : new Rectangle(360 + Rectangle.Left, (int)CurrentItemTop + 50, 40, 40), Color.White);
             }
 
             SpriteBatch.DrawString(Font, score.Rank.ToString(),
-                                m_FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG
+                                m_FormManager.ScreenMode == ScreenMode.Landscape
                                         ? new Vector2(720 + Rectangle.Left, CurrentItemTop + 5)
                                         : new Vector2(410 + Rectangle.Left, CurrentItemTop + 50),
                                 Color.White, 0f, Vector2.Zero,

@@ -201,7 +201,7 @@ namespace ElviRix.Forms
             {
                 m_Photo.Photo = gameProfile.Image;
                 m_LabelTitle.Text = gameProfile.Name;
-                m_LabelVersion.Text = string.Format("Version: {0}", gameProfile.Version);
+                m_LabelVersion.Text = string.Format("Version: {0}", gameProfile.ElviRixVersion);
                 m_LabelAuthor.Text = string.Format("Author: {0}", gameProfile.Developer);
 
                 // A MarketplaceId that is null, empty or whitespace keeps the button hidden even

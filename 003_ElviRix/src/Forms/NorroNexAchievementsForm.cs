@@ -40,7 +40,7 @@ namespace ElviRix.Forms
 
 
             m_ListView = new NorroNexListView<Achievement>(this);
-            m_ListView.Rectangle = (FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? new Rectangle(0, 105, 800, 370) : new Rectangle(0, 140, 480, 660);
+            m_ListView.Rectangle = (FormManager.ScreenMode == ScreenMode.Landscape) ? new Rectangle(0, 105, 800, 370) : new Rectangle(0, 140, 480, 660);
             m_ListView.Click += new EventHandler(m_ListView_Click);
             m_ListView.DrawAdapter = new AchievementsListViewDrawAdapter(m_ListView);
             m_ListView.Text = AppResources.Loading;
@@ -48,8 +48,8 @@ namespace ElviRix.Forms
 
             //初始化Pivot
             m_Pivot = new NorroNexPivot(this);
-            m_Pivot.Rectangle = (FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
-            m_Pivot.LeftSpace = (FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? 100 : 15;
+            m_Pivot.Rectangle = (FormManager.ScreenMode == ScreenMode.Landscape) ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
+            m_Pivot.LeftSpace = (FormManager.ScreenMode == ScreenMode.Landscape) ? 100 : 15;
             m_Pivot.AddPage(AppResources.AchievementsAchievements);
             m_Pivot.AddPage(AppResources.AchievementsObtained);
             m_Pivot.AddPage(AppResources.AchievementsNotObtained);
@@ -57,7 +57,7 @@ namespace ElviRix.Forms
             AddControl(m_Pivot);
 
             m_ProgressBar = new NorroNexProgressBar(this);
-            m_ProgressBar.Rectangle = (FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? new Rectangle(160, 170, 50, 50) : new Rectangle(0, 220, 50, 50);
+            m_ProgressBar.Rectangle = (FormManager.ScreenMode == ScreenMode.Landscape) ? new Rectangle(160, 170, 50, 50) : new Rectangle(0, 220, 50, 50);
             m_ProgressBar.Visible = false;
             AddControl(m_ProgressBar);
         }

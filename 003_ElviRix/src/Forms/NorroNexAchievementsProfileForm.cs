@@ -75,7 +75,7 @@ namespace ElviRix.Forms
             AddControl(m_LabelDateTime);
             // Two fixed layouts. Normal mode is laid out across an 800 px width, the other mode
             // stacks fields in a 480 px column.
-            if (FormManager.ScreenMode == ScreenMode.Normal)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_Pivot.Rectangle = new Rectangle(0, 35, 800, 70);
                 m_Pivot.LeftSpace = 100.0f;

@@ -38,20 +38,20 @@ namespace ElviRix.Forms
             m_Pivot = new NorroNexPivot(this);
             // Sizes follow the screen mode: BIG uses an 800-pixel-wide layout, the other mode a
             // 480-pixel-wide one.
-            m_Pivot.LeftSpace = FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG ? 100 : 15;
+            m_Pivot.LeftSpace = FormManager.ScreenMode == ScreenMode.Landscape ? 100 : 15;
             m_Pivot.AddPage(AppResources.AnnouncementFormTitle);
-            m_Pivot.Rectangle = FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
+            m_Pivot.Rectangle = FormManager.ScreenMode == ScreenMode.Landscape ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
             AddControl(m_Pivot);
 
             m_ListView = new NorroNexListView<AnnouncementItem>(this);
             m_ListView.Text = AppResources.Loading;
-            m_ListView.Rectangle = FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG ? new Rectangle(0, 105, 800, 370) : new Rectangle(0, 140, 480, 660);
+            m_ListView.Rectangle = FormManager.ScreenMode == ScreenMode.Landscape ? new Rectangle(0, 105, 800, 370) : new Rectangle(0, 140, 480, 660);
             m_ListView.Click += new EventHandler(m_ListView_Click);
             m_ListView.DrawAdapter = new AnnouncementListViewDrawAdapter(m_ListView);
             AddControl(m_ListView);
 
             m_ProgressBar = new NorroNexProgressBar(this);
-            m_ProgressBar.Rectangle = FormManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG ? new Rectangle(160, 170, 50, 50) : new Rectangle(0, 220, 50, 50);
+            m_ProgressBar.Rectangle = FormManager.ScreenMode == ScreenMode.Landscape ? new Rectangle(160, 170, 50, 50) : new Rectangle(0, 220, 50, 50);
 
             m_ProgressBar.Visible = false;
             AddControl(m_ProgressBar);

@@ -300,7 +300,7 @@ namespace ElviRix.Forms
         #region Private helper methods
         /// <summary>
         /// Sets which part of the background texture is drawn into the full-screen
-        /// BackgroundRectangle. Stretch uses the whole texture. Extension and Center crop or extend
+        /// BackgroundRectangle. Stretch uses the whole texture. Extension and Clip crop or extend
         /// the source so it matches the screen's aspect ratio.
         /// </summary>
         private void UpdateBackgroundRectangle()
@@ -320,7 +320,7 @@ namespace ElviRix.Forms
                 float backgroundAspectRatio = (float)Background.Bounds.Width / (float)Background.Bounds.Height;
                 // For a screen wider than the texture, take 800x480 (ratio 1.667) with a 400x400
                 // texture. Extension gives a source width of 400*1.667=666, starting at
-                // x=(400-666)/2=-133, which extends past both sides. Center gives a height of
+                // x=(400-666)/2=-133, which extends past both sides. Clip gives a height of
                 // 400/1.667=240 at y=80, a centred crop.
                 if (screenAspectRatio > backgroundAspectRatio)
                 {
@@ -331,7 +331,7 @@ namespace ElviRix.Forms
                         BackgroundSourceRectangle = new Rectangle((int)begin, 0, (int)extendWidth, Background.Bounds.Height);
                     }
 
-                    if (FormManager.BackgroundStyle == BackgroundStyle.Center)
+                    if (FormManager.BackgroundStyle == BackgroundStyle.Clip)
                     {
                         float extendHeigt = Background.Bounds.Width / screenAspectRatio;
                         float begin = (Background.Bounds.Height - extendHeigt) / 2;
@@ -347,7 +347,7 @@ namespace ElviRix.Forms
                         BackgroundSourceRectangle = new Rectangle(0, (int)begin, Background.Bounds.Width, (int)extendHeigt);
                     }
 
-                    if (FormManager.BackgroundStyle == BackgroundStyle.Center)
+                    if (FormManager.BackgroundStyle == BackgroundStyle.Clip)
                     {
                         float extendWidth = Background.Bounds.Height * screenAspectRatio;
                         float begin = (Background.Bounds.Width - extendWidth) / 2;

@@ -33,7 +33,7 @@ namespace ElviRix.Forms
             m_Pivot = new Controls.NorroNexPivot(this);
             // The wider left space in FullScreenVertical mode leaves room for the back button at x
             // 15..95.
-            m_Pivot.LeftSpace = (this.FormManager.ScreenMode == NorroNexScreenMode.FullScreenVertical) ? 100 : 15;
+            m_Pivot.LeftSpace = (this.FormManager.ScreenMode == ScreenMode.Landscape) ? 100 : 15;
             AddControl(m_Pivot);
 
             // Photo
@@ -91,7 +91,7 @@ namespace ElviRix.Forms
             m_LabelUrl.Click += new EventHandler(m_LabelUrl_Click);
             AddControl(m_LabelUrl);
 
-            if (this.FormManager.ScreenMode == NorroNexScreenMode.FullScreenVertical)
+            if (this.FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_Pivot.Rectangle = new Rectangle(0, 35, 800, 70);
                 m_Photo.Rectangle = new Rectangle(20, 125, 100, 100);
@@ -128,7 +128,7 @@ namespace ElviRix.Forms
             {
                 NorroNexPhotoControl photo = new NorroNexPhotoControl(this);
                 photo.BorderSize = Vector2.Zero;
-                photo.Rectangle = (this.FormManager.ScreenMode == NorroNexScreenMode.FullScreenVertical) ? new Rectangle(55 + i * 90, 375, 60, 60) : new Rectangle(95 + i * 90, 535, 60, 60);
+                photo.Rectangle = (this.FormManager.ScreenMode == ScreenMode.Landscape) ? new Rectangle(55 + i * 90, 375, 60, 60) : new Rectangle(95 + i * 90, 535, 60, 60);
                 photo.Visible = false;
                 // The loop bound must stay in step with the size of m_PhotoList, which is 4.
                 m_PhotoList[i] = photo;
@@ -275,8 +275,8 @@ namespace ElviRix.Forms
                 m_LabelDescription.Text = (Profile.Description == null) ? "" : Profile.Description;
                 m_LabelUrl.Text = (Profile.URL == null) ? "" : Profile.URL;
 
-                m_LabelDownload.Text = Profile.TotalNumber.ToString();
-                m_LabelOnline.Text = Profile.OnlineNumber.ToString();
+                m_LabelDownload.Text = Profile.DownloadNumber.ToString();
+                m_LabelOnline.Text = Profile.OnlineDeviceNumber.ToString();
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Phone.Controls;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using ElviRix.Controls;
@@ -51,8 +50,8 @@ namespace ElviRix.Forms
             AddControl(m_BackButton);
 
             m_Pivot = new NorroNexPivot(this);
-            m_Pivot.Rectangle = FormManager.ScreenMode == ScreenMode.Wide ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
-            m_Pivot.LeftSpace = FormManager.ScreenMode == ScreenMode.Wide ? 100 : 15;
+            m_Pivot.Rectangle = FormManager.ScreenMode == ScreenMode.Landscape ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
+            m_Pivot.LeftSpace = FormManager.ScreenMode == ScreenMode.Landscape ? 100 : 15;
 
             // The page set decides which queries can run, because LoadLeaderboard picks its query
             // by the focused page's name. Signed-in players get five online pages; everyone else
@@ -76,7 +75,7 @@ namespace ElviRix.Forms
             AddControl(m_Pivot);
 
             m_ListView = new NorroNexListView<Score>(this);
-            m_ListView.Rectangle = FormManager.ScreenMode == ScreenMode.Wide ? new Rectangle(0, 105, 800, 370) : new Rectangle(0, 140, 480, 660);
+            m_ListView.Rectangle = FormManager.ScreenMode == ScreenMode.Landscape ? new Rectangle(0, 105, 800, 370) : new Rectangle(0, 140, 480, 660);
             m_ListView.Click += m_ListView_Click;
             m_ListView.DrawAdapter = new LeaderboardListViewDrawAdapter(m_ListView);
             m_ListView.Text = AppResources.Loading;
@@ -84,7 +83,7 @@ namespace ElviRix.Forms
             AddControl(m_ListView);
 
             m_ProgressBar = new NorroNexProgressBar(this);
-            m_ProgressBar.Rectangle = FormManager.ScreenMode == ScreenMode.Wide ? new Rectangle(160, 170, 50, 50) : new Rectangle(0, 220, 50, 50);
+            m_ProgressBar.Rectangle = FormManager.ScreenMode == ScreenMode.Landscape ? new Rectangle(160, 170, 50, 50) : new Rectangle(0, 220, 50, 50);
             m_ProgressBar.Visible = false;
 
             AddControl(m_ProgressBar);
@@ -181,7 +180,7 @@ namespace ElviRix.Forms
                             m_ProgressBar.Visible = true;
                             leaderboard = new Leaderboard(FormManager.CurrentSession, Profile);
                             leaderboard.GetHighScoresCompleted += new AsyncEventHandler(leaderboard_GetHighScoresCompleted);
-                            leaderboard.GetHighScores(ScoreTimeRange.Daily);
+                            leaderboard.GetHighScores(ScoreTimeRange.Daily, 0, 30);
                         }
                         break;
 
@@ -191,7 +190,7 @@ namespace ElviRix.Forms
                             m_ProgressBar.Visible = true;
                             leaderboard = new Leaderboard(FormManager.CurrentSession, Profile);
                             leaderboard.GetHighScoresCompleted += new AsyncEventHandler(leaderboard_GetHighScoresCompleted);
-                            leaderboard.GetHighScores(ScoreTimeRange.Weekly);
+                            leaderboard.GetHighScores(ScoreTimeRange.Weekly, 0, 30);
                         }
                         break;
 
@@ -203,7 +202,7 @@ namespace ElviRix.Forms
                             leaderboard.GetFriendsScoresCompleted += new AsyncEventHandler(leaderboard_GetFriendsScoresCompleted);
                             // CurrentSession is only dereferenced here because the Friends page
                             // exists only when a valid session was present at construction.
-                            leaderboard.GetFriendsScores(FormManager.CurrentSession.CurrentPlayer);
+                            leaderboard.GetFriendsScores();
                         }
                         break;
 
@@ -211,9 +210,8 @@ namespace ElviRix.Forms
                         {
                             m_ListView.Text = AppResources.Loading;
                             m_ProgressBar.Visible = true;
-                            leaderboard = new Leaderboard(FormManager.CurrentSession, Profile);
-                            leaderboard.GetMyScoresCompleted += new AsyncEventHandler(leaderboard_GetMyScoresCompleted);
-                            leaderboard.GetMyScores(FormManager.CurrentSession.CurrentPlayer);
+                            FormManager.CurrentSession.CurrentPlayer.GetMyScoresCompleted += new AsyncEventHandler(leaderboard_GetMyScoresCompleted);
+                            FormManager.CurrentSession.CurrentPlayer.GetMyScores();
                         }
                         break;
                 }
@@ -250,6 +248,7 @@ namespace ElviRix.Forms
 
         void leaderboard_GetMyScoresCompleted(object sender, AsyncEventArgs e)
         {
+            ((Player)sender).GetMyScoresCompleted -= leaderboard_GetMyScoresCompleted;
             m_ProgressBar.Visible = false;
             m_ListView.Text = AppResources.NoItems;
             m_ListView.ScrollToTop();
@@ -295,11 +294,12 @@ namespace ElviRix.Forms
         private void UpdateListView(object sender)
         {
             Leaderboard leaderboard = sender as Leaderboard;
-            if (leaderboard != null && leaderboard.Scores != null)
+            List<Score> scores = leaderboard != null ? leaderboard.Scores : ((Player)sender).MyScores;
+            if (scores != null)
             {
                 m_ListView.Items.Clear();
 
-                foreach (var score in leaderboard.Scores)
+                foreach (var score in scores)
                 {
                     m_ListView.AddItem(score);
                 }

@@ -34,14 +34,14 @@ namespace ElviRix.Forms
 
             //初始化Pivot
             m_Pivot = new NorroNexPivot(this);
-            m_Pivot.Rectangle = (FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
-            m_Pivot.LeftSpace = (FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? 100 : 15;
+            m_Pivot.Rectangle = (FormManager.ScreenMode == ScreenMode.Landscape) ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
+            m_Pivot.LeftSpace = (FormManager.ScreenMode == ScreenMode.Landscape) ? 100 : 15;
             m_Pivot.AddPage(AppResources.LeaderboardSelectionFormTitle);
             AddControl(m_Pivot);
 
             //初始化ListView
             m_ListView = new NorroNexListView<LeaderboardProfile>(this);
-            m_ListView.Rectangle = (FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? new Rectangle(0, 105, 800, 370) : new Rectangle(0, 140, 480, 660);
+            m_ListView.Rectangle = (FormManager.ScreenMode == ScreenMode.Landscape) ? new Rectangle(0, 105, 800, 370) : new Rectangle(0, 140, 480, 660);
             m_ListView.Click += new EventHandler(m_ListView_Click);
             m_ListView.Text = AppResources.Loading;
             AddControl(m_ListView);

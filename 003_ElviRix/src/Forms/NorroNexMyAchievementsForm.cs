@@ -50,7 +50,7 @@ namespace ElviRix.Forms
 
 
             m_Pivot = new NorroNexPivot(this);
-            m_Pivot.LeftSpace = (FormManager.ScreenMode == FormScreenMode.Landscape) ? 100 : 15;
+            m_Pivot.LeftSpace = (FormManager.ScreenMode == ScreenMode.Landscape) ? 100 : 15;
             AddControl(m_Pivot);
 
 
@@ -70,15 +70,15 @@ namespace ElviRix.Forms
 
             m_TipsLabel = new NorroNexLabel(this);
             m_TipsLabel.Text = "";
-            m_TipsLabel.Rectangle = FormManager.ScreenMode == FormScreenMode.Landscape ? new Rectangle(180, 110, 420, 140) : new Rectangle(60, 160, 360, 140);
+            m_TipsLabel.Rectangle = FormManager.ScreenMode == ScreenMode.Landscape ? new Rectangle(180, 110, 420, 140) : new Rectangle(60, 160, 360, 140);
             m_TipsLabel.Multiline = true;
             AddControl(m_TipsLabel);
 
             m_ProgressBar = new NorroNexProgressBar(this);
-            m_ProgressBar.Rectangle = FormManager.ScreenMode == FormScreenMode.Landscape ? new Rectangle(160, 170, 50, 50) : new Rectangle(0, 220, 50, 50);
+            m_ProgressBar.Rectangle = FormManager.ScreenMode == ScreenMode.Landscape ? new Rectangle(160, 170, 50, 50) : new Rectangle(0, 220, 50, 50);
             m_ProgressBar.Visible = false;
             AddControl(m_ProgressBar);
-            if (FormManager.ScreenMode == FormScreenMode.Landscape)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_Pivot.Rectangle = new Rectangle(0, 35, 800, 70);
                 m_ListView.Rectangle = new Rectangle(0, 290, 800, 190);
@@ -100,7 +100,7 @@ namespace ElviRix.Forms
                 t.BorderSize = Vector2.Zero;
                 // Slots are spaced 90 px apart in portrait and 170 px in landscape. For example,
                 // slot 3 sits at x = 70 + 3 * 90 = 340 in portrait.
-                t.Rectangle = (FormManager.ScreenMode == FormScreenMode.Landscape) ? new Rectangle(100 + i * 170, 150, 60, 60) : new Rectangle(70 + i * 90, 215, 60, 60);
+                t.Rectangle = (FormManager.ScreenMode == ScreenMode.Landscape) ? new Rectangle(100 + i * 170, 150, 60, 60) : new Rectangle(70 + i * 90, 215, 60, 60);
                 t.Visible = false;
                 m_PhotoList[i] = t;
                 AddControl(t);
@@ -113,7 +113,7 @@ namespace ElviRix.Forms
                 // In portrait the coin sits 40 px into its photo's column, at 110 + i * 90, just
                 // below the photo at y 275. In landscape it sits at 230 + i * 170, to the right of
                 // the points label.
-                t.Rectangle = (FormManager.ScreenMode == FormScreenMode.Landscape) ? new Rectangle(230 + i * 170, 150, 20, 20) : new Rectangle(110 + i * 90, 275, 20, 20);
+                t.Rectangle = (FormManager.ScreenMode == ScreenMode.Landscape) ? new Rectangle(230 + i * 170, 150, 20, 20) : new Rectangle(110 + i * 90, 275, 20, 20);
                 t.Visible = false;
                 m_CoinList[i] = t;
                 AddControl(t);
@@ -125,7 +125,7 @@ namespace ElviRix.Forms
                 NorroNexLabel t = new NorroNexLabel(this);
                 t.Text = "";
                 t.TextAlign = HorizontalAlignment.Center;
-                t.Rectangle = (FormManager.ScreenMode == FormScreenMode.Landscape) ? new Rectangle(170 + i * 170, 160, 60, 40) : new Rectangle(70 + i * 90, 285, 60, 40);
+                t.Rectangle = (FormManager.ScreenMode == ScreenMode.Landscape) ? new Rectangle(170 + i * 170, 160, 60, 40) : new Rectangle(70 + i * 90, 285, 60, 40);
                 m_LabelList[i] = t;
                 AddControl(t);
             }

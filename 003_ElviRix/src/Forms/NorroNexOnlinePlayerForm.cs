@@ -40,21 +40,21 @@ namespace ElviRix.Forms
             m_Pivot = new NorroNexPivot(this);
             // Same layout as the leaderboard form: a wide screen uses an 800-pixel width, portrait
             // uses 480.
-            m_Pivot.Rectangle = FormManager.ScreenMode == ScreenMode.Wide ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
-            m_Pivot.LeftSpace = FormManager.ScreenMode == ScreenMode.Wide ? 100 : 15;
+            m_Pivot.Rectangle = FormManager.ScreenMode == ScreenMode.Landscape ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
+            m_Pivot.LeftSpace = FormManager.ScreenMode == ScreenMode.Landscape ? 100 : 15;
             m_Pivot.AddPage(AppResources.OnlinePlayerFormTitle);
             AddControl(m_Pivot);
 
             m_ListView = new NorroNexListView<OnlinePlayer>(this);
             m_ListView.Text = AppResources.Loading;
-            m_ListView.Rectangle = FormManager.ScreenMode == ScreenMode.Wide ? new Rectangle(0, 105, 800, 370) : new Rectangle(0, 140, 480, 660);
+            m_ListView.Rectangle = FormManager.ScreenMode == ScreenMode.Landscape ? new Rectangle(0, 105, 800, 370) : new Rectangle(0, 140, 480, 660);
             m_ListView.Click += m_ListView_Click;
             m_ListView.DrawAdapter = new OnlinePlayerListViewDrawAdapter(m_ListView);
 
             AddControl(m_ListView);
 
             m_ProgressBar = new NorroNexProgressBar(this);
-            m_ProgressBar.Rectangle = FormManager.ScreenMode == ScreenMode.Wide ? new Rectangle(160, 170, 50, 50) : new Rectangle(0, 220, 50, 50);
+            m_ProgressBar.Rectangle = FormManager.ScreenMode == ScreenMode.Landscape ? new Rectangle(160, 170, 50, 50) : new Rectangle(0, 220, 50, 50);
             m_ProgressBar.Visible = false;
 
             AddControl(m_ProgressBar);

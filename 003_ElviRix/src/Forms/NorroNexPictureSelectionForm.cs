@@ -127,7 +127,7 @@ namespace ElviRix.Forms
             m_LabelTips.Multiline = true;
             AddControl(m_LabelTips);
 
-            if (FormManager.ScreenMode == ScreenMode.Wide)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_ButtonOK.Rectangle = new Rectangle(730, 90, 60, 60);
                 m_ButtonBack.Rectangle = new Rectangle(730, 330, 60, 60);
@@ -242,7 +242,7 @@ namespace ElviRix.Forms
             spriteBatch.Begin();
             if (SelectionTexture != null)
             {
-                if (FormManager.ScreenMode == ScreenMode.Wide)
+                if (FormManager.ScreenMode == ScreenMode.Landscape)
                 {
                     spriteBatch.Draw(m_WhiteTexture, new Rectangle(300, 100, 100, 100), Color.Gray);
                     spriteBatch.Draw(SelectionTexture, new Rectangle(305, 105, 90, 90), Color.White);

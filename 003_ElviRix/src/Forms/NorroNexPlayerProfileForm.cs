@@ -88,7 +88,7 @@ namespace ElviRix.Forms
                 this.AddControl(m_BackButton);
 
                 // The pivot is indented 100 px in landscape and 15 px in portrait.
-                int xPivot = (int)FormManager.ScreenMode == (int)NorroNexScreenMode.Landspace ? 100 : 15;
+                int xPivot = (int)FormManager.ScreenMode == (int)ScreenMode.Landscape ? 100 : 15;
                 //NorroNexPivot
                 m_Pivot = new NorroNexPivot(this);
                 m_Pivot.LeftSpace = xPivot;
@@ -159,7 +159,7 @@ namespace ElviRix.Forms
                 int sx = 385;
                 int space = 130;
 
-                if (FormManager.ScreenMode == NorroNexScreenMode.Landspace)
+                if (FormManager.ScreenMode == ScreenMode.Landscape)
                 {
                     m_Pivot.Rectangle = new Rectangle(0, 35, 800, 70);
                     m_Photo.Rectangle = new Rectangle(20, 125, 100, 100);
@@ -197,7 +197,7 @@ namespace ElviRix.Forms
                     NorroNexPhotoControl photo = new NorroNexPhotoControl(this);
                     photo.BorderSize = Vector2.Zero;
                     photo.Visible = false;
-                    photo.Rectangle = (int)FormManager.ScreenMode == (int)NorroNexScreenMode.Landspace ? new Rectangle(55 + (i * 90), 375, 60, 60) :
+                    photo.Rectangle = (int)FormManager.ScreenMode == (int)ScreenMode.Landscape ? new Rectangle(55 + (i * 90), 375, 60, 60) :
                         new Rectangle(95 + (i * 90), 505, 60, 60);
                     // Tapping any game thumbnail does the same as tapping the games label.
                     photo.Click += new EventHandler(m_LabelMyGames_Click);
@@ -214,7 +214,7 @@ namespace ElviRix.Forms
                     photo.Visible = false;
                     // In landscape the achievement thumbnails start at 415, level with the games
                     // row. In portrait they reuse the games x values on a lower row at y = 630.
-                    photo.Rectangle = (int)FormManager.ScreenMode == (int)NorroNexScreenMode.Landspace ? new Rectangle(415 + (i * 90), 375, 60, 60) :
+                    photo.Rectangle = (int)FormManager.ScreenMode == (int)ScreenMode.Landscape ? new Rectangle(415 + (i * 90), 375, 60, 60) :
                         new Rectangle(95 + (i * 90), 630, 60, 60);
                     photo.Click += new EventHandler(m_LabelMyAchievements_Click);
 
@@ -312,9 +312,9 @@ namespace ElviRix.Forms
                 {
                     Player player = e.Result.Tag as Player;
                     FollowState result = player.FollowState;
-                    // Follows and Mutual show the friends label; every other state keeps the add
+                    // FollowPlayer and Friends show the friends label; every other state keeps the add
                     // button visible.
-                    if (result == FollowState.Follows || result == FollowState.Mutual)
+                    if (result == FollowState.FollowPlayer || result == FollowState.Friends)
                     {
                         m_LabelFriend.Visible = true;
                         m_ButtonFriend.Visible = false;
@@ -351,7 +351,7 @@ namespace ElviRix.Forms
                 }
                 else
                 {
-                    if (Player.FollowState == FollowState.No || Player.FollowState == FollowState.Following)
+                    if (Player.FollowState == FollowState.None || Player.FollowState == FollowState.FollowMe)
                     {
                         m_LabelFriend.Visible = false;
                         m_ButtonFriend.Visible = true;
@@ -472,7 +472,7 @@ namespace ElviRix.Forms
             }
             else
             {
-                if (Player.FollowState == FollowState.No || Player.FollowState == FollowState.Following)
+                if (Player.FollowState == FollowState.None || Player.FollowState == FollowState.FollowMe)
                 {
                     m_LabelFriend.Visible = false;
                     m_ButtonFriend.Visible = true;

@@ -48,8 +48,8 @@ namespace ElviRix.Forms
             m_Pivot = new NorroNexPivot(this);
             // The landscape layout puts the pivot higher and indents its headers past the back
             // button; portrait leaves room for the button above.
-            m_Pivot.Rectangle = (FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
-            m_Pivot.LeftSpace = (FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? 100 : 15;
+            m_Pivot.Rectangle = (FormManager.ScreenMode == ScreenMode.Landscape) ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
+            m_Pivot.LeftSpace = (FormManager.ScreenMode == ScreenMode.Landscape) ? 100 : 15;
             m_Pivot.AddPage(AppResources.PromoteGamesFeatured);
             m_Pivot.AddPage(AppResources.PromoteGamesGames);
             m_Pivot.AddPage(AppResources.PromoteGamesApps);
@@ -59,7 +59,7 @@ namespace ElviRix.Forms
             //初始化ListView
             m_ListView = new NorroNexListView<MyGame>(this);
             m_ListView.Text = AppResources.Loading;
-            m_ListView.Rectangle = (FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? new Rectangle(0, 105, 800, 370) : new Rectangle(0, 140, 480, 660);
+            m_ListView.Rectangle = (FormManager.ScreenMode == ScreenMode.Landscape) ? new Rectangle(0, 105, 800, 370) : new Rectangle(0, 140, 480, 660);
             m_ListView.Click += new EventHandler(m_ListView_Click);
             m_ListView.DrawAdapter = new MyGameListViewDrawAdapter(m_ListView);
             AddControl(m_ListView);
@@ -67,7 +67,7 @@ namespace ElviRix.Forms
             //初始化ProgressBar
             m_ProgressBar = new NorroNexProgressBar(this);
             // The spinner sits over the list area; its position differs per screen mode.
-            m_ProgressBar.Rectangle = (FormManager.ScreenMode == ScreenMode.ScreenMode800x480) ? new Rectangle(160, 170, 50, 50) : new Rectangle(0, 220, 50, 50);
+            m_ProgressBar.Rectangle = (FormManager.ScreenMode == ScreenMode.Landscape) ? new Rectangle(160, 170, 50, 50) : new Rectangle(0, 220, 50, 50);
             m_ProgressBar.Visible = false;
             AddControl(m_ProgressBar);
         }
@@ -152,7 +152,7 @@ namespace ElviRix.Forms
             m_ProgressBar.Visible = true;
             GameSearch _GameSearch = new GameSearch(FormManager.CurrentSession);
             _GameSearch.GetGameListCompleted += new AsyncEventHandler(session_GetAppListCompleted);
-            _GameSearch.GetGameList(GameType.APP, "", "", "");
+            _GameSearch.GetGameList(GameType.App, "", "", "");
         }
 
         #endregion
@@ -191,7 +191,7 @@ namespace ElviRix.Forms
                 m_ProgressBar.Visible = true;
                 GameSearch _GameSearch = new GameSearch(FormManager.CurrentSession);
                 _GameSearch.GetGameListCompleted += new AsyncEventHandler(session_GetFeatureListCompleted);
-                _GameSearch.GetGameList(GameType.Featured, "", "", "#Features#");
+                _GameSearch.GetGameList(GameType.All, "", "", "#Features#");
             }
         }
 

@@ -113,7 +113,7 @@ namespace ElviRix.Forms
         {
             m_BackButton = new NorroNexBackButton(this);
             m_BackButton.Visible = false;
-            if (FormManager.ScreenMode == ScreenMode.WVGA)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_BackButton.Rectangle = new Rectangle(15, 15, 80, 80);
             }
@@ -127,7 +127,7 @@ namespace ElviRix.Forms
 
             m_Pivot = new NorroNexPivot(this);
             m_Pivot.Visible = false;
-            if (FormManager.ScreenMode == ScreenMode.WVGA)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_Pivot.LeftSpace = 100;
                 m_Pivot.AddPage(AppResources.SicialConnectSocialConncet);
@@ -147,7 +147,7 @@ namespace ElviRix.Forms
             m_ButtonRetry = new NorroNexButton(this);
             m_ButtonRetry.Text = AppResources.SocialConnectRetryButton;
             m_ButtonRetry.Visible = false;
-            if (FormManager.ScreenMode == ScreenMode.WVGA)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_ButtonRetry.Rectangle = new Rectangle(70, 410, 180, 50);
             }
@@ -161,7 +161,7 @@ namespace ElviRix.Forms
             m_ButtonCancel = new NorroNexButton(this);
             m_ButtonCancel.Text = AppResources.SocialConnectCancelButton;
             m_ButtonCancel.Visible = false;
-            if (FormManager.ScreenMode == ScreenMode.WVGA)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_ButtonCancel.Rectangle = new Rectangle(560, 410, 180, 50);
             }
@@ -176,7 +176,7 @@ namespace ElviRix.Forms
             // Empty until a failure path fills it with an error message.
             m_LabelDescription.Text = "";
             m_LabelDescription.Visible = false;
-            if (FormManager.ScreenMode == ScreenMode.WVGA)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_LabelDescription.Rectangle = new Rectangle(100, 125, 600, 200);
             }
@@ -190,7 +190,7 @@ namespace ElviRix.Forms
 
             //progress bar
             m_ProgressBar = new NorroNexProgressBar(this);
-            if (FormManager.ScreenMode == ScreenMode.WVGA)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 this.m_ProgressBar.Rectangle = new Rectangle(160, 280, 50, 50);
             }
@@ -204,7 +204,7 @@ namespace ElviRix.Forms
             m_ProgressTips = new NorroNexLabel(this);
             m_ProgressTips.Text = AppResources.SocialConnectValidating;
             m_ProgressTips.FontScale = 0.9f;
-            if (FormManager.ScreenMode == ScreenMode.WVGA)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_ProgressTips.Rectangle = new Rectangle(300, 220, 380, 55);
             }
@@ -218,7 +218,7 @@ namespace ElviRix.Forms
             m_ButtonOk = new NorroNexButton(this);
             m_ButtonOk.Visible = false;
             m_ButtonOk.Text = AppResources.SocialLoginResultOkButton;
-            if (FormManager.ScreenMode == ScreenMode.WVGA)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_ButtonOk.Rectangle = new Rectangle(350, 380, 150, 50);
             }
@@ -232,7 +232,7 @@ namespace ElviRix.Forms
             //avatar
             m_Photo = new NorroNexPhotoControl(this);
             m_Photo.Visible = false;
-            if (FormManager.ScreenMode == ScreenMode.WVGA)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_Photo.Rectangle = new Rectangle(290, 165, 100, 100);
             }
@@ -245,7 +245,7 @@ namespace ElviRix.Forms
             m_LabelTitle = new NorroNexLabel(this);
             m_LabelTitle.Text = "";
             m_LabelTitle.Visible = false;
-            if (FormManager.ScreenMode == ScreenMode.WVGA)
+            if (FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 m_LabelTitle.Rectangle = new Rectangle(425, 185, 300, 50);
             }
@@ -484,7 +484,7 @@ namespace ElviRix.Forms
             if (NorroNexGameManager.CurrentSession != null
                 && NorroNexGameManager.CurrentSession.IsValid)
             {
-                if (NorroNexGameManager.CurrentSession.CurrentPlayer.Type != PlayerType.Guest)
+                if (NorroNexGameManager.CurrentSession.CurrentPlayer.Type != PlayerType.Anonymous)
                 {
                     _IsHaveLogin = true;
                 }
@@ -563,8 +563,8 @@ namespace ElviRix.Forms
             // If the provider list is stale or still loading, request it now and treat the reply
             // as final. Otherwise request nothing and mark that the next reply is only a first
             // one.
-            if (NorroNexGameManager.CurrentSession.SNSProvidersState == SNSProvidersStatus.Imperfect
-                || NorroNexGameManager.CurrentSession.SNSProvidersState == SNSProvidersStatus.Initializing)
+            if (NorroNexGameManager.CurrentSession.SNSProvidersState == SocialProvidersStatus.RequestFailed
+                || NorroNexGameManager.CurrentSession.SNSProvidersState == SocialProvidersStatus.NotRequest)
             {
                 NorroNexGameManager.CurrentSession.GetSocialProviders();
                 _WaitFirstRequest = false;
@@ -727,8 +727,8 @@ namespace ElviRix.Forms
                 NorroNexGameManager.CurrentSession.GetSocialProvidersCompleted += CurrentSession_GetSocialProvidersCompleted;
                 // Unlike VerifyConnectResult, this does not request providers in either case. It
                 // only sets how the next providers reply is treated.
-                if (NorroNexGameManager.CurrentSession.SNSProvidersState == SNSProvidersStatus.Imperfect
-                || NorroNexGameManager.CurrentSession.SNSProvidersState == SNSProvidersStatus.Initializing)
+                if (NorroNexGameManager.CurrentSession.SNSProvidersState == SocialProvidersStatus.RequestFailed
+                || NorroNexGameManager.CurrentSession.SNSProvidersState == SocialProvidersStatus.NotRequest)
                 {
                     _WaitFirstRequest = false;
                 }

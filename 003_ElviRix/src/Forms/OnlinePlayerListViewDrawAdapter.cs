@@ -44,7 +44,7 @@ namespace ElviRix.Forms
             StatesImage[3] = m_FormManager.Content.Load<Texture2D>("Images/Away_40");
             StatesImage[4] = m_FormManager.Content.Load<Texture2D>("Images/Busy_40");
             m_DefaultUserImage = m_FormManager.Content.Load<Texture2D>("Images/DefaultUser_90");
-            TextLeft = m_FormManager.ScreenMode == ScreenMode.Normal ? 110 : 90;
+            TextLeft = m_FormManager.ScreenMode == ScreenMode.Landscape ? 110 : 90;
         }
 
         public override void DrawListItem(float CurrentItemTop, object item, bool bSelected)
@@ -88,7 +88,7 @@ namespace ElviRix.Forms
             {
                 // The icon sits at the right of the row in Normal mode and lower in the row
                 // otherwise.
-                SpriteBatch.Draw(img, m_FormManager.ScreenMode == ScreenMode.Normal ?
+                SpriteBatch.Draw(img, m_FormManager.ScreenMode == ScreenMode.Landscape ?
                     new Vector2(Rectangle.Left + 700, CurrentItemTop + 10) :
                     new Vector2(Rectangle.Left + 400, CurrentItemTop + 50),
                         Color.White);

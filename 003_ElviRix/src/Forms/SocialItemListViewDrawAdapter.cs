@@ -23,9 +23,9 @@ namespace ElviRix.Forms
                 throw new NullReferenceException();
             }
             this.formManager = control.Owner.FormManager;
-            this.textLeft = this.formManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG ? 110 : 90;
+            this.textLeft = this.formManager.ScreenMode == ScreenMode.Landscape ? 110 : 90;
             // In the non-BIG mode the whole row is moved 20 pixels down.
-            this.topOffset = this.formManager.ScreenMode == NorroNexFormManager.NorroNexScreenMode.BIG ? 0 : 20;
+            this.topOffset = this.formManager.ScreenMode == ScreenMode.Landscape ? 0 : 20;
         }
 
         public override void DrawListItem(float CurrentItemTop, object item, bool bSelected)

@@ -1,0 +1,51 @@
+// Stand-in for the phone platform's Microsoft.Phone.Tasks.PhotoChooserTask and PhotoResult: where the
+// phone shows its picture library, this asks on the console for the path of an image file and reads
+// it from standard input on another thread; Completed then hands on the file's bytes, or no photo
+// when the user gives none or the file cannot be read.
+using System;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace Microsoft.Phone.Tasks
+{
+    public class PhotoResult : EventArgs
+    {
+        public PhotoResult(Stream chosenPhoto)
+        {
+            ChosenPhoto = chosenPhoto;
+        }
+
+        /// <summary>The chosen picture, or null when the user backed out.</summary>
+        public Stream ChosenPhoto { get; private set; }
+    }
+
+    public class PhotoChooserTask
+    {
+        public bool ShowCamera { get; set; }
+
+        public int PixelWidth { get; set; }
+
+        public int PixelHeight { get; set; }
+
+        public event EventHandler<PhotoResult> Completed;
+
+        public void Show()
+        {
+            Console.WriteLine("[Photo chooser] type the path of a picture (" + PixelWidth + "x" + PixelHeight
+                + (ShowCamera ? ", camera offered" : "") + "), or an empty line to go back:");
+            Task.Run(() =>
+            {
+                Stream photo = null;
+                string path = Console.ReadLine();
+                if (!String.IsNullOrEmpty(path) && File.Exists(path))
+                {
+                    photo = new MemoryStream(File.ReadAllBytes(path));
+                }
+                if (Completed != null)
+                {
+                    Completed(this, new PhotoResult(photo));
+                }
+            });
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using ElviRix.Features;
+using Microsoft.Xna.Framework;
+
+namespace ElviRix.Tests
+{
+    /// <summary>
+    /// A MonoGame game with the SDK's NorroNexFormManager, as a game joins the forms, drawn at
+    /// 800x480 (needs a display: Xvfb). OpenGL belongs to the thread that made it, so the game
+    /// lives on a thread of its own and tests hand it work through Invoke.
+    /// </summary>
+    public sealed class FormsGame : IDisposable
+    {
+        readonly BlockingCollection<Action> m_Work = new BlockingCollection<Action>();
+        Game m_Game;
+
+        public FormsGame()
+        {
+            new Thread(() =>
+            {
+                foreach (Action action in m_Work.GetConsumingEnumerable())
+                {
+                    action();
+                }
+            }) { IsBackground = true }.Start();
+            Invoke(() =>
+            {
+                m_Game = new Game();
+                new GraphicsDeviceManager(m_Game) { PreferredBackBufferWidth = 800, PreferredBackBufferHeight = 480 };
+                m_Game.IsFixedTimeStep = false;
+                Manager = new NorroNexFormManager(m_Game, NorroNexGameManager.CreateSession("FORMS_SECRET"));
+                m_Game.Components.Add(Manager);
+                m_Game.RunOneFrame();
+            });
+        }
+
+        public NorroNexFormManager Manager { get; private set; }
+
+        /// <summary>Runs the action on the game's thread and waits for it.</summary>
+        public void Invoke(Action action)
+        {
+            ExceptionDispatchInfo error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                m_Work.Add(() =>
+                {
+                    try { action(); }
+                    catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            if (error != null)
+            {
+                error.Throw();
+            }
+        }
+
+        /// <summary>Runs frames until the condition, read on the game's thread, holds.</summary>
+        public void RunUntil(Func<bool> condition, int seconds = 20)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            bool met = false;
+            while (!met && watch.Elapsed.TotalSeconds < seconds)
+            {
+                Invoke(() => { m_Game.RunOneFrame(); met = condition(); });
+            }
+            if (!met)
+            {
+                throw new TimeoutException("the forms did not get there within " + seconds + " s");
+            }
+        }
+
+        public void Dispose()
+        {
+            Invoke(() => m_Game.Dispose());
+            m_Work.CompleteAdding();
+        }
+    }
+}

@@ -9,12 +9,10 @@ namespace fish
     {
         static void Main()
         {
-            using (Game1 game = new Game1())
-            {
-                TouchPanel.EnableMouseTouchPoint = true;
-                TouchPanel.EnableMouseGestures = true;
-                game.Run();
-            }
+            Game1 game = new Game1();
+            TouchPanel.EnableMouseTouchPoint = true;
+            TouchPanel.EnableMouseGestures = true;
+            game.Run();
         }
     }
 }

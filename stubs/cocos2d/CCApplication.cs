@@ -2,14 +2,27 @@
 // game the phone's 480x800 portrait screen as a window, calls initInstance and
 // applicationDidFinishLaunching once when the game initialises, runs a director frame on each
 // Update with XNA's elapsed time, and tells the application when the game window goes to the
-// background and comes back.
+// background and comes back. Where the game sets TouchPanel.EnableMouseTouchPoint, the left mouse
+// button is the finger on the touch screen: MonoGame's DesktopGL does not do that itself, so each
+// Update hands the button's presses, moves and releases to MonoGame's touch panel.
+using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
 
 namespace cocos2d
 {
     public class CCApplication : DrawableGameComponent
     {
         public static CCApplication sm_pSharedApplication;
+
+        /// <summary>
+        /// MonoGame's own way in for a platform's touches, the same for the mouse; it is internal.
+        /// </summary>
+        static readonly MethodInfo s_pAddTouch = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.Static | BindingFlags.NonPublic,
+            null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) }, null);
+
+        bool m_bMouseDown;
 
         public CCApplication(Game game, GraphicsDeviceManager graphics)
             : base(game)
@@ -52,6 +65,17 @@ namespace cocos2d
 
         public override void Update(GameTime gameTime)
         {
+            if (TouchPanel.EnableMouseTouchPoint)
+            {
+                MouseState mouse = Mouse.GetState();
+                bool down = mouse.LeftButton == ButtonState.Pressed;
+                if (down || m_bMouseDown)
+                {
+                    TouchLocationState state = !m_bMouseDown ? TouchLocationState.Pressed : down ? TouchLocationState.Moved : TouchLocationState.Released;
+                    s_pAddTouch.Invoke(null, new object[] { 0, state, new Vector2(mouse.X, mouse.Y), true });
+                }
+                m_bMouseDown = down;
+            }
             CCDirector.sharedDirector().mainLoop((float)gameTime.ElapsedGameTime.TotalSeconds);
         }
 

@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Concurrent;
 using System.Diagnostics;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using ElviRix.Features;
 using Microsoft.Xna.Framework;
 
@@ -10,23 +7,15 @@ namespace ElviRix.Tests
 {
     /// <summary>
     /// A MonoGame game with the SDK's NorroNexFormManager, as a game joins the forms, drawn at
-    /// 800x480 (needs a display: Xvfb). OpenGL belongs to the thread that made it, so the game
-    /// lives on a thread of its own and tests hand it work through Invoke.
+    /// 800x480 (needs a display: Xvfb). It lives on the game thread and tests hand it work
+    /// through Invoke.
     /// </summary>
     public sealed class FormsGame : IDisposable
     {
-        readonly BlockingCollection<Action> m_Work = new BlockingCollection<Action>();
         Game m_Game;
 
         public FormsGame()
         {
-            new Thread(() =>
-            {
-                foreach (Action action in m_Work.GetConsumingEnumerable())
-                {
-                    action();
-                }
-            }) { IsBackground = true }.Start();
             Invoke(() =>
             {
                 m_Game = new Game();
@@ -43,21 +32,7 @@ namespace ElviRix.Tests
         /// <summary>Runs the action on the game's thread and waits for it.</summary>
         public void Invoke(Action action)
         {
-            ExceptionDispatchInfo error = null;
-            using (ManualResetEventSlim done = new ManualResetEventSlim())
-            {
-                m_Work.Add(() =>
-                {
-                    try { action(); }
-                    catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
-                    done.Set();
-                });
-                done.Wait();
-            }
-            if (error != null)
-            {
-                error.Throw();
-            }
+            GameThread.Invoke(action);
         }
 
         /// <summary>Runs frames until the condition, read on the game's thread, holds.</summary>
@@ -78,7 +53,6 @@ namespace ElviRix.Tests
         public void Dispose()
         {
             Invoke(() => m_Game.Dispose());
-            m_Work.CompleteAdding();
         }
     }
 }

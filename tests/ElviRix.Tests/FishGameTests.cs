@@ -1,0 +1,238 @@
+using System;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using cocos2d;
+using ElviRix.Features;
+using fish;
+using fish.Classes;
+using Xunit;
+using static ElviRix.Tests.FishGame;
+
+namespace ElviRix.Tests
+{
+    /// <summary>
+    /// The fish game's jobs through its own screens, as Game1 joins them, on the cocos2d stand-in
+    /// and against the game-server stand-in.
+    /// </summary>
+    public class FishGameTests : IClassFixture<GameServerFixture>
+    {
+        /// <summary>Starts a round from the menu's play button and waits for it to load.</summary>
+        static Games Play(FishGame game)
+        {
+            game.Step(0.1f);
+            game.Tap(240, 277);
+            game.Step(0.1f);
+            Games games = Assert.IsType<Games>(Layer);
+            Assert.True(games.isLoaded);
+            return games;
+        }
+
+        /// <summary>Moves every fish but one away and that one into the net.</summary>
+        static void OnlyInTheNet(Games games, string fish)
+        {
+            foreach (string name in Enumerable.Range(1, 12).Select(i => "fish" + i).Append("wugui"))
+            {
+                Field<CCSprite>(games, name).position = new CCPoint(-500, -500);
+            }
+            CCPoint net = Field<CCSprite>(games, "net").position;
+            Field<CCSprite>(games, fish).position = new CCPoint(net.x, net.y);
+        }
+
+        [Fact]
+        public void The_menus_play_button_starts_a_round_with_five_lives()
+        {
+            using (FishGame game = FishGame.Start())
+            {
+                Assert.IsType<MainMenu>(Layer);
+                Games games = Play(game);
+                Assert.Equal("5", Field<CCLabelBMFont>(games, "lifeLabel").m_sString);
+                Assert.False(games.gameSuspended);
+            }
+        }
+
+        [Fact]
+        public void Catching_a_gray_then_a_blue_fish_scores_with_the_combo_and_gives_back_the_casts_life()
+        {
+            using (FishGame game = FishGame.Start())
+            {
+                Games games = Play(game);
+                OnlyInTheNet(games, "fish5");
+                game.Flick(games);
+                game.StepUntil(() => !games.gameSuspended);
+                Assert.Equal("100", Field<CCLabelBMFont>(games, "scoreLabel").m_sString);
+                Assert.Equal("5", Field<CCLabelBMFont>(games, "lifeLabel").m_sString);
+
+                OnlyInTheNet(games, "fish2");
+                game.Flick(games);
+                game.StepUntil(() => !games.gameSuspended);
+                // 300 for the blue fish and 50 for the second catch in a row; it also enhances the net.
+                Assert.Equal("450", Field<CCLabelBMFont>(games, "scoreLabel").m_sString);
+                Assert.Equal("5", Field<CCLabelBMFont>(games, "lifeLabel").m_sString);
+                Assert.True(games.isNetEn);
+            }
+        }
+
+        [Fact]
+        public void The_net_wears_out_and_breaks_until_no_life_is_left_and_GameOver_shows_the_score()
+        {
+            using (FishGame game = FishGame.Start())
+            {
+                Games games = Play(game);
+                game.StepUntil(() => Field<CCSprite>(games, "net_broken1").visible);
+                game.StepUntil(() => Field<CCSprite>(games, "broken").visible);
+                game.StepUntil(() => Field<CCLabelBMFont>(games, "lifeLabel").m_sString == "4");
+                game.StepUntil(() => Layer is GameOver);
+                Assert.Equal(0, Field<int>(Layer, "currentScore"));
+                // The sensor thread waits on the replaced round's clock, which no longer runs: let it go.
+                SetField(games, "timer_num", 30f);
+            }
+        }
+
+        [Fact]
+        public void Pause_stops_the_round_resume_goes_on_and_restart_begins_it_again()
+        {
+            using (FishGame game = FishGame.Start())
+            {
+                Games games = Play(game);
+                OnlyInTheNet(games, "fish5");
+                game.Flick(games);
+                game.StepUntil(() => !games.gameSuspended);
+
+                game.Tap(80, 100);
+                Assert.True(games.gameSuspended);
+                Assert.True(Field<CCSprite>(games, "restart_icon").visible);
+                CCPoint fish = Field<CCSprite>(games, "fish6").position;
+                float x = fish.x, y = fish.y;
+                game.Step(1);
+                Assert.Equal(new[] { x, y }, new[] { fish.x, fish.y });
+
+                game.Tap(80, 100);
+                Assert.False(games.gameSuspended);
+                Assert.False(Field<CCSprite>(games, "restart_icon").visible);
+
+                game.Tap(80, 100);
+                game.Tap(240, 100);
+                Assert.False(games.gameSuspended);
+                Assert.Equal("0", Field<CCLabelBMFont>(games, "scoreLabel").m_sString);
+                Assert.Equal("5", Field<CCLabelBMFont>(games, "lifeLabel").m_sString);
+            }
+        }
+
+        [Fact]
+        public void The_crazy_round_counts_down_three_two_one_then_sixty_seconds_into_GameCrazyOver()
+        {
+            using (FishGame game = FishGame.Start())
+            {
+                game.Step(0.1f);
+                game.Tap(240, 197);
+                game.Step(0.5f);
+                GameCrazy crazy = Assert.IsType<GameCrazy>(Layer);
+                Assert.True(Field<CCSprite>(crazy, "num_3").visible);
+                Assert.True(crazy.gameSuspended);
+                game.Step(0.5f, 2);
+                Assert.True(Field<CCSprite>(crazy, "num_2").visible);
+                game.Step(0.5f, 2);
+                Assert.True(Field<CCSprite>(crazy, "num_1").visible);
+                game.Step(0.5f, 2);
+                Assert.False(crazy.gameSuspended);
+                Assert.Equal("60", Field<CCLabelBMFont>(crazy, "counter_str").m_sString);
+                game.Step(0.5f, 40);
+                Assert.Equal("40", Field<CCLabelBMFont>(crazy, "counter_str").m_sString);
+                game.StepUntil(() => Layer is GameCrazyOver);
+                Assert.Equal(0, Field<int>(Layer, "currentScore"));
+            }
+        }
+
+        [Fact]
+        public void Tapping_the_music_icon_mutes_and_unmutes()
+        {
+            using (FishGame game = FishGame.Start())
+            {
+                game.Step(0.1f);
+                MainMenu menu = Assert.IsType<MainMenu>(Layer);
+                Assert.False(MainMenu.isMute);
+                game.Tap(430, 130);
+                Assert.True(MainMenu.isMute);
+                Assert.True(Field<CCSprite>(menu, "music_off").visible);
+                game.Tap(430, 130);
+                Assert.False(MainMenu.isMute);
+                Assert.True(Field<CCSprite>(menu, "music_on").visible);
+            }
+        }
+
+        [Fact]
+        public void The_first_round_holds_on_the_tips_until_I_know_and_remembers_them_seen()
+        {
+            using (FishGame game = FishGame.Start(tips: true))
+            {
+                Games games = Play(game);
+                game.Step(0.5f, 4);
+                Assert.True(games.gameSuspended);
+                Assert.True(Field<CCSprite>(games, "tip1").visible);
+
+                game.Tap(380, 90);
+                game.Step(0.5f);
+                Assert.False(games.gameSuspended);
+                Assert.False(Field<CCSprite>(games, "tip1").visible);
+                Assert.Equal(0, IsolatedStorageSettings.ApplicationSettings["tip"]);
+            }
+        }
+
+        [Fact]
+        public void GameOvers_submit_button_sends_the_score_to_the_server_and_shows_its_answer()
+        {
+            TextWriter output = Console.Out;
+            StringWriter shown = new StringWriter();
+            using (FishGame game = FishGame.Start())
+            {
+                // Game1 creates its session; it opens once the network answers, here at once.
+                GameSession session = Game1.manager.CurrentSession;
+                AsyncEventArgs opened = GameServerFixture.Await(h => { session.CreateSessionCompleted += h; session.Open(); });
+                Assert.True(opened.Result.ReturnValue, opened.Result.ErrorMessage);
+                game.Step(0.1f);
+                GameOver over = new GameOver();
+                over.initWithScore(1234);
+                CCScene scene = CCScene.node();
+                scene.addChild(over, 0);
+                CCDirector.sharedDirector().replaceScene(scene);
+                game.Step(0.1f);
+                try
+                {
+                    Console.SetOut(shown);
+                    game.Tap(240, 195);
+                    Assert.True(Field<CCSprite>(over, "submiting").visible);
+                    game.StepUntil(() => shown.ToString().Contains("提交成功") && !Field<CCSprite>(over, "submiting").visible, 0.1f);
+                }
+                finally
+                {
+                    Console.SetOut(output);
+                }
+                Leaderboard board = new Leaderboard(Game1.manager.CurrentSession, "YOUR_LEADERBOARD_ID");
+                Assert.True(GameServerFixture.Await(h => { board.GetHighScoresCompleted += h; board.GetHighScores(); }).Result.ReturnValue);
+                Assert.Contains(board.Scores, s => Equals(s.Value, 1234));
+            }
+        }
+
+        [Fact]
+        public void A_game_over_screens_achievements_button_opens_the_form_over_the_hidden_scene_until_it_closes()
+        {
+            using (FishGame game = FishGame.Start())
+            {
+                game.Step(0.1f);
+                GameCrazyOver over = new GameCrazyOver();
+                over.initWithScore(10);
+                CCScene scene = CCScene.node();
+                scene.addChild(over, 0);
+                CCDirector.sharedDirector().replaceScene(scene);
+                game.Step(0.1f);
+
+                game.Tap(380, 60);
+                Assert.False(scene.visible);
+                Assert.NotNull(Game1.manager.ActiveForm);
+                Game1.manager.ActiveForm.Close();
+                game.StepUntil(() => scene.visible, 0.1f);
+            }
+        }
+    }
+}

@@ -25,25 +25,41 @@ namespace GameServer
             m_Commands["Game.GetAchievements"] = GetAchievements;
             m_Commands["Game.GetLeaderboards"] = call => new XElement("Game", new XElement("Leaderboards", SessionOf(call).Game.Boards.Select(Leaderboard)));
             m_Commands["Tools.UtcNow"] = call => new XElement("UtcNow", Stamp(DateTime.UtcNow));
+            RegisterSocialCommands();
+            RegisterGameCommands();
         }
 
         #region Sessions and accounts
 
         /// <summary>
         /// Opens a session for the game whose secret key is sent: for the stored account when
-        /// Account and Password come with it, else for the anonymous player.
+        /// Account and Password come with it, for the social sign-in a known Token names, else
+        /// for the anonymous player.
         /// </summary>
         XElement CreateSession(Call call)
         {
-            Game game = m_Games.FirstOrDefault(g => g.SecretKey == call["Secret_key"]) ?? throw new Refusal(1001, "No game has this secret key.");
+            Game game = m_Games.FirstOrDefault(g => g.SecretKey != null && g.SecretKey == call["Secret_key"]) ?? throw new Refusal(1001, "No game has this secret key.");
             Session session = new Session { Game = game, Anonymous = call["Anonymous"] ?? "" };
+            Account social;
             if (call["Account"] != null)
             {
-                session.Player = SignIn(call, game);
+                Played(session, SignIn(call, game));
+            }
+            else if (call["Token"] != null && m_SignIns.TryGetValue(call["Token"], out social))
+            {
+                Played(session, social);
             }
             m_Sessions.Add(session.ID, session);
+            m_Devices[(call["Device_ID"] ?? "", game)] = DateTime.UtcNow;
             return new XElement("Session", SessionOwner(session), GameSession(session),
-                new XElement("Leaderboards", game.Boards.Select(Leaderboard)), new XElement("ValidList"));
+                new XElement("Leaderboards", game.Boards.Select(Leaderboard)), ValidList(session.Player));
+        }
+
+        /// <summary>Signs the player in on the session, as one who plays its game now.</summary>
+        static void Played(Session session, Account account)
+        {
+            session.Player = account;
+            account.Played[session.Game] = DateTime.UtcNow;
         }
 
         XElement CloseSession(Call call)
@@ -83,8 +99,8 @@ namespace GameServer
 
         XElement LoggedOn(Session session, Account account)
         {
-            session.Player = account;
-            return new XElement("Logon", new XElement("GameSession", session.ID), Owner(account));
+            Played(session, account);
+            return new XElement("Logon", new XElement("GameSession", session.ID), Owner(account), ValidList(account));
         }
 
         XElement Logoff(Call call)
@@ -107,7 +123,7 @@ namespace GameServer
                 return new XElement("Owner", new XAttribute("Type", "Anonymous"), new XAttribute("UID", Uid(session.Anonymous)));
             }
             XElement owner = Owner(session.Player);
-            owner.SetAttributeValue("Type", "Normal");
+            owner.SetAttributeValue("Type", session.Player.Social ? "Social" : "Normal");
             return owner;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using ElviRix.Features;
 using Xunit;
@@ -12,8 +13,8 @@ namespace ElviRix.Tests
     /// this process on a free port, and points the SDK at it through its settings ELVIRIX_SERVER
     /// and ELVIRIX_AES_KEY. A test class takes it with IClassFixture&lt;GameServerFixture&gt; and
     /// shares one fresh server among its tests. OpenSession opens a session of a game for an
-    /// anonymous player, as a game does at its start; Await starts an SDK call and waits for the
-    /// completion event that the call subscribes to:
+    /// anonymous player, as a game does at its start; WaitFor waits for what the SDK fills in on
+    /// its own; Await starts an SDK call and waits for the completion event it subscribes to:
     /// <code>AsyncEventArgs e = GameServerFixture.Await(h => { board.GetHighScoresCompleted += h; board.GetHighScores(); });</code>
     /// </summary>
     public sealed class GameServerFixture : IDisposable
@@ -50,6 +51,16 @@ namespace ElviRix.Tests
             start((sender, e) => done.TrySetResult(e));
             Assert.True(done.Task.Wait(TimeSpan.FromSeconds(10)), "The SDK call did not complete.");
             return done.Task.Result;
+        }
+
+        /// <summary>Waits up to 5 s for what the SDK fills in on its own, such as a downloaded image.</summary>
+        public static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 50 && !condition(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(condition());
         }
 
         /// <summary>Forgets the stored account, then creates and opens the game's session.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using ElviRix.Features;
 using ElviRix.Service;
 using Xunit;
@@ -62,12 +61,8 @@ namespace ElviRix.Tests
             session.Close();
 
             GameSession next = OpenSession();
+            WaitFor(() => HighScores(next, Crazy).Scores.Count > 0);
             Leaderboard board = HighScores(next, Crazy);
-            for (int i = 0; i < 50 && board.Scores.Count == 0; i++)
-            {
-                Thread.Sleep(100);
-                board = HighScores(next, Crazy);
-            }
             Assert.Equal(777, board.Scores.Single().Value);
             Assert.True(board.Scores.Single().IsAnonymous);
         }

@@ -40,7 +40,7 @@ namespace ElviRix.Service
         /// </summary>
         private AsyncProcessResult ParseXMLGetList(NorroNexTransport Transport, Object Target)
         {
-            AsyncProcessResult result = AsyncProcessResult.SuccessResult;
+            AsyncProcessResult result = new AsyncProcessResult();
 
             string data = Target as string;
             if (data == null)

@@ -26,12 +26,12 @@ namespace ElviRix.Service
             this.RegisterCommand("Player.GetMyScores", ParseXMLPlayerGetMyScores);
             this.RegisterCommand("Player.GetFriends", ParseXMLPlayerGetMyFriends);
             this.RegisterCommand("Player.GetMyGames", ParseXMLPlayerGetMyGames);
+            this.RegisterCommand("Player.GetLocation", ParseXMLPlayerLocation);
             // These commands are registered with no parser, so their replies are not turned into
             // objects here.
             this.RegisterCommand("Player.FavoriteGame", null);
             this.RegisterCommand("Player.RemoveFavorite", null);
             this.RegisterCommand("Player.UploadLocation", null);
-            this.RegisterCommand("Player.GetLocation", null);
 
         }
         /// <summary>
@@ -706,7 +706,7 @@ namespace ElviRix.Service
         {
             // Parser for location replies. It reads the XML as a stream and stores each "Location"
             // found as the sender's MyLocation.
-            AsyncProcessResult result = AsyncProcessResult.SuccessResult;
+            AsyncProcessResult result = new AsyncProcessResult();
 
             string response = Target as string;
             if (response == null)
@@ -788,7 +788,7 @@ namespace ElviRix.Service
         {
             // Parser for Player.GetFriends. Which of the player's lists it refreshes depends on
             // the Follow_States value sent with the request.
-            AsyncProcessResult result = AsyncProcessResult.SuccessResult;
+            AsyncProcessResult result = new AsyncProcessResult();
 
             string response = Target as string;
             if (response == null)
@@ -949,7 +949,7 @@ namespace ElviRix.Service
         {
             // Parser for Player.GetMyScores. It replaces the player's scores and earned
             // achievements.
-            AsyncProcessResult result = AsyncProcessResult.SuccessResult;
+            AsyncProcessResult result = new AsyncProcessResult();
 
             string response = Target as string;
             if (response == null)
@@ -1072,7 +1072,7 @@ namespace ElviRix.Service
         {
             // Parser for Player.GetMyGames. It replaces the player's MyGames with the returned
             // page and sets result.Tag to the IsHaveData flag.
-            AsyncProcessResult result = AsyncProcessResult.SuccessResult;
+            AsyncProcessResult result = new AsyncProcessResult();
 
             string response = Target as string;
             if (response == null)

@@ -77,18 +77,18 @@ namespace ElviRix.Silverlight
         {
             switch (player.FollowState)
             {
-                case FollowState.Unknown:
+                case FollowState.None:
                     Friends.Remove(player);
                     Followers.Remove(player);
                     Followings.Remove(player);
                     break;
-                case FollowState.Following:
+                case FollowState.FollowPlayer:
                     Followings.Add(player);
                     break;
-                case FollowState.FollowedBy:
+                case FollowState.FollowMe:
                     Followers.Add(player);
                     break;
-                case FollowState.FriendOrMutual:
+                case FollowState.Friends:
                     Friends.Add(player);
                     break;
             }
@@ -103,22 +103,22 @@ namespace ElviRix.Silverlight
         {
             switch (player.FollowState)
             {
-                case FollowState.Unknown:
+                case FollowState.None:
                     Friends.Remove(player);
                     Followers.Remove(player);
                     Followings.Remove(player);
                     break;
-                case FollowState.Following:
+                case FollowState.FollowPlayer:
                     Friends.Remove(player);
                     Followers.Remove(player);
                     Followings.Insert(0, player);
                     break;
-                case FollowState.FollowedBy:
+                case FollowState.FollowMe:
                     Friends.Remove(player);
                     Followers.Insert(0, player);
                     Followings.Remove(player);
                     break;
-                case FollowState.FriendOrMutual:
+                case FollowState.Friends:
                     Friends.Insert(0, player);
                     break;
             }

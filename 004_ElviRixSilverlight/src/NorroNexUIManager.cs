@@ -109,16 +109,16 @@ namespace ElviRix.Silverlight
                     case "zh-CN":
                     // Both Chinese cultures map to the simplified setting.
                     case "zh-TW":
-                        NorroNexGameManager.LanguageSetting = LanguageSetting.SIMPLIFIED_CHINESE;
+                        NorroNexGameManager.LanguageSetting = LanguageSetting.SimplifiedChinese;
                         break;
                     default:
-                        NorroNexGameManager.LanguageSetting = LanguageSetting.AMERICAN_ENGLISH;
+                        NorroNexGameManager.LanguageSetting = LanguageSetting.English;
                         break;
                 }
             }
             else
             {
-                NorroNexGameManager.LanguageSetting = LanguageSetting.AMERICAN_ENGLISH;
+                NorroNexGameManager.LanguageSetting = LanguageSetting.English;
             }
         }
 
@@ -686,7 +686,7 @@ namespace ElviRix.Silverlight
             {
                 string tmpString = "/ElviRix.Silverlight;component/Forms/SocialConnectPage.xaml";
                 // Any other connect type opens the page with no type value.
-                if (ConnectType == SocialConnectType.Contacts)
+                if (ConnectType == SocialConnectType.AccountLogin)
                 {
                     tmpString += "?type=0";
                 }

@@ -20,15 +20,15 @@ namespace ElviRix.Silverlight
             // any unknown state return false.
             switch (item.State)
             {
-                case TaskState.NotStarted:
-                case TaskState.InProgress:
+                case TaskState.Activated:
+                case TaskState.Tracking:
                     result = true;
                     break;
-                case TaskState.Completed:
+                case TaskState.Finished:
                     break;
-                case TaskState.Expired:
+                case TaskState.Abandoned:
                     break;
-                case TaskState.Rewarded:
+                case TaskState.Failed:
                     break;
                 default:
                     break;

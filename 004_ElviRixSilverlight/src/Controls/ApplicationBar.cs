@@ -77,12 +77,12 @@ namespace ElviRix.Silverlight.Controls
                     // content is a Grid whose first child is a Grid.
                     if (this.Mode == ApplicationBarMode.Default)
                     {
-                        ((Grid)((Grid)((UserControl)page).Content).Children[0]).Margin =
+                        ((Grid)((Grid)page.Content).Children[0]).Margin =
                             new Thickness(0, 0, 0, 72);
                     }
                     else
                     {
-                        ((Grid)((Grid)((UserControl)page).Content).Children[0]).Margin =
+                        ((Grid)((Grid)page.Content).Children[0]).Margin =
                             new Thickness(0, 0, 0, 30);
                     }
                 }
@@ -115,12 +115,12 @@ namespace ElviRix.Silverlight.Controls
                 Application.GetResourceStream(
                     new Uri("/ElviRix.Silverlight;component/icons/overflowdots.png", UriKind.Relative)).Stream);
             this._OverflowDots.Source = bit;
-            this._OverflowDots.Tap += this._OverflowDots_Tap;
-            this._Blank.Tap += this._Blank_Tap;
+            Gestures.AddTapHandler(this._OverflowDots, this._OverflowDots_Tap);
+            Gestures.AddTapHandler(this._Blank, this._Blank_Tap);
 
             this._Buttons.CollectionChanged += this._Buttons_CollectionChanged;
             this._MenuItems.CollectionChanged += this._MenuItems_CollectionChanged;
-            this._LeftCorner.Tap += this._LeftCorner_Tap;
+            Gestures.AddTapHandler(this._LeftCorner, this._LeftCorner_Tap);
 
             int count = 0;
 
@@ -139,19 +139,19 @@ namespace ElviRix.Silverlight.Controls
 
             this.SetScrollBarVisibility();
 
-            CompositeTransform compositeTransform = this._RootPanel.RenderTransform as CompositeTransform;
+            TranslateTransform compositeTransform = this._RootPanel.RenderTransform as TranslateTransform;
             if (compositeTransform != null)
             {
                 if (Mode == ApplicationBarMode.Default)
                 {
                     // Places the panel so only the bar strip shows at the bottom: 480 - 72 = 408
                     // in default mode, 480 - 30 = 450 in minimized mode.
-                    compositeTransform.TranslateY = 480 - AppBarDefaultSize;
+                    compositeTransform.Y = 480 - AppBarDefaultSize;
                     this._ButtonsPanel.Margin = new Thickness(0);
                 }
                 else
                 {
-                    compositeTransform.TranslateY = 480 - AppBarMiniSize;
+                    compositeTransform.Y = 480 - AppBarMiniSize;
                     // In minimized mode the buttons sit 30 below the visible strip until the menu
                     // opens.
                     this._ButtonsPanel.Margin = new Thickness(0, 30, 0, 0);

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 
-using Microsoft.Devices;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 
@@ -41,7 +40,7 @@ namespace ElviRix.Silverlight.Controls
             // The template must hold a TextBlock named "_MenuText". If it does not, the cast gives
             // null and the next line throws.
             _MenuText = GetTemplateChild("_MenuText") as TextBlock;
-            _MenuText.Tap += new EventHandler<GestureEventArgs>(_MenuText_Tap);
+            Gestures.AddTapHandler(_MenuText, new EventHandler<GestureEventArgs>(_MenuText_Tap));
             if (IsEnabled)
             {
                 _MenuText.Foreground = new SolidColorBrush(Colors.White);

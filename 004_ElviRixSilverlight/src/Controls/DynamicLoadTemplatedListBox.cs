@@ -4,6 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using Microsoft.Phone.Controls;
+using ElviRix.Silverlight.Utility;
 
 namespace ElviRix.Silverlight.Controls
 {
@@ -113,7 +115,7 @@ namespace ElviRix.Silverlight.Controls
             tsv.Loaded -= _ScrollViewer_Loaded;
             // Forces the viewer's template so its scroll bar exists before the lookup.
             tsv.ApplyTemplate();
-            var bar = tsv.GetVerticalScrollBar();
+            var bar = tsv.FindVerticalScrollBar();
             if (bar != null)
                 bar.ValueChanged += new RoutedPropertyChangedEventHandler<double>(bar_ValueChanged);
         }
@@ -187,7 +189,7 @@ namespace ElviRix.Silverlight.Controls
                     listBoxItem.ContentTemplate = LoadingTemplate;
                 }
 
-                listBoxItem.Tap += new EventHandler<GestureEventArgs>(listBoxItem_Tap);
+                Gestures.AddTapHandler(listBoxItem, new EventHandler<GestureEventArgs>(listBoxItem_Tap));
 
                 // Covers containers created after IsTiltEnabled was set.
                 if (IsTiltEnabled && TiltEffect.GetIsTiltEnabled(listBoxItem) == false)

@@ -15,20 +15,19 @@ namespace ElviRix.Silverlight.Controls
             bool result = false;
             switch (state)
             {
-                case FollowState.Unfollow:
+                case FollowState.None:
                     result = false;
                     break;
-                case FollowState.Following:  
+                case FollowState.FollowPlayer:  
                     result = true;
                     break;
-                case FollowState.BeFollowed:
+                case FollowState.FollowMe:
                     result = false;
                     break;
-                case FollowState.BothFollow:
+                case FollowState.Friends:
                     result = true;
                     break;
                 // Unknown and any undefined value count as not followed.
-                case FollowState.Unknown:
                 default:
                     result = false;
                     break;

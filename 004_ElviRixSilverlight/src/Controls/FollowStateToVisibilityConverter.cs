@@ -24,17 +24,16 @@ namespace ElviRix.Silverlight.Controls
             {
                 switch (state)
                 {
-                    case FollowState.Unfollow:
+                    case FollowState.None:
                         result = Visibility.Collapsed;
                         break;
-                    case FollowState.Following:
-                    case FollowState.BeFollowed:
+                    case FollowState.FollowPlayer:
+                    case FollowState.FollowMe:
                         result = Visibility.Collapsed;
                         break;
-                    case FollowState.BothFollow:
+                    case FollowState.Friends:
                         result = Visibility.Visible;
                         break;
-                    case FollowState.Unknown:
                     default:
                         result = Visibility.Collapsed;
                         break;
@@ -47,17 +46,16 @@ namespace ElviRix.Silverlight.Controls
                 // a follow.
                 switch (state)
                 {
-                    case FollowState.Unfollow:
+                    case FollowState.None:
                         result = Visibility.Visible;
                         break;
-                    case FollowState.Following:
-                    case FollowState.BothFollow:
+                    case FollowState.FollowPlayer:
+                    case FollowState.Friends:
                         result = Visibility.Collapsed;
                         break;
-                    case FollowState.BeFollowed:
+                    case FollowState.FollowMe:
                         result = Visibility.Visible;
                         break;
-                    case FollowState.Unknown:
                     default:
                         result = Visibility.Visible;
                         break;

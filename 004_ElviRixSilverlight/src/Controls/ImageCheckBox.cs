@@ -69,8 +69,8 @@ namespace ElviRix.Silverlight.Controls
                     var myBitmap = OriginalImageSource as BitmapImage;
                     if (myBitmap != null)
                     {
-                        myBitmap.ImageOpened += image_ImageOpened;
-                        myBitmap.ImageFailed += image_ImageFailed;
+                        myBitmap.DownloadCompleted += image_ImageOpened;
+                        myBitmap.DownloadFailed += image_ImageFailed;
                     }
                     // The original is shown until the bitmap has opened.
                     SetValue(ImageSourceProperty, value);
@@ -78,11 +78,11 @@ namespace ElviRix.Silverlight.Controls
             }
         }
 
-        void image_ImageFailed(object sender, ExceptionRoutedEventArgs e)
+        void image_ImageFailed(object sender, ExceptionEventArgs e)
         {
         }
 
-        void image_ImageOpened(object sender, RoutedEventArgs e)
+        void image_ImageOpened(object sender, System.EventArgs e)
         {
             var myBitmap = sender as BitmapImage;
             if (myBitmap != null)

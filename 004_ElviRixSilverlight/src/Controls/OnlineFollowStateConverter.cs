@@ -22,13 +22,13 @@ namespace ElviRix.Silverlight.Controls
             // null and its FollowState cannot be read.
             switch (onlinePlayer.FollowState)
             {
-                case FollowState.Friend:
+                case FollowState.Friends:
                     str = "/ElviRix.Silverlight;component/Images/PlayerProfile/FriendIcon.png";
                     break;
-                case FollowState.Following_Me:
+                case FollowState.FollowMe:
                     str = "/ElviRix.Silverlight;component/Images/PlayerProfile/FollowerIcon.png";
                     break;
-                case FollowState.Do_Following_Each_Other:
+                case FollowState.FollowPlayer:
                     str = "/ElviRix.Silverlight;component/Images/PlayerProfile/FollowingIcon.png";
                     break;
                 // Any other follow state returns null, so no icon is shown.

@@ -80,7 +80,7 @@ namespace ElviRix.Silverlight.Controls
         /// The grayscale copy is made once the bitmap has opened, because pixel data is not
         /// available before then.
         /// </summary>
-        void _BitmapImage_ImageOpened(object sender, RoutedEventArgs e)
+        void _BitmapImage_ImageOpened(object sender, EventArgs e)
         {
             BitmapImage image = sender as BitmapImage;
 
@@ -133,10 +133,10 @@ namespace ElviRix.Silverlight.Controls
             {
                 // Removing the handler before adding it stops it from being attached twice to the
                 // same bitmap.
-                this._BitmapImage.ImageOpened -= new EventHandler<RoutedEventArgs>(_BitmapImage_ImageOpened);
-                this._BitmapImage.ImageOpened += new EventHandler<RoutedEventArgs>(_BitmapImage_ImageOpened);
+                this._BitmapImage.DownloadCompleted -= new EventHandler(_BitmapImage_ImageOpened);
+                this._BitmapImage.DownloadCompleted += new EventHandler(_BitmapImage_ImageOpened);
             }
-            this._BitmapImage.CreateOptions = BitmapCreateOptions.BackgroundCreation;
+            this._BitmapImage.CreateOptions = BitmapCreateOptions.None;
         }
     }
 }

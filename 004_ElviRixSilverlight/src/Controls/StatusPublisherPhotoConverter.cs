@@ -20,7 +20,7 @@ namespace ElviRix.Silverlight.Controls
             {
                 return bi;
             }
-            if (status.Type == StatusType.Player)
+            if (status.Type == StatusType.Normal)
             {
                 // The default picture is used only when the publisher or its PhotoUrl is null. A
                 // non-null PhotoUrl that is not absolute yields null, with no fallback.

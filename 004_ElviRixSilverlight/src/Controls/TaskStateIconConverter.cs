@@ -20,16 +20,16 @@ namespace ElviRix.Silverlight.Controls
 
             switch (state)
             {
-                case TaskState.Doing:
+                case TaskState.Tracking:
                     result = "/ElviRix.Silverlight;component/Images/Task/Task_doing.png";
                     break;
-                case TaskState.Unlocked:
+                case TaskState.Finished:
                     result = "/ElviRix.Silverlight;component/Images/Task/Task_complete.png";
 
                     break;
-                case TaskState.Locked:
-                case TaskState.Unknown:
-                case TaskState.Unfinished:
+                case TaskState.Activated:
+                case TaskState.Abandoned:
+                case TaskState.Failed:
                     // Locked, Unknown and Unfinished share one icon, the same grouping as
                     // TaskStateTextConverter.
                     result = "/ElviRix.Silverlight;component/Images/Task/Task_unlock.png";

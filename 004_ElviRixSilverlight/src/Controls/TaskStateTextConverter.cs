@@ -20,16 +20,16 @@ namespace ElviRix.Silverlight.Controls
 
             switch (state)
             {
-                case TaskState.Doing:
+                case TaskState.Tracking:
                     result = AppResources.TaskPage_InProgressText;
                     break;
-                case TaskState.Unlocked:
+                case TaskState.Finished:
                     result = AppResources.TaskPage_FinishedText;
                     break;
-                case TaskState.Locked:
+                case TaskState.Activated:
                 // Locked, Unknown and Unfinished all show the same unfinished text.
-                case TaskState.Unknown:
-                case TaskState.Unfinished:
+                case TaskState.Abandoned:
+                case TaskState.Failed:
                     result = AppResources.TaskPage_UnfinishedText;
                     break;
                 default:

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Microsoft.Phone.Controls;
 
 
 namespace ElviRix.Silverlight.Controls
@@ -62,7 +63,7 @@ namespace ElviRix.Silverlight.Controls
 
             // Assumes the template provides "_Image"; without it the handler wiring below throws.
             _Image = GetTemplateChild("_Image") as Image;
-            _Image.ImageOpened += new EventHandler<RoutedEventArgs>(_Image_ImageOpened);
+            Images.AddImageOpenedHandler(_Image, new EventHandler<RoutedEventArgs>(_Image_ImageOpened));
             _Image.ImageFailed += new EventHandler<ExceptionRoutedEventArgs>(_Image_ImageFailed);
             _Background = GetTemplateChild("_Background") as Border;
             // The part name must match the template's spelling exactly, or the default image stays

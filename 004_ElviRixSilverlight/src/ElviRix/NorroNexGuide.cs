@@ -60,7 +60,7 @@ namespace ElviRix
         
         private static bool _ShowNotificationMessageBox = true;
 
-        private static StatusCategory _StatusCategory = StatusCategory.Mix;
+        private static StatusCategory _StatusCategory = StatusCategory.All;
 
         public static bool CheckSession()
         {

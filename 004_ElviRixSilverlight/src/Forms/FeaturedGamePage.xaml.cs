@@ -254,13 +254,13 @@ namespace ElviRix.Silverlight.Forms
             // offset 990 and size Min(999 - 960 - 30, 30) = 9.
             if (this._SearchFeaturedSuccess)
             {
-                this._FeaturedSearch.GetGameList(GameType.Game, "", "Rank", "#Promote#", PublishStatus.Release, this._FeaturedSearch.Offset + PAGE_SIZE, Math.Min(MAXSIZE - this._FeaturedSearch.Offset - PAGE_SIZE, PAGE_SIZE));
+                this._FeaturedSearch.GetGameList(GameType.Game, "", "Rank", "#Promote#", PublishStatus.Published, this._FeaturedSearch.Offset + PAGE_SIZE, Math.Min(MAXSIZE - this._FeaturedSearch.Offset - PAGE_SIZE, PAGE_SIZE));
             }
             else
             {
                 // Before any success, and after a failure, the same offset and size are requested
                 // again, so a failed load can be retried.
-                this._FeaturedSearch.GetGameList(GameType.Game, "", "Rank", "#Promote#", PublishStatus.Release, this._FeaturedSearch.Offset, this._FeaturedSearch.Size);
+                this._FeaturedSearch.GetGameList(GameType.Game, "", "Rank", "#Promote#", PublishStatus.Published, this._FeaturedSearch.Offset, this._FeaturedSearch.Size);
             }
         }
 
@@ -289,11 +289,11 @@ namespace ElviRix.Silverlight.Forms
 
             if (this._SearchMostOnlineSuccess)
             {
-                this._MostOnlineSearch.GetGameList(GameType.Game, "", "Download", "", PublishStatus.Release, this._MostOnlineSearch.Offset + PAGE_SIZE, Math.Min(MAXSIZE - this._MostOnlineSearch.Offset - PAGE_SIZE, PAGE_SIZE));
+                this._MostOnlineSearch.GetGameList(GameType.Game, "", "Download", "", PublishStatus.Published, this._MostOnlineSearch.Offset + PAGE_SIZE, Math.Min(MAXSIZE - this._MostOnlineSearch.Offset - PAGE_SIZE, PAGE_SIZE));
             }
             else
             {
-                this._MostOnlineSearch.GetGameList(GameType.Game, "", "Download", "", PublishStatus.Release, this._MostOnlineSearch.Offset, this._MostOnlineSearch.Size);
+                this._MostOnlineSearch.GetGameList(GameType.Game, "", "Download", "", PublishStatus.Published, this._MostOnlineSearch.Offset, this._MostOnlineSearch.Size);
             }
         }
 
@@ -322,11 +322,11 @@ namespace ElviRix.Silverlight.Forms
 
             if (this._SearchHotSuccess)
             {
-                this._HotSearch.GetGameList(GameType.Game, "", "Online", "", PublishStatus.Release, this._HotSearch.Offset + PAGE_SIZE, Math.Min(MAXSIZE - this._HotSearch.Offset - PAGE_SIZE, PAGE_SIZE));
+                this._HotSearch.GetGameList(GameType.Game, "", "Online", "", PublishStatus.Published, this._HotSearch.Offset + PAGE_SIZE, Math.Min(MAXSIZE - this._HotSearch.Offset - PAGE_SIZE, PAGE_SIZE));
             }
             else
             {
-                this._HotSearch.GetGameList(GameType.Game, "", "Online", "", PublishStatus.Release, this._HotSearch.Offset, this._HotSearch.Size);
+                this._HotSearch.GetGameList(GameType.Game, "", "Online", "", PublishStatus.Published, this._HotSearch.Offset, this._HotSearch.Size);
             }
         }
 
@@ -355,11 +355,11 @@ namespace ElviRix.Silverlight.Forms
 
             if (this._SearchNewSuccess)
             {
-                this._NewSearch.GetGameList(GameType.Game, "", "ReleaseDate", "", PublishStatus.Release, this._NewSearch.Offset + PAGE_SIZE, Math.Min(MAXSIZE - this._NewSearch.Offset - PAGE_SIZE, PAGE_SIZE));
+                this._NewSearch.GetGameList(GameType.Game, "", "ReleaseDate", "", PublishStatus.Published, this._NewSearch.Offset + PAGE_SIZE, Math.Min(MAXSIZE - this._NewSearch.Offset - PAGE_SIZE, PAGE_SIZE));
             }
             else
             {
-                this._NewSearch.GetGameList(GameType.Game, "", "ReleaseDate", "", PublishStatus.Release, this._NewSearch.Offset, this._NewSearch.Size);
+                this._NewSearch.GetGameList(GameType.Game, "", "ReleaseDate", "", PublishStatus.Published, this._NewSearch.Offset, this._NewSearch.Size);
             }
         }
 

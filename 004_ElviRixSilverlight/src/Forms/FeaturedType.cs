@@ -1,6 +1,3 @@
-using ElviRix.Models;
-using ElviRix.Silverlight.ViewModel;
-
 namespace ElviRix.Silverlight.Forms
 {
     /// <summary>

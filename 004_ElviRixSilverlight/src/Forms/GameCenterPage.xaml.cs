@@ -239,7 +239,7 @@ namespace ElviRix.Silverlight.Forms
                     this._BeatRate.Text = AppResources.GameCenterPage_NotPlayYetText;
                     // The filter goes back to "all" because the "normal" filter is not available
                     // to the anonymous player that follows sign-out.
-                    NorroNexGuide.StatusCategory = StatusCategory.全部;
+                    NorroNexGuide.StatusCategory = StatusCategory.All;
                     ResetPlayer();
                     RefreshHomeTimeline();
                     if (NorroNexGameManager.CurrentSession != null)
@@ -327,21 +327,21 @@ namespace ElviRix.Silverlight.Forms
 
             switch (NorroNexGuide.StatusCategory)
             {
-                case StatusCategory.正常:
+                case StatusCategory.Normal:
                     this._NormalGroupButton.Background = new SolidColorBrush(Colors.White);
                     break;
-                case StatusCategory.游戏:
+                case StatusCategory.GameNormal:
                     this._GameGroupButton.Background = new SolidColorBrush(Colors.White);
                     break;
-                case StatusCategory.运营:
+                case StatusCategory.GameAnnouncement:
                     this._AnnouncementGroupButton.Background = new SolidColorBrush(Colors.White);
                     break;
                 // System and operations statuses share the announcement button, so either one
                 // highlights it.
-                case StatusCategory.系统:
+                case StatusCategory.GlobalAnnouncement:
                     this._AnnouncementGroupButton.Background = new SolidColorBrush(Colors.White);
                     break;
-                case StatusCategory.全部:
+                case StatusCategory.All:
                     this._AllGroupButton.Background = new SolidColorBrush(Colors.White);
                     break;
             }
@@ -351,9 +351,9 @@ namespace ElviRix.Silverlight.Forms
         {
             // Choosing the filter that is already active only closes the panel, without reloading
             // the feed.
-            if (NorroNexGuide.StatusCategory != StatusCategory.全部)
+            if (NorroNexGuide.StatusCategory != StatusCategory.All)
             {
-                NorroNexGuide.StatusCategory = StatusCategory.全部;
+                NorroNexGuide.StatusCategory = StatusCategory.All;
                 RefreshHomeTimeline();
             }
             this.GroupsOutStoryboard.Begin();
@@ -361,9 +361,9 @@ namespace ElviRix.Silverlight.Forms
 
         private void _NormalGroupButton_Click(object sender, RoutedEventArgs e)
         {
-            if (NorroNexGuide.StatusCategory != StatusCategory.正常)
+            if (NorroNexGuide.StatusCategory != StatusCategory.Normal)
             {
-                NorroNexGuide.StatusCategory = StatusCategory.正常;
+                NorroNexGuide.StatusCategory = StatusCategory.Normal;
                 RefreshHomeTimeline();
             }
             this.GroupsOutStoryboard.Begin();
@@ -371,9 +371,9 @@ namespace ElviRix.Silverlight.Forms
 
         private void _GameGroupButton_Click(object sender, RoutedEventArgs e)
         {
-            if (NorroNexGuide.StatusCategory != StatusCategory.游戏)
+            if (NorroNexGuide.StatusCategory != StatusCategory.GameNormal)
             {
-                NorroNexGuide.StatusCategory = StatusCategory.游戏;
+                NorroNexGuide.StatusCategory = StatusCategory.GameNormal;
                 RefreshHomeTimeline();
             }
             this.GroupsOutStoryboard.Begin();
@@ -381,9 +381,9 @@ namespace ElviRix.Silverlight.Forms
 
         private void _AnnouncementGroupButton_Click(object sender, RoutedEventArgs e)
         {
-            if (NorroNexGuide.StatusCategory != StatusCategory.运营)
+            if (NorroNexGuide.StatusCategory != StatusCategory.GameAnnouncement)
             {
-                NorroNexGuide.StatusCategory = StatusCategory.运营;
+                NorroNexGuide.StatusCategory = StatusCategory.GameAnnouncement;
                 RefreshHomeTimeline();
             }
             this.GroupsOutStoryboard.Begin();
@@ -957,13 +957,13 @@ namespace ElviRix.Silverlight.Forms
                 // Offset, capped so that nothing past MAXSIZE is asked for. For example, Offset 0
                 // asks for 30 items at 30, and Offset 960 asks for min(999 - 960 - 30, 30) = 9
                 // items at 990.
-                this._FeaturedSearch.GetGameList(GameType.All, String.Empty, "Rank", "#Promote#", ElviRix.Features.PublishStatus.Online, this._FeaturedSearch.Offset + PAGE_SIZE, Math.Min(MAXSIZE - this._FeaturedSearch.Offset - PAGE_SIZE, PAGE_SIZE));
+                this._FeaturedSearch.GetGameList(GameType.All, String.Empty, "Rank", "#Promote#", ElviRix.Features.PublishStatus.Published, this._FeaturedSearch.Offset + PAGE_SIZE, Math.Min(MAXSIZE - this._FeaturedSearch.Offset - PAGE_SIZE, PAGE_SIZE));
             }
             else
             {
                 // The first request, or a retry after a failure, starts at the current Offset with
                 // a full page of 30.
-                this._FeaturedSearch.GetGameList(GameType.All, String.Empty, "Rank", "#Promote#", ElviRix.Features.PublishStatus.Online, this._FeaturedSearch.Offset, PAGE_SIZE);
+                this._FeaturedSearch.GetGameList(GameType.All, String.Empty, "Rank", "#Promote#", ElviRix.Features.PublishStatus.Published, this._FeaturedSearch.Offset, PAGE_SIZE);
             }
         }
 

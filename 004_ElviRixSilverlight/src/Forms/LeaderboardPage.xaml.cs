@@ -179,9 +179,9 @@ namespace ElviRix.Silverlight.Forms
             // 990 - 30 + 30... = 9, 30) = 9 scores. After a failure the same Offset is asked for
             // again as a retry.
             if (_SearchGlobalSuccess)
-                _lbGlobal.GetHighScores(ScoreTimeRange.AllTime, _lbGlobal.Offset + PAGE_SIZE, Math.Min(MAXSIZE - _lbGlobal.Offset - PAGE_SIZE, PAGE_SIZE));
+                _lbGlobal.GetHighScores(ScoreTimeRange.All, _lbGlobal.Offset + PAGE_SIZE, Math.Min(MAXSIZE - _lbGlobal.Offset - PAGE_SIZE, PAGE_SIZE));
             else
-                _lbGlobal.GetHighScores(ScoreTimeRange.AllTime, _lbGlobal.Offset, PAGE_SIZE);
+                _lbGlobal.GetHighScores(ScoreTimeRange.All, _lbGlobal.Offset, PAGE_SIZE);
         }
 
         private void _lbGlobal_GetHighScoresCompleted(object sender, AsyncEventArgs e)
@@ -267,9 +267,9 @@ namespace ElviRix.Silverlight.Forms
             // The paging rule matches SearchGlobal: continue one page past Offset after a success,
             // otherwise retry the same Offset, never asking past MAXSIZE.
             if (_SearchDailySuccess)
-                _lbDaily.GetHighScores(ScoreTimeRange.Today, _lbDaily.Offset + PAGE_SIZE, Math.Min(MAXSIZE - _lbDaily.Offset - PAGE_SIZE, PAGE_SIZE));
+                _lbDaily.GetHighScores(ScoreTimeRange.Daily, _lbDaily.Offset + PAGE_SIZE, Math.Min(MAXSIZE - _lbDaily.Offset - PAGE_SIZE, PAGE_SIZE));
             else
-                _lbDaily.GetHighScores(ScoreTimeRange.Today, _lbDaily.Offset, PAGE_SIZE);
+                _lbDaily.GetHighScores(ScoreTimeRange.Daily, _lbDaily.Offset, PAGE_SIZE);
         }
 
         private void _lbDaily_GetHighScoresCompleted(object sender, AsyncEventArgs e)
@@ -348,9 +348,9 @@ namespace ElviRix.Silverlight.Forms
             _WeeklyLeaderboardListBox.IsLoadVisible = true;
             // The paging rule matches SearchGlobal, using the ThisWeek range.
             if (_SearchWeeklySuccess)
-                _lbWeekly.GetHighScores(ScoreTimeRange.ThisWeek, _lbWeekly.Offset + PAGE_SIZE, Math.Min(MAXSIZE - _lbWeekly.Offset - PAGE_SIZE, PAGE_SIZE));
+                _lbWeekly.GetHighScores(ScoreTimeRange.Weekly, _lbWeekly.Offset + PAGE_SIZE, Math.Min(MAXSIZE - _lbWeekly.Offset - PAGE_SIZE, PAGE_SIZE));
             else
-                _lbWeekly.GetHighScores(ScoreTimeRange.ThisWeek, _lbWeekly.Offset, PAGE_SIZE);
+                _lbWeekly.GetHighScores(ScoreTimeRange.Weekly, _lbWeekly.Offset, PAGE_SIZE);
         }
 
         private void _lbWeekly_GetHighScoresCompleted(object sender, AsyncEventArgs e)

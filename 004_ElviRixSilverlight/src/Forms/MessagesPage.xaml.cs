@@ -329,7 +329,7 @@ namespace ElviRix.Silverlight.Forms
                         // what gets shown.
                         message.Text = _ChatBox.Text;
                         message.DateTime = DateTime.Now;
-                        message.Type = MessageType.Sent;
+                        message.Type = MessageType.Send;
                         _Messages.Add(message);
 
                         _MessagesListBox.ScrollTo(_Messages.Count - 1);

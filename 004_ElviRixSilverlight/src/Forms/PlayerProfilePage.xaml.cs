@@ -196,7 +196,7 @@ namespace ElviRix.Silverlight.Forms
         {
             // A followed player shows a follow icon next to the name, leaving less room; the name
             // is clipped at 356 here and 388 otherwise.
-            if (_Player.FollowState != FollowState.NotFollow)
+            if (_Player.FollowState != FollowState.None)
             {
                 // ActualWidth is only valid after layout, so a first call before the name is
                 // measured sees 0 and takes the short-name branch.
@@ -235,17 +235,17 @@ namespace ElviRix.Silverlight.Forms
             }
 
             // Update follow Icon
-            if (_Player.FollowState == FollowState.FriendFollowed)
+            if (_Player.FollowState == FollowState.Friends)
             {
                 FriendIcon.Source = new BitmapImage(new Uri("/ElviRix.Silverlight;component/Images/PlayerProfile/FriendIcon.png", UriKind.Relative));
                 FriendIcon.Visibility = Visibility.Visible;
             }
-            else if (_Player.FollowState == FollowState.Following)
+            else if (_Player.FollowState == FollowState.FollowPlayer)
             {
                 FriendIcon.Source = new BitmapImage(new Uri("/ElviRix.Silverlight;component/Images/PlayerProfile/FollowingIcon.png", UriKind.Relative));
                 FriendIcon.Visibility = Visibility.Visible;
             }
-            else if (_Player.FollowState == FollowState.FansFollowed)
+            else if (_Player.FollowState == FollowState.FollowMe)
             {
                 FriendIcon.Source = new BitmapImage(new Uri("/ElviRix.Silverlight;component/Images/PlayerProfile/FollowerIcon.png", UriKind.Relative));
                 FriendIcon.Visibility = Visibility.Visible;
@@ -269,15 +269,15 @@ namespace ElviRix.Silverlight.Forms
 
                     // Friends and followings can be unfollowed; fans and strangers can be
                     // followed.
-                    if (_Player.FollowState == FollowState.FriendFollowed)
+                    if (_Player.FollowState == FollowState.Friends)
                     {
                         AddOrRmeovFriendButton.Content = AppResources.PlayerProfilePage_AddOrRmeovFriendButtonContent_Unfollow;
                     }
-                    else if (_Player.FollowState == FollowState.Following)
+                    else if (_Player.FollowState == FollowState.FollowPlayer)
                     {
                         AddOrRmeovFriendButton.Content = AppResources.PlayerProfilePage_AddOrRmeovFriendButtonContent_Unfollow;
                     }
-                    else if (_Player.FollowState == FollowState.FansFollowed)
+                    else if (_Player.FollowState == FollowState.FollowMe)
                     {
                         AddOrRmeovFriendButton.Content = AppResources.PlayerProfilePage_AddOrRmeovFriendButtonContent_Follow;
                     }
@@ -350,8 +350,8 @@ namespace ElviRix.Silverlight.Forms
                 && !NorroNexGameManager.CurrentSession.CurrentPlayer.IsAnonymous)
             {
                 // Only unfollowing asks for confirmation; following happens at once.
-                if (_Player.FollowState == FollowState.FriendFollowed
-                    || _Player.FollowState == FollowState.Following)
+                if (_Player.FollowState == FollowState.Friends
+                    || _Player.FollowState == FollowState.FollowPlayer)
                 {
                     var result = MessageBox.Show(AppResources.PlayerProfilePage_UnfollowWarningContent, AppResources.PlayerProfilePage_UnfollowWarningTitle, MessageBoxButton.OKCancel);
                     if (result == MessageBoxResult.OK)

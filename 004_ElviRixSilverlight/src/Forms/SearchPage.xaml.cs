@@ -654,7 +654,7 @@ namespace ElviRix.Silverlight.Forms
                     {
                         // Only sends a request when the current user is not yet following this
                         // player. Following and BothFollow are ignored.
-                        if (player.FollowState == FollowState.Unfollow || player.FollowState == FollowState.BeFollowed)
+                        if (player.FollowState == FollowState.None || player.FollowState == FollowState.FollowMe)
                         {
                             NorroNexGameManager.CurrentSession.CurrentPlayer.AddFollowCompleted += new AsyncEventHandler(CurrentPlayer_AddFollowCompleted);
                             NorroNexGameManager.CurrentSession.CurrentPlayer.AddFollow(player);

@@ -99,7 +99,7 @@ namespace ElviRix.Silverlight.Forms
         {
             // Personal posts use the publisher photo, or the default image when there is no URL.
             // Other types use the game image, and nothing is set if its URL is not absolute.
-            if (_Status.Type == StatusType.Personal)
+            if (_Status.Type == StatusType.Normal)
             {
                 //from personal
                 if (_Status.Publisher != null && _Status.Publisher.PhotoUrl != null)
@@ -128,7 +128,7 @@ namespace ElviRix.Silverlight.Forms
 
         private void SetPublisherName()
         {
-            if (_Status.Type == StatusType.Personal)
+            if (_Status.Type == StatusType.Normal)
             {
                 //from personal
                 if (_Status.Publisher != null)
@@ -136,7 +136,7 @@ namespace ElviRix.Silverlight.Forms
                     _PublisherName.Text = _Status.Publisher.Title;
                 }
             }
-            else if (_Status.Type == StatusType.Feedback)
+            else if (_Status.Type == StatusType.GlobalAnnouncement)
             {
                 //feedback
                 _PublisherName.Text = "ElviRix";
@@ -216,12 +216,12 @@ namespace ElviRix.Silverlight.Forms
             //set publisher
             if (_Status.Origin != null && !_Status.Origin.IsDeleted)
             {
-                if (_Status.Origin.Type == StatusType.Personal)
+                if (_Status.Origin.Type == StatusType.Normal)
                 {
                     //from personal
                     _OriginPublisherName.Text = string.Format("@{0}", _Status.Origin.Publisher.Title);
                 }
-                else if (_Status.Origin.Type == StatusType.Feedback)
+                else if (_Status.Origin.Type == StatusType.GlobalAnnouncement)
                 {
                     _OriginPublisherName.Text = string.Format("@{0}", "ElviRix");
                 }
@@ -452,13 +452,13 @@ namespace ElviRix.Silverlight.Forms
             var status = image.DataContext as NorroNexStatus;
             if (status != null)
             {
-                if (status.Type == StatusType.Personal)
+                if (status.Type == StatusType.Normal)
                 {
                     //from personal
                     PlayerProfilePage._Player = status.Publisher;
                     NorroNexUIManager.ShowPlayerProfile();
                 }
-                else if (status.Type == StatusType.Feedback)
+                else if (status.Type == StatusType.GlobalAnnouncement)
                 {
                     //from feedback
                     //do nothing
@@ -490,13 +490,13 @@ namespace ElviRix.Silverlight.Forms
             var status = image.DataContext as NorroNexStatus;
             if (status != null && status.Origin != null)
             {
-                if (status.Origin.Type == StatusType.Personal)
+                if (status.Origin.Type == StatusType.Normal)
                 {
                     //from personal
                     PlayerProfilePage._Player = status.Origin.Publisher;
                     NorroNexUIManager.ShowPlayerProfile();
                 }
-                else if (status.Origin.Type == StatusType.Feedback)
+                else if (status.Origin.Type == StatusType.GlobalAnnouncement)
                 {
                     
                 }
@@ -512,13 +512,13 @@ namespace ElviRix.Silverlight.Forms
         {
             if (_Status != null && _Status.Origin != null)
             {
-                if (_Status.Origin.Type == StatusType.Personal)
+                if (_Status.Origin.Type == StatusType.Normal)
                 {
                     //from personal
                     PlayerProfilePage._Player = _Status.Origin.Publisher;
                     NorroNexUIManager.ShowPlayerProfile();
                 }
-                else if (_Status.Origin.Type == StatusType.Feedback)
+                else if (_Status.Origin.Type == StatusType.GlobalAnnouncement)
                 {
                     //from feedback
                 }
@@ -914,7 +914,7 @@ namespace ElviRix.Silverlight.Forms
                 State["ID"] = _Status.ID;
                 State["Type"] = _Status.Type;
 
-                if (_Status.Type == StatusType.Personal)
+                if (_Status.Type == StatusType.Normal)
                 {
                     if (_Status.Publisher != null)
                     {
@@ -927,7 +927,7 @@ namespace ElviRix.Silverlight.Forms
                         State["PublisherPhoto"] = _Status.Publisher.PhotoUrl;
                     }
                 }
-                else if (_Status.Type != StatusType.Feedback)
+                else if (_Status.Type != StatusType.GlobalAnnouncement)
                 {
                     State["GameId"] = _Status.GameId;
                     State["GameName"] = _Status.GameName;
@@ -951,7 +951,7 @@ namespace ElviRix.Silverlight.Forms
                     {
                         State["OriginType"] = _Status.Origin.Type;
 
-                        if (_Status.Origin.Type == StatusType.Personal)
+                        if (_Status.Origin.Type == StatusType.Normal)
                         {
                             if (_Status.Origin.Publisher != null)
                             {
@@ -960,7 +960,7 @@ namespace ElviRix.Silverlight.Forms
                                 State["OriginPublisherTitle"] = _Status.Origin.Publisher.Title;
                             }
                         }
-                        else if (_Status.Origin.Type != StatusType.Feedback)
+                        else if (_Status.Origin.Type != StatusType.GlobalAnnouncement)
                         {
                             State["OriginGameId"] = _Status.Origin.GameId;
                             State["OriginGameName"] = _Status.Origin.GameName;
@@ -993,7 +993,7 @@ namespace ElviRix.Silverlight.Forms
                     {
                         _Status.Type = (StatusType)State["Type"];
 
-                        if (_Status.Type == StatusType.Personal)
+                        if (_Status.Type == StatusType.Normal)
                         {
                             if (State.ContainsKey("PublisherId"))
                             {
@@ -1023,7 +1023,7 @@ namespace ElviRix.Silverlight.Forms
                                 _Status.Publisher = p;
                             }
                         }
-                        else if (_Status.Type != StatusType.Feedback)
+                        else if (_Status.Type != StatusType.GlobalAnnouncement)
                         {
                             if (State.ContainsKey("GameId"))
                             {
@@ -1075,7 +1075,7 @@ namespace ElviRix.Silverlight.Forms
                         {
                             _Status.Origin.Type = (StatusType)State["OriginType"];
 
-                            if (_Status.Origin.Type == StatusType.Personal)
+                            if (_Status.Origin.Type == StatusType.Normal)
                             {
                                 if (State.ContainsKey("OriginPublisherId"))
                                 {
@@ -1097,7 +1097,7 @@ namespace ElviRix.Silverlight.Forms
                                     _Status.Origin.Publisher = p;
                                 }
                             }
-                            else if (_Status.Origin.Type != StatusType.Feedback)
+                            else if (_Status.Origin.Type != StatusType.GlobalAnnouncement)
                             {
                                 if (State.ContainsKey("OriginGameId"))
                                 {

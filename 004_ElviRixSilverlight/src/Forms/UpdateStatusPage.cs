@@ -180,11 +180,11 @@ namespace ElviRix.Silverlight.Forms
                 string result = string.Empty;
                 // Comments are titled by their publisher and system messages by a fixed name. All
                 // other status types are titled by their game name.
-                if (status.Type == StatusType.Comment)
+                if (status.Type == StatusType.Normal)
                 {
                     result = status.Publisher.Title;
                 }
-                else if (status.Type == StatusType.ElviRixMessage)
+                else if (status.Type == StatusType.GlobalAnnouncement)
                 {
                     result = "ElviRix";
                 }

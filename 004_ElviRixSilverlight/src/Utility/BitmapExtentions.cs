@@ -1,3 +1,5 @@
+using System.Windows;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System;
 
@@ -9,10 +11,11 @@ namespace ElviRix.Silverlight.Utility
         /// Returns a new bitmap of the same size and leaves the original untouched. Alpha is forced
         /// to 255, so transparency is lost.
         /// </summary>
-        public static WriteableBitmap ConvertToGrayscale(WriteableBitmap original)
+        public static WriteableBitmap ConvertToGrayscale(this WriteableBitmap original)
         {
-            WriteableBitmap bitmap = new WriteableBitmap(original.PixelWidth, original.PixelHeight);
-            int[] p = original.Pixels;
+            WriteableBitmap bitmap = new WriteableBitmap(original.PixelWidth, original.PixelHeight, 96, 96, PixelFormats.Bgra32, null);
+            int[] p = new int[original.PixelWidth * original.PixelHeight];
+            new FormatConvertedBitmap(original, PixelFormats.Bgra32, null, 0).CopyPixels(p, original.PixelWidth * 4, 0);
 
             //Loop the Pixels
             for (int y = 0; y < original.PixelHeight; y++)
@@ -39,11 +42,11 @@ namespace ElviRix.Silverlight.Utility
                     // the lowest (blue) byte.
                     var newPixel = BitConverter.ToInt32(bb, 0);
 
-                    bitmap.Pixels[y * original.PixelWidth + x] = newPixel;
+                    p[y * original.PixelWidth + x] = newPixel;
                 }
             }
 
-            bitmap.Invalidate();
+            bitmap.WritePixels(new Int32Rect(0, 0, original.PixelWidth, original.PixelHeight), p, original.PixelWidth * 4, 0);
             return bitmap;
         }
     }

@@ -65,7 +65,7 @@ namespace ElviRix.Silverlight.Utility
         /// <summary>
         /// Same breadth-first scan, but horizontal scroll bars are skipped.
         /// </summary>
-        public static ScrollBar FindVerticalScrollBar(DependencyObject root)
+        public static ScrollBar FindVerticalScrollBar(this DependencyObject root)
         {
             var queue = new Queue<DependencyObject>();
             queue.Enqueue(root);
@@ -91,7 +91,7 @@ namespace ElviRix.Silverlight.Utility
         /// Depth-first; the first child in order whose exact runtime type matches is returned, and
         /// subclasses do not match. A child that is not a FrameworkElement is passed on as null.
         /// </summary>
-        public static UIElement FindElementRecursive(FrameworkElement parent, Type targetType)
+        public static UIElement FindElementRecursive(this FrameworkElement parent, Type targetType)
         {
             int childCount = VisualTreeHelper.GetChildrenCount(parent);
             UIElement returnElement = null;

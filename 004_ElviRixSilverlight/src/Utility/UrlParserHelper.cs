@@ -48,8 +48,7 @@ namespace ElviRix.Silverlight.Utility
                                    {
                                        TargetName = "_blank",
                                        NavigateUri = new System.Uri(content.Substring(match.Index, match.Length)),
-                                       TextDecorations = textDecoration,
-                                       MouseOverTextDecorations = textDecoration
+                                       TextDecorations = textDecoration
                                    };
                     link.Inlines.Add(new Run()
                                          {

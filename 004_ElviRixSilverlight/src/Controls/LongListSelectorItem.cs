@@ -1,0 +1,9 @@
+namespace ElviRix.Silverlight.Controls
+{
+    /// <summary>
+    /// An item that a TemplatedListBoxItem shows.
+    /// </summary>
+    public class LongListSelectorItem
+    {
+    }
+}

@@ -1,0 +1,93 @@
+// Stand-in for the phone platform's Microsoft.Phone.Controls.PhoneApplicationFrame: a WPF Frame.
+// Navigate takes the phone's page addresses ("/Assembly;component/Page.xaml?key=value"): the query
+// is handed to the page as its NavigationContext, the page address alone to WPF. The frame tells
+// each PhoneApplicationPage when it is navigated to and from, and raises BackKeyPress on itself
+// and on the page before a back navigation, which either may cancel. It adds the phone theme's
+// resources to the application, as the phone gives them to every app.
+#if WINDOWS
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Navigation;
+
+namespace Microsoft.Phone.Controls
+{
+    public class PhoneApplicationFrame : Frame
+    {
+        IDictionary<string, string> m_PendingQuery = new Dictionary<string, string>();
+        PhoneApplicationPage m_CurrentPage;
+
+        public PhoneApplicationFrame()
+        {
+            NavigationUIVisibility = NavigationUIVisibility.Hidden;
+            if (Application.Current != null)
+            {
+                Application.Current.Resources.MergedDictionaries.Add(new ResourceDictionary
+                {
+                    Source = new Uri("/Microsoft.Phone;component/Themes/PhoneTheme.xaml", UriKind.Relative)
+                });
+            }
+            Navigating += PhoneApplicationFrame_Navigating;
+            Navigated += PhoneApplicationFrame_Navigated;
+        }
+
+        /// <summary>How the navigation in progress, or the last one, was started.</summary>
+        public NavigationMode LastNavigationMode { get; private set; }
+
+        public event EventHandler<CancelEventArgs> BackKeyPress;
+
+        public new bool Navigate(Uri source)
+        {
+            string text = source.OriginalString;
+            int q = text.IndexOf('?');
+            m_PendingQuery = new Dictionary<string, string>();
+            if (q < 0)
+            {
+                return base.Navigate(source);
+            }
+            foreach (string pair in text.Substring(q + 1).Split('&'))
+            {
+                int eq = pair.IndexOf('=');
+                if (eq > 0)
+                    m_PendingQuery[pair.Substring(0, eq)] = Uri.UnescapeDataString(pair.Substring(eq + 1));
+            }
+            return base.Navigate(new Uri(text.Substring(0, q), source.IsAbsoluteUri ? UriKind.Absolute : UriKind.Relative));
+        }
+
+        void PhoneApplicationFrame_Navigating(object sender, NavigatingCancelEventArgs e)
+        {
+            LastNavigationMode = e.NavigationMode;
+            if (e.NavigationMode == NavigationMode.Back)
+            {
+                CancelEventArgs args = new CancelEventArgs();
+                if (BackKeyPress != null)
+                    BackKeyPress(this, args);
+                if (m_CurrentPage != null)
+                    m_CurrentPage.RaiseBackKeyPress(args);
+                e.Cancel = args.Cancel;
+            }
+        }
+
+        void PhoneApplicationFrame_Navigated(object sender, NavigationEventArgs e)
+        {
+            if (m_CurrentPage != null)
+            {
+                m_CurrentPage.RaiseNavigatedFrom(e);
+            }
+            m_CurrentPage = e.Content as PhoneApplicationPage;
+            if (m_CurrentPage != null)
+            {
+                // A page met again through the back stack keeps the query it was opened with.
+                if (LastNavigationMode == NavigationMode.New)
+                {
+                    m_CurrentPage.NavigationContext = new NavigationContext(m_PendingQuery);
+                }
+                m_PendingQuery = new Dictionary<string, string>();
+                m_CurrentPage.RaiseNavigatedTo(e);
+            }
+        }
+    }
+}
+#endif

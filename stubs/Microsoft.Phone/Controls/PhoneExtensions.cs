@@ -1,0 +1,66 @@
+// Stand-in for members that the phone's Silverlight has and WPF lacks: Application.RootVisual
+// (here the main window's content), NavigationEventArgs.NavigationMode (from the frame that
+// navigated), BitmapImage.SetSource(Stream), and the phone's WriteableBitmap.SaveJpeg.
+#if WINDOWS
+using System.IO;
+using Microsoft.Phone.Controls;
+
+namespace System.Windows
+{
+    public static class ApplicationExtensions
+    {
+        extension(Application app)
+        {
+            public UIElement RootVisual
+            {
+                get { return app.MainWindow == null ? null : app.MainWindow.Content as UIElement; }
+            }
+        }
+    }
+}
+
+namespace System.Windows.Navigation
+{
+    public static class NavigationEventArgsExtensions
+    {
+        extension(NavigationEventArgs e)
+        {
+            public NavigationMode NavigationMode
+            {
+                get
+                {
+                    PhoneApplicationFrame frame = e.Navigator as PhoneApplicationFrame;
+                    return frame == null ? NavigationMode.New : frame.LastNavigationMode;
+                }
+            }
+        }
+    }
+}
+
+namespace System.Windows.Media.Imaging
+{
+    public static class Extensions
+    {
+        public static void SetSource(this BitmapImage image, Stream source)
+        {
+            image.BeginInit();
+            image.CacheOption = BitmapCacheOption.OnLoad;
+            image.StreamSource = source;
+            image.EndInit();
+        }
+
+        public static void SaveJpeg(this WriteableBitmap bitmap, Stream targetStream, int targetWidth, int targetHeight, int orientation, int quality)
+        {
+            BitmapSource source = bitmap;
+            if (targetWidth != bitmap.PixelWidth || targetHeight != bitmap.PixelHeight)
+            {
+                source = new TransformedBitmap(bitmap, new Media.ScaleTransform((double)targetWidth / bitmap.PixelWidth, (double)targetHeight / bitmap.PixelHeight));
+            }
+            JpegBitmapEncoder encoder = new JpegBitmapEncoder();
+            encoder.QualityLevel = quality;
+            encoder.Frames.Add(BitmapFrame.Create(source));
+            encoder.Save(targetStream);
+        }
+    }
+}
+#endif

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using ElviRix.Features;
-using ElviRix.Client;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Tasks;
 

@@ -219,7 +219,7 @@ namespace ElviRix.Silverlight
                         {
                             // LeaderboardPage reads this static value, so it must be set before
                             // Navigate is called.
-                            LeaderboardPage.Profile = NorroNexGameManager.CurrentSession.LeaderboardProfiles[0];
+                            Forms.LeaderboardPage._Profile = NorroNexGameManager.CurrentSession.LeaderboardProfiles[0];
                             this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LeaderboardPage.xaml", UriKind.Relative));
                         }
                     }
@@ -587,7 +587,7 @@ namespace ElviRix.Silverlight
                 {
                     // PlayerProfilePage reads the player from this static field, so it is set
                     // before navigating.
-                    PlayerProfilePage.Player = player;
+                    Forms.PlayerProfilePage._Player = player;
                     this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/PlayerProfilePage.xaml",UriKind.Relative));
                 }
             }

@@ -412,7 +412,7 @@ namespace ElviRix.Silverlight
                             {
                                 // The static Profile must be set before navigating so that
                                 // LeaderboardPage knows which board to show.
-                                LeaderboardPage.Profile = NorroNexGameManager.CurrentSession.LeaderboardProfiles[0];
+                                Forms.LeaderboardPage._Profile = NorroNexGameManager.CurrentSession.LeaderboardProfiles[0];
                                 NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LeaderboardPage.xaml", UriKind.RelativeOrAbsolute));
                             }
                         }

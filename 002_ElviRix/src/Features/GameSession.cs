@@ -564,6 +564,39 @@ namespace ElviRix.Features
         #endregion
         #endregion
 
+        #region SocialLogin
+        private string m_SocialLoginToken;
+
+        /// <summary>
+        /// The token that ties a sign-in on a social network's login page to this session: the
+        /// page is opened with it and MyPlayer.SocialLogin() asks the server for its result. It is
+        /// made on first use and stays until ResetSocialLoginToken.
+        /// </summary>
+        public string SocialLoginToken
+        {
+            get
+            {
+                if (m_SocialLoginToken == null)
+                {
+                    ResetSocialLoginToken();
+                }
+                return m_SocialLoginToken;
+            }
+        }
+
+        /// <summary>
+        /// Name of the social network the player signs in with, shown once the sign-in succeeds.
+        /// </summary>
+        public string SocialLoginProviderName { get; set; }
+
+        /// <summary>
+        /// Makes a new token, so a retried sign-in never reuses the one of a failed attempt.
+        /// </summary>
+        public void ResetSocialLoginToken()
+        {
+            m_SocialLoginToken = Guid.NewGuid().ToString("N");
+        }
+        #endregion
 
         /// <summary>
         /// 玩家ID

@@ -318,6 +318,13 @@ namespace ElviRix.Features {
             NorroNexServiceManager.SocialService.GetSocialLoginResult(this, token, new AsyncEventHandler(OnSocialLoginCompleted));
         }
 
+        /// <summary>
+        /// Asks for the result of the sign-in made with the session's SocialLoginToken.
+        /// </summary>
+        public void SocialLogin() {
+            SocialLogin(CurrentSession.SocialLoginToken);
+        }
+
         private void OnSocialLoginCompleted(Object sender, AsyncEventArgs e) {
             if (e.Result.ReturnValue) {
                 if (NorroNexGameManager.CurrentSession != null) {

@@ -89,7 +89,7 @@ namespace ElviRix.Silverlight.Forms
         /// </summary>
         private void Deactivated()
         {
-            NorroNexGameSession session = NorroNexGameManager.CurrentSession;
+            GameSession session = NorroNexGameManager.CurrentSession;
             if (NorroNexGuide.CheckSession() && _AnnouncementItem != null)
             {
                 State["ID"] = _AnnouncementItem.ID;

@@ -58,7 +58,7 @@ namespace ElviRix.Silverlight.Forms
             }
         }
 
-        void Profile_GetListCompleted(object sender, ElviRix.Features.AsyncEventArgs e)
+        void Profile_GetListCompleted(object sender, ElviRix.AsyncEventArgs e)
         {
             if (e.Result.ReturnValue)
             {
@@ -105,8 +105,8 @@ namespace ElviRix.Silverlight.Forms
             if (ListBox.SelectedIndex >= 0)
             {
                 // The details page reads this static field, so it has to be set before navigating.
-                AnnouncementsProfilePage.Profile = ((ItemViewModel)ListBox.SelectedItem).Tag as ElviRix.Features.AnnouncementItem;
-                NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/AnnouncementsProfilePage.xaml", UriKind.Relative));
+                AnnouncementPage._AnnouncementItem = ((ItemViewModel)ListBox.SelectedItem).Tag as ElviRix.Features.AnnouncementItem;
+                NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/AnnouncementProfilePage.xaml", UriKind.Relative));
             }
         }
 

@@ -12,7 +12,7 @@ using ElviRix.Features;
 using ElviRix.Silverlight.LanguageResources;
 using ElviRix.Silverlight.Utility;
 using ElviRix.Silverlight.Controls;
-using AsyncEventArgs = ElviRix.Features.AsyncEventArgs;
+using AsyncEventArgs = ElviRix.AsyncEventArgs;
 namespace ElviRix.Silverlight.Forms
 {
     /// <summary>

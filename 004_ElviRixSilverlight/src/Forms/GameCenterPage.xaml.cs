@@ -18,7 +18,6 @@ using GameInfo = ElviRix.Features.GameProfile;
 using ElviRix.Utility;
 using ElviRix.Silverlight.LanguageResources;
 using System.Windows.Threading;
-using Microsoft.Xna.Framework.GamerServices;
 
 
 namespace ElviRix.Silverlight.Forms
@@ -944,7 +943,7 @@ namespace ElviRix.Silverlight.Forms
                 return;
             }
             // No request is made once the search reports that no more results fit within MAXSIZE.
-            if (!this._FeaturedSearch.CanNext(MAXSIZE))
+            if (!PagingHelper.CanNext(this._FeaturedSearch, MAXSIZE))
             {
                 return;
             }
@@ -1006,7 +1005,7 @@ namespace ElviRix.Silverlight.Forms
 
         private void SetLoadingBarVisible(DynamicLoadListBox loadListBox, ElviRix.Features.IPaging search)
         {
-            if (!search.CanNext(MAXSIZE))
+            if (!PagingHelper.CanNext(search, MAXSIZE))
             {
                 loadListBox.IsLoadVisible = false;
             }
@@ -1024,7 +1023,7 @@ namespace ElviRix.Silverlight.Forms
             // Reaching the bottom of the scroll range loads the next page of featured games.
             if (scroll.Value == scroll.Maximum)
             {
-                if (this._FeaturedSearch.CanNext(MAXSIZE))
+                if (PagingHelper.CanNext(this._FeaturedSearch, MAXSIZE))
                 {
                     SearchFeatured();
                 }

@@ -127,7 +127,7 @@ namespace ElviRix.Silverlight.Forms
                         {
                             Player player = _Game.CurrentPlaying[i];
                             WrappedImage image = new WrappedImage();
-                            image.Tap += image_Tap;
+                            Gestures.AddTapHandler(image, image_Tap);
                             image.Width = 72;
                             image.Height = 72;
                             image.Stretch = Stretch.UniformToFill;

@@ -163,7 +163,7 @@ namespace ElviRix.Silverlight.Forms
         {
             // The loading bar is hidden once no page is left within MAXSIZE. It is never shown
             // again here; the Search methods show it before each request.
-            if (!search.CanNext(MAXSIZE))
+            if (!PagingHelper.CanNext(search, MAXSIZE))
                 loadListBox.IsLoadVisible = false;
         }
 
@@ -171,7 +171,7 @@ namespace ElviRix.Silverlight.Forms
         {
             if (_lbGlobal == null) return;
             if (_IsSearchingGlobal) return;
-            if (!_lbGlobal.CanNext(MAXSIZE)) return;
+            if (!PagingHelper.CanNext(_lbGlobal, MAXSIZE)) return;
             _GlobalLeaderboardListBox.IsLoadVisible = true;
             _IsSearchingGlobal = true;
             // After a success the next request starts one page past Offset. Its count is cut so
@@ -261,7 +261,7 @@ namespace ElviRix.Silverlight.Forms
         {
             if (_lbDaily == null) return;
             if (_IsSearchingDaily) return;
-            if (!_lbDaily.CanNext(MAXSIZE)) return;
+            if (!PagingHelper.CanNext(_lbDaily, MAXSIZE)) return;
             _IsSearchingDaily = true;
             _DailyLeaderboardListBox.IsLoadVisible = true;
             // The paging rule matches SearchGlobal: continue one page past Offset after a success,
@@ -343,7 +343,7 @@ namespace ElviRix.Silverlight.Forms
         {
             if (_lbWeekly == null) return;
             if (_IsSearchingWeekly) return;
-            if (!_lbWeekly.CanNext(MAXSIZE)) return;
+            if (!PagingHelper.CanNext(_lbWeekly, MAXSIZE)) return;
             _IsSearchingWeekly = true;
             _WeeklyLeaderboardListBox.IsLoadVisible = true;
             // The paging rule matches SearchGlobal, using the ThisWeek range.
@@ -421,7 +421,7 @@ namespace ElviRix.Silverlight.Forms
         {
             if (_lbFriends == null) return;
             if (_IsSearchingFriends) return;
-            if (!_lbFriends.CanNext(MAXSIZE)) return;
+            if (!PagingHelper.CanNext(_lbFriends, MAXSIZE)) return;
             _FriendsLeaderboardListBox.IsLoadVisible = true;
             _IsSearchingFriends = true;
             // This is the same paging rule as the other tabs, but through GetFriendsScores, which

@@ -9,7 +9,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Controls;
 using ElviRix.Features;
-using ElviRix.Silverlight.BackgroundManage;
 using ElviRix.Silverlight.Controls;
 using ElviRix.Silverlight.LanguageResources;
 using ElviRix.Silverlight.Utility;
@@ -104,6 +103,9 @@ namespace ElviRix.Silverlight.Forms
         #endregion
 
         #region 对话
+        private const int PAGE_SIZE = 30;
+        private const int MAXSIZE = 999;
+
         /// <summary>
         /// 是否从发送短信页面进入
         /// </summary>

@@ -9,7 +9,6 @@ using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using System.ComponentModel;
 using System.Windows.Media;
-using Microsoft.Phone.Controls.Primitives;
 using System.Windows.Media.Imaging;
 using ElviRix.Features;
 using ElviRix.Service;

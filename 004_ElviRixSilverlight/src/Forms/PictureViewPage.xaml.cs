@@ -11,6 +11,7 @@ using ElviRix.Silverlight.Controls;
 
 using System.IO;
 using Microsoft.Xna.Framework.Media;
+using ElviRix.Silverlight.Utility;
 using System;
 using ElviRix.Silverlight.Controls.Toolkit;
 
@@ -72,7 +73,7 @@ namespace ElviRix.Silverlight.Forms
         {
             try
             {
-                WriteableBitmap snapshot = new WriteableBitmap(_Image, null);
+                WriteableBitmap snapshot = ScreenShot.Render(_Image);
                 MemoryStream stream = new MemoryStream();
                 // The snapshot is encoded at the image's layout size, at quality 0. The file name
                 // is the local time as text.
@@ -184,8 +185,8 @@ namespace ElviRix.Silverlight.Forms
         // Apply scale transformation to the UI
         private void ApplyScale()
         {
-            ((CompositeTransform)_Image.RenderTransform).ScaleX = TotalImageScale;
-            ((CompositeTransform)_Image.RenderTransform).ScaleY = TotalImageScale;
+            ((ScaleTransform)((TransformGroup)_Image.RenderTransform).Children[0]).ScaleX = TotalImageScale;
+            ((ScaleTransform)((TransformGroup)_Image.RenderTransform).Children[0]).ScaleY = TotalImageScale;
         }
 
         private void UpdateImagePosition(Point delta)
@@ -220,8 +221,8 @@ namespace ElviRix.Silverlight.Forms
 
         private void ApplyPosition()
         {
-            ((CompositeTransform)_Image.RenderTransform).TranslateX = ImagePosition.X;
-            ((CompositeTransform)_Image.RenderTransform).TranslateY = ImagePosition.Y;
+            ((TranslateTransform)((TransformGroup)_Image.RenderTransform).Children[1]).X = ImagePosition.X;
+            ((TranslateTransform)((TransformGroup)_Image.RenderTransform).Children[1]).Y = ImagePosition.Y;
         }
 
         private void ResetImagePosition()

@@ -2,17 +2,11 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
-using ElviRix.Silverlight.Common.Forms;
 using ElviRix.Silverlight.Controls;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using ElviRix.Features;
-using ElviRix.Silverlight.Data;
 using ElviRix.Silverlight.Utility;
-using ElviRix.Features.Common;
-using ElviRix.Features.Security;
-using ElviRix.Features.Status;
-using ElviRix.Silverlight.Status;
 using System.Windows.Media.Imaging;
 using System.Collections.Generic;
 

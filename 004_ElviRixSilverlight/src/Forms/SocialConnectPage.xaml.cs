@@ -181,7 +181,7 @@ namespace ElviRix.Silverlight.Forms
         {
             // Completion can arrive off the UI thread, so all UI work is marshalled through the
             // Dispatcher.
-            this.Dispatcher.BeginInvoke(delegate
+            this.Dispatcher.BeginInvoke((Action)delegate
             {
                 AppBar.IsVisible = true;
                 GameSession session = sender as GameSession;
@@ -244,7 +244,7 @@ namespace ElviRix.Silverlight.Forms
 
         private void player_SocialLoginCompleted(object sender, AsyncEventArgs e)
         {
-            this.Dispatcher.BeginInvoke(delegate
+            this.Dispatcher.BeginInvoke((Action)delegate
             {
                 AppBar.IsVisible = true;
                 _IsGettingLoginResult = false;

@@ -189,7 +189,7 @@ namespace ElviRix.Silverlight.Forms
                 var bitmap = new BitmapImage(new Uri(_Status.PictureUrl, UriKind.Absolute));
                 // The size is only known once the image has loaded, so the picture is sized in
                 // ImageOpened rather than here.
-                bitmap.ImageOpened += new EventHandler<RoutedEventArgs>(bitmap_ImageOpened);
+                bitmap.DownloadCompleted += new EventHandler(bitmap_ImageOpened);
                 _Picture.Source = bitmap;
             }
             else
@@ -201,7 +201,7 @@ namespace ElviRix.Silverlight.Forms
             _DeletedContent.Visibility = Visibility.Collapsed;
         }
 
-        private void bitmap_ImageOpened(object sender, RoutedEventArgs e)
+        private void bitmap_ImageOpened(object sender, EventArgs e)
         {
             var bitmap = sender as BitmapImage;
             // 432 is the width the main picture may take. The height is unbounded, so only the
@@ -248,7 +248,7 @@ namespace ElviRix.Silverlight.Forms
                         // origin content is always added after them.
                         for (int i = 2; i < _OriginContentParagraph.Inlines.Count; i--, i++)
                         {
-                            _OriginContentParagraph.Inlines.RemoveAt(i);
+                            _OriginContentParagraph.Inlines.Remove(_OriginContentParagraph.Inlines.ElementAt(i));
                         }
                     }
 
@@ -263,7 +263,7 @@ namespace ElviRix.Silverlight.Forms
                     if (Uri.IsWellFormedUriString(_Status.Origin.PictureUrl, UriKind.Absolute))
                     {
                         var bitmap = new BitmapImage(new Uri(_Status.Origin.PictureUrl, UriKind.Absolute));
-                        bitmap.ImageOpened += new EventHandler<RoutedEventArgs>(originBitmap_ImageOpened);
+                        bitmap.DownloadCompleted += new EventHandler(originBitmap_ImageOpened);
                         _OriginPicture.Source = bitmap;
                         // When the shared original has a picture, the reposting post's own picture
                         // is hidden, so only the origin picture is shown.
@@ -291,7 +291,7 @@ namespace ElviRix.Silverlight.Forms
             }
         }
 
-        private void originBitmap_ImageOpened(object sender, RoutedEventArgs e)
+        private void originBitmap_ImageOpened(object sender, EventArgs e)
         {
             var bitmap = sender as BitmapImage;
             // The origin picture gets 408 instead of 432, so it fits inside the narrower origin

@@ -9,7 +9,6 @@ using System.Collections.ObjectModel;
 using ElviRix.Features;
 using ElviRix.Silverlight.Controls;
 using ElviRix.Silverlight.Utility;
-using ElviRix.Silverlight.BackgroundManage;
 
 namespace ElviRix.Silverlight.Forms
 {

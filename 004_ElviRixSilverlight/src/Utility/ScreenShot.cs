@@ -19,8 +19,16 @@ namespace ElviRix.Silverlight.Utility
             {
                 return null;
             }
-            RenderTargetBitmap bitmap = new RenderTargetBitmap((int)root.ActualWidth, (int)root.ActualHeight, 96, 96, PixelFormats.Pbgra32);
-            bitmap.Render(root);
+            return Render(root);
+        }
+
+        /// <summary>
+        /// Renders an element as it is laid out, its render transform included.
+        /// </summary>
+        internal static WriteableBitmap Render(FrameworkElement element)
+        {
+            RenderTargetBitmap bitmap = new RenderTargetBitmap((int)element.ActualWidth, (int)element.ActualHeight, 96, 96, PixelFormats.Pbgra32);
+            bitmap.Render(element);
             return new WriteableBitmap(bitmap);
         }
     }

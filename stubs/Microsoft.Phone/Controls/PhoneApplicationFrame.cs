@@ -19,8 +19,11 @@ namespace Microsoft.Phone.Controls
         IDictionary<string, string> m_PendingQuery = new Dictionary<string, string>();
         PhoneApplicationPage m_CurrentPage;
 
+        internal static readonly List<PhoneApplicationFrame> Frames = new List<PhoneApplicationFrame>();
+
         public PhoneApplicationFrame()
         {
+            Frames.Add(this);
             NavigationUIVisibility = NavigationUIVisibility.Hidden;
             if (Application.Current != null)
             {

@@ -1,13 +1,17 @@
 // Stand-in for members that the phone's Silverlight has and WPF lacks: Application.RootVisual
 // (here the main window's content), NavigationEventArgs.NavigationMode (from the frame that
-// navigated), BitmapImage.SetSource(Stream), and the phone's WriteableBitmap.SaveJpeg.
+// navigated), NavigationService.BackStack (the journal of the frame that owns the service),
+// BitmapImage.SetSource(Stream), and the phone's WriteableBitmap.SaveJpeg.
 #if WINDOWS
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 
 namespace System.Windows
 {
-    public static class ApplicationExtensions
+    public static class PhoneExtensions
     {
         extension(Application app)
         {
@@ -16,13 +20,7 @@ namespace System.Windows
                 get { return app.MainWindow == null ? null : app.MainWindow.Content as UIElement; }
             }
         }
-    }
-}
 
-namespace System.Windows.Navigation
-{
-    public static class NavigationEventArgsExtensions
-    {
         extension(NavigationEventArgs e)
         {
             public NavigationMode NavigationMode
@@ -31,6 +29,19 @@ namespace System.Windows.Navigation
                 {
                     PhoneApplicationFrame frame = e.Navigator as PhoneApplicationFrame;
                     return frame == null ? NavigationMode.New : frame.LastNavigationMode;
+                }
+            }
+        }
+
+        extension(NavigationService service)
+        {
+            /// <summary>The pages that going back would return to, from the frame that owns the service.</summary>
+            public IEnumerable<JournalEntry> BackStack
+            {
+                get
+                {
+                    PhoneApplicationFrame frame = PhoneApplicationFrame.Frames.FirstOrDefault(f => f.NavigationService == service);
+                    return frame == null || frame.BackStack == null ? Enumerable.Empty<JournalEntry>() : frame.BackStack.Cast<JournalEntry>();
                 }
             }
         }

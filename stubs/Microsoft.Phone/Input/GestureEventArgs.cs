@@ -13,7 +13,7 @@ namespace System.Windows.Input
     {
         readonly MouseButtonEventArgs m_Mouse;
 
-        public GestureEventArgs(RoutedEvent routedEvent, MouseButtonEventArgs mouse) : base(routedEvent)
+        public GestureEventArgs(RoutedEvent routedEvent, MouseButtonEventArgs mouse) : base(routedEvent, mouse.OriginalSource)
         {
             m_Mouse = mouse;
         }

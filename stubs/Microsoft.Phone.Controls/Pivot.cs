@@ -1,15 +1,16 @@
-// Stand-in for the phone's Microsoft.Phone.Controls.Pivot and PivotItem (assembly
-// Microsoft.Phone.Controls): a titled set of pages, one shown at a time, each under its header.
-// Here a WPF TabControl with a Title.
+// Stand-in for the phone's Microsoft.Phone.Controls.Pivot, PivotItem, Panorama and PanoramaItem
+// (assembly Microsoft.Phone.Controls): a titled set of pages (Pivot) or a wide titled hub
+// (Panorama) whose sections are shown one at a time, each under its header. Here WPF tab controls
+// with a Title.
 using System.Windows;
 using System.Windows.Controls;
 
 namespace Microsoft.Phone.Controls
 {
-    public class Pivot : TabControl
+    public class TitledTabControl : TabControl
     {
         public static readonly DependencyProperty TitleProperty = DependencyProperty.Register(
-            "Title", typeof(object), typeof(Pivot), new PropertyMetadata(null));
+            "Title", typeof(object), typeof(TitledTabControl), new PropertyMetadata(null));
 
         public object Title
         {
@@ -18,7 +19,19 @@ namespace Microsoft.Phone.Controls
         }
     }
 
+    public class Pivot : TitledTabControl
+    {
+    }
+
     public class PivotItem : TabItem
+    {
+    }
+
+    public class Panorama : TitledTabControl
+    {
+    }
+
+    public class PanoramaItem : TabItem
     {
     }
 }

@@ -226,11 +226,11 @@ namespace ElviRix.Silverlight
                 }
                 else if (t.Text == AppResources.LobbyAchievements)
                 {
-                    this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/AchievementsPage.xaml", UriKind.Relative));
+                    this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/AchievementPage.xaml", UriKind.Relative));
                 }
                 else if (t.Text == AppResources.LobbyOnlinePlayers)
                 {
-                    this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/OnlinePlayersPage.xaml", UriKind.Relative));
+                    this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/OnlinePlayerPage.xaml", UriKind.Relative));
                 }
                 else if (t.Text == AppResources.LobbyAnnouncements)
                 {
@@ -238,7 +238,7 @@ namespace ElviRix.Silverlight
                 }
                 else if (t.Text == AppResources.LobbyElviRixGames)
                 {
-                    this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/PromoteGamesPage.xaml", UriKind.Relative));
+                    this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/FeaturedGamePage.xaml?type=featured", UriKind.Relative));
                 }
             }
         }
@@ -511,15 +511,15 @@ namespace ElviRix.Silverlight
         /// </summary>
         private void textBlock4_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/MyScoresPage.xaml", UriKind.Relative));
+            this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/MyScoresPage.xaml", UriKind.Relative));
         }
         private void textBlock5_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/MyAchievementsPage.xaml", UriKind.Relative));
+            this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/AchievementPage.xaml", UriKind.Relative));
         }
         private void textBlock6_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/MyGamesPage.xaml", UriKind.Relative));
+            this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/FeaturedGamePage.xaml?type=recent", UriKind.Relative));
         }
 
         private void textBlockName_Tap(object sender, System.Windows.Input.GestureEventArgs e)
@@ -530,7 +530,7 @@ namespace ElviRix.Silverlight
                 // their player center. Nothing happens without a valid session.
                 if (NorroNexGameManager.CurrentSession.CurrentPlayer.IsAnonymous)
                 {
-                    this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LogonPage.xaml", UriKind.Relative));
+                    this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LoginAndRegisterPage.xaml", UriKind.Relative));
                 }
                 else
                 {

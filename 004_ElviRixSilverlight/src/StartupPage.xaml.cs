@@ -321,7 +321,7 @@ namespace ElviRix.Silverlight
                 // center.
                 if (NorroNexGameManager.CurrentSession.CurrentPlayer.IsAnonymous)
                 {
-                     NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LogonPage.xaml", UriKind.RelativeOrAbsolute));
+                     NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LoginAndRegisterPage.xaml", UriKind.RelativeOrAbsolute));
                 }
                 else
                 {
@@ -395,7 +395,7 @@ namespace ElviRix.Silverlight
                         break;
 
                     case "GAME CENTER":
-                        NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LobbyPage.xaml", UriKind.RelativeOrAbsolute));
+                        NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/LobbyPage.xaml", UriKind.RelativeOrAbsolute));
                         break;
 
                     case "LEADERBOARDS":

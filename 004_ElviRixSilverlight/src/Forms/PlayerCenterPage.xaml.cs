@@ -209,7 +209,7 @@ namespace ElviRix.Silverlight.Forms
         // switch
         private void buttonSwitch_Click(object sender, RoutedEventArgs e)
         {
-            this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LogonPage.xaml", UriKind.Relative));
+            this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LoginAndRegisterPage.xaml", UriKind.Relative));
         }
 
         // change picture

@@ -45,23 +45,37 @@ namespace Microsoft.Phone.Controls
         {
             string text = source.OriginalString;
             int q = text.IndexOf('?');
-            m_PendingQuery = new Dictionary<string, string>();
+            m_PendingQuery = ParseQuery(text);
             if (q < 0)
             {
                 return base.Navigate(source);
             }
+            return base.Navigate(new Uri(text.Substring(0, q), source.IsAbsoluteUri ? UriKind.Absolute : UriKind.Relative));
+        }
+
+        static IDictionary<string, string> ParseQuery(string text)
+        {
+            IDictionary<string, string> query = new Dictionary<string, string>();
+            int q = text.IndexOf('?');
+            if (q < 0)
+                return query;
             foreach (string pair in text.Substring(q + 1).Split('&'))
             {
                 int eq = pair.IndexOf('=');
                 if (eq > 0)
-                    m_PendingQuery[pair.Substring(0, eq)] = Uri.UnescapeDataString(pair.Substring(eq + 1));
+                    query[pair.Substring(0, eq)] = Uri.UnescapeDataString(pair.Substring(eq + 1));
             }
-            return base.Navigate(new Uri(text.Substring(0, q), source.IsAbsoluteUri ? UriKind.Absolute : UriKind.Relative));
+            return query;
         }
 
         void PhoneApplicationFrame_Navigating(object sender, NavigatingCancelEventArgs e)
         {
             LastNavigationMode = e.NavigationMode;
+            // A page that navigates through its own NavigationService hands its query on here.
+            if (e.NavigationMode == NavigationMode.New && e.Uri != null && e.Uri.OriginalString.IndexOf('?') >= 0)
+            {
+                m_PendingQuery = ParseQuery(e.Uri.OriginalString);
+            }
             if (e.NavigationMode == NavigationMode.Back)
             {
                 CancelEventArgs args = new CancelEventArgs();

@@ -321,7 +321,7 @@ namespace ElviRix.Silverlight
                 // center.
                 if (NorroNexGameManager.CurrentSession.CurrentPlayer.IsAnonymous)
                 {
-                     NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LogonPage.xaml", UriKind.RelativeOrAbsolute));
+                     NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LoginAndRegisterPage.xaml", UriKind.RelativeOrAbsolute));
                 }
                 else
                 {
@@ -395,7 +395,7 @@ namespace ElviRix.Silverlight
                         break;
 
                     case "GAME CENTER":
-                        NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LobbyPage.xaml", UriKind.RelativeOrAbsolute));
+                        NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/LobbyPage.xaml", UriKind.RelativeOrAbsolute));
                         break;
 
                     case "LEADERBOARDS":
@@ -412,7 +412,7 @@ namespace ElviRix.Silverlight
                             {
                                 // The static Profile must be set before navigating so that
                                 // LeaderboardPage knows which board to show.
-                                LeaderboardPage.Profile = NorroNexGameManager.CurrentSession.LeaderboardProfiles[0];
+                                Forms.LeaderboardPage._Profile = NorroNexGameManager.CurrentSession.LeaderboardProfiles[0];
                                 NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LeaderboardPage.xaml", UriKind.RelativeOrAbsolute));
                             }
                         }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Threading;
 using cocos2d;
 using ElviRix.Features;
 using fish;
@@ -28,8 +29,20 @@ namespace ElviRix.Tests
             return games;
         }
 
-        /// <summary>Moves every fish but one away and that one into the net.</summary>
-        static void OnlyInTheNet(Games games, string fish)
+        /// <summary>Shows a game-over layer in the running scene's place, as a round does at its end.</summary>
+        static CCScene Show(FishGame game, CCLayer over)
+        {
+            game.Step(0.1f);
+            CCScene scene = CCScene.node();
+            scene.addChild(over, 0);
+            CCDirector.sharedDirector().replaceScene(scene);
+            game.Step(0.1f);
+            return scene;
+        }
+
+        /// <summary>Moves every fish but one away and that one into the net, casts, and runs the
+        /// round until the cast is over.</summary>
+        static void Catch(FishGame game, Games games, string fish)
         {
             foreach (string name in Enumerable.Range(1, 12).Select(i => "fish" + i).Append("wugui"))
             {
@@ -37,6 +50,13 @@ namespace ElviRix.Tests
             }
             CCPoint net = Field<CCSprite>(games, "net").position;
             Field<CCSprite>(games, fish).position = new CCPoint(net.x, net.y);
+            game.Flick(games);
+            game.StepUntil(() => !games.gameSuspended);
+        }
+
+        static string Label(object layer, string name)
+        {
+            return Field<CCLabelBMFont>(layer, name).m_sString;
         }
 
         [Fact]
@@ -46,7 +66,7 @@ namespace ElviRix.Tests
             {
                 Assert.IsType<MainMenu>(Layer);
                 Games games = Play(game);
-                Assert.Equal("5", Field<CCLabelBMFont>(games, "lifeLabel").m_sString);
+                Assert.Equal("5", Label(games, "lifeLabel"));
                 Assert.False(games.gameSuspended);
             }
         }
@@ -57,18 +77,14 @@ namespace ElviRix.Tests
             using (FishGame game = FishGame.Start())
             {
                 Games games = Play(game);
-                OnlyInTheNet(games, "fish5");
-                game.Flick(games);
-                game.StepUntil(() => !games.gameSuspended);
-                Assert.Equal("100", Field<CCLabelBMFont>(games, "scoreLabel").m_sString);
-                Assert.Equal("5", Field<CCLabelBMFont>(games, "lifeLabel").m_sString);
+                Catch(game, games, "fish5");
+                Assert.Equal("100", Label(games, "scoreLabel"));
+                Assert.Equal("5", Label(games, "lifeLabel"));
 
-                OnlyInTheNet(games, "fish2");
-                game.Flick(games);
-                game.StepUntil(() => !games.gameSuspended);
+                Catch(game, games, "fish2");
                 // 300 for the blue fish and 50 for the second catch in a row; it also enhances the net.
-                Assert.Equal("450", Field<CCLabelBMFont>(games, "scoreLabel").m_sString);
-                Assert.Equal("5", Field<CCLabelBMFont>(games, "lifeLabel").m_sString);
+                Assert.Equal("450", Label(games, "scoreLabel"));
+                Assert.Equal("5", Label(games, "lifeLabel"));
                 Assert.True(games.isNetEn);
             }
         }
@@ -81,11 +97,16 @@ namespace ElviRix.Tests
                 Games games = Play(game);
                 game.StepUntil(() => Field<CCSprite>(games, "net_broken1").visible);
                 game.StepUntil(() => Field<CCSprite>(games, "broken").visible);
-                game.StepUntil(() => Field<CCLabelBMFont>(games, "lifeLabel").m_sString == "4");
+                game.StepUntil(() => Label(games, "lifeLabel") == "4");
                 game.StepUntil(() => Layer is GameOver);
                 Assert.Equal(0, Field<int>(Layer, "currentScore"));
-                // The sensor thread waits on the replaced round's clock, which no longer runs: let it go.
-                SetField(games, "timer_num", 30f);
+                // The sensor thread waits, showing the broken net, on the clock of the replaced
+                // round, which no longer runs: let it go.
+                Assert.True(SpinWait.SpinUntil(() =>
+                {
+                    SetField(games, "timer_num", 30f);
+                    return !Field<CCSprite>(games, "broken").visible;
+                }, 5000));
             }
         }
 
@@ -95,9 +116,7 @@ namespace ElviRix.Tests
             using (FishGame game = FishGame.Start())
             {
                 Games games = Play(game);
-                OnlyInTheNet(games, "fish5");
-                game.Flick(games);
-                game.StepUntil(() => !games.gameSuspended);
+                Catch(game, games, "fish5");
 
                 game.Tap(80, 100);
                 Assert.True(games.gameSuspended);
@@ -114,8 +133,8 @@ namespace ElviRix.Tests
                 game.Tap(80, 100);
                 game.Tap(240, 100);
                 Assert.False(games.gameSuspended);
-                Assert.Equal("0", Field<CCLabelBMFont>(games, "scoreLabel").m_sString);
-                Assert.Equal("5", Field<CCLabelBMFont>(games, "lifeLabel").m_sString);
+                Assert.Equal("0", Label(games, "scoreLabel"));
+                Assert.Equal("5", Label(games, "lifeLabel"));
             }
         }
 
@@ -136,9 +155,9 @@ namespace ElviRix.Tests
                 Assert.True(Field<CCSprite>(crazy, "num_1").visible);
                 game.Step(0.5f, 2);
                 Assert.False(crazy.gameSuspended);
-                Assert.Equal("60", Field<CCLabelBMFont>(crazy, "counter_str").m_sString);
+                Assert.Equal("60", Label(crazy, "counter_str"));
                 game.Step(0.5f, 40);
-                Assert.Equal("40", Field<CCLabelBMFont>(crazy, "counter_str").m_sString);
+                Assert.Equal("40", Label(crazy, "counter_str"));
                 game.StepUntil(() => Layer is GameCrazyOver);
                 Assert.Equal(0, Field<int>(Layer, "currentScore"));
             }
@@ -190,13 +209,9 @@ namespace ElviRix.Tests
                 GameSession session = Game1.manager.CurrentSession;
                 AsyncEventArgs opened = GameServerFixture.Await(h => { session.CreateSessionCompleted += h; session.Open(); });
                 Assert.True(opened.Result.ReturnValue, opened.Result.ErrorMessage);
-                game.Step(0.1f);
                 GameOver over = new GameOver();
                 over.initWithScore(1234);
-                CCScene scene = CCScene.node();
-                scene.addChild(over, 0);
-                CCDirector.sharedDirector().replaceScene(scene);
-                game.Step(0.1f);
+                Show(game, over);
                 try
                 {
                     Console.SetOut(shown);
@@ -219,18 +234,14 @@ namespace ElviRix.Tests
         {
             using (FishGame game = FishGame.Start())
             {
-                game.Step(0.1f);
                 GameCrazyOver over = new GameCrazyOver();
                 over.initWithScore(10);
-                CCScene scene = CCScene.node();
-                scene.addChild(over, 0);
-                CCDirector.sharedDirector().replaceScene(scene);
-                game.Step(0.1f);
+                CCScene scene = Show(game, over);
 
                 game.Tap(380, 60);
                 Assert.False(scene.visible);
                 Assert.NotNull(Game1.manager.ActiveForm);
-                Game1.manager.ActiveForm.Close();
+                GameThread.Invoke(() => Game1.manager.ActiveForm.Close());
                 game.StepUntil(() => scene.visible, 0.1f);
             }
         }

@@ -12,7 +12,8 @@ using Xunit;
 
 namespace ElviRix.Tests
 {
-    public class ControlsTests : IClassFixture<FormsGame>
+    [Collection("Forms")]
+    public class ControlsTests
     {
         readonly FormsGame m_Game;
 

@@ -5,14 +5,21 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using ElviRix.Features;
 using Microsoft.Xna.Framework;
+using Xunit;
 
 namespace ElviRix.Tests
 {
     /// <summary>
-    /// A MonoGame game with the SDK's NorroNexFormManager, as a game joins the forms, drawn at
-    /// 800x480 (needs a display: Xvfb). OpenGL belongs to the thread that made it, so the game
-    /// lives on a thread of its own and tests hand it work through Invoke.
+    /// One MonoGame game for the whole run (the forms' content manager is static), with the SDK's
+    /// NorroNexFormManager on a session opened on the game-server stand-in, as a game joins the
+    /// forms, drawn at 800x480 (needs a display: Xvfb). OpenGL belongs to the thread that made
+    /// it, so the game lives on a thread of its own and tests hand it work through Invoke.
     /// </summary>
+    [CollectionDefinition("Forms")]
+    public class FormsCollection : ICollectionFixture<FormsGame>
+    {
+    }
+
     public sealed class FormsGame : IDisposable
     {
         readonly BlockingCollection<Action> m_Work = new BlockingCollection<Action>();
@@ -27,18 +34,21 @@ namespace ElviRix.Tests
                     action();
                 }
             }) { IsBackground = true }.Start();
+            Server = new GameServerFixture();
             Invoke(() =>
             {
                 m_Game = new Game();
                 new GraphicsDeviceManager(m_Game) { PreferredBackBufferWidth = 800, PreferredBackBufferHeight = 480 };
                 m_Game.IsFixedTimeStep = false;
-                Manager = new NorroNexFormManager(m_Game, NorroNexGameManager.CreateSession("FORMS_SECRET"));
+                Manager = new NorroNexFormManager(m_Game, GameServerFixture.OpenSession());
                 m_Game.Components.Add(Manager);
                 m_Game.RunOneFrame();
             });
         }
 
         public NorroNexFormManager Manager { get; private set; }
+
+        public GameServerFixture Server { get; private set; }
 
         /// <summary>Runs the action on the game's thread and waits for it.</summary>
         public void Invoke(Action action)
@@ -79,6 +89,7 @@ namespace ElviRix.Tests
         {
             Invoke(() => m_Game.Dispose());
             m_Work.CompleteAdding();
+            Server.Dispose();
         }
     }
 }

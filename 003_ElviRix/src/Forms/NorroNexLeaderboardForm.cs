@@ -223,7 +223,7 @@ namespace ElviRix.Forms
             {
                 // An empty profile is passed because local scores are read without a leaderboard
                 // profile.
-                leaderboard = new Leaderboard(FormManager.CurrentSession,"");
+                leaderboard = new Leaderboard(FormManager.CurrentSession, LeaderboardProfile.Create("", LeaderboardType.Int));
                 leaderboard.GetLocalScoresCompleted += new AsyncEventHandler(leaderboard_GetLocalScoresCompleted);
                 leaderboard.GetLocalScores();
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.IO;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using ElviRix.Features;
@@ -34,6 +35,8 @@ namespace ElviRix.Tests
                     action();
                 }
             }) { IsBackground = true }.Start();
+            // Nobody answers the Guide's dialogs unless a test types: they are backed out of.
+            Console.SetIn(new StringReader(""));
             Server = new GameServerFixture();
             Invoke(() =>
             {

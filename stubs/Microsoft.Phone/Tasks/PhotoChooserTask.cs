@@ -1,10 +1,9 @@
 // Stand-in for the phone platform's Microsoft.Phone.Tasks.PhotoChooserTask and PhotoResult: where the
 // phone shows its picture library, this asks on the console for the path of an image file and reads
-// it from standard input on another thread; Completed then hands on the file's bytes, or no photo
-// when the user gives none or the file cannot be read.
+// it from standard input; the game waits meanwhile, as the phone suspends it under its library, and
+// Completed then hands on the file's bytes, or no photo when the user gives none or no such file.
 using System;
 using System.IO;
-using System.Threading.Tasks;
 
 namespace Microsoft.Phone.Tasks
 {
@@ -33,19 +32,16 @@ namespace Microsoft.Phone.Tasks
         {
             Console.WriteLine("[Photo chooser] type the path of a picture (" + PixelWidth + "x" + PixelHeight
                 + (ShowCamera ? ", camera offered" : "") + "), or an empty line to go back:");
-            Task.Run(() =>
+            Stream photo = null;
+            string path = Console.ReadLine();
+            if (!String.IsNullOrEmpty(path) && File.Exists(path))
             {
-                Stream photo = null;
-                string path = Console.ReadLine();
-                if (!String.IsNullOrEmpty(path) && File.Exists(path))
-                {
-                    photo = new MemoryStream(File.ReadAllBytes(path));
-                }
-                if (Completed != null)
-                {
-                    Completed(this, new PhotoResult(photo));
-                }
-            });
+                photo = new MemoryStream(File.ReadAllBytes(path));
+            }
+            if (Completed != null)
+            {
+                Completed(this, new PhotoResult(photo));
+            }
         }
     }
 }

@@ -9,7 +9,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Controls;
 using ElviRix.Features;
-using ElviRix.Silverlight.BackgroundManage;
 using ElviRix.Silverlight.Controls;
 using ElviRix.Silverlight.LanguageResources;
 using ElviRix.Silverlight.Utility;
@@ -104,6 +103,9 @@ namespace ElviRix.Silverlight.Forms
         #endregion
 
         #region 对话
+        private const int PAGE_SIZE = 30;
+        private const int MAXSIZE = 999;
+
         /// <summary>
         /// 是否从发送短信页面进入
         /// </summary>
@@ -329,7 +331,7 @@ namespace ElviRix.Silverlight.Forms
                         // what gets shown.
                         message.Text = _ChatBox.Text;
                         message.DateTime = DateTime.Now;
-                        message.Type = MessageType.Sent;
+                        message.Type = MessageType.Send;
                         _Messages.Add(message);
 
                         _MessagesListBox.ScrollTo(_Messages.Count - 1);

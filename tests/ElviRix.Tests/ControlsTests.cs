@@ -20,6 +20,7 @@ namespace ElviRix.Tests
         public ControlsTests(FormsGame game)
         {
             m_Game = game;
+            m_Game.CloseForms();
         }
 
         class PlainForm : NorroNexForm

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using ElviRix.Features;
+using ElviRix.Forms;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -71,6 +74,14 @@ namespace ElviRix.Tests
             {
                 error.Throw();
             }
+        }
+
+        /// <summary>Closes every open form, so that a test starts with the game playing.</summary>
+        public void CloseForms()
+        {
+            List<NorroNexForm> forms = (List<NorroNexForm>)typeof(NorroNexFormManager).GetField("m_Forms", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Manager);
+            Invoke(() => forms.ForEach(f => f.Close()));
+            RunUntil(() => Manager.ActiveForm == null);
         }
 
         /// <summary>Runs frames until the condition, read on the game's thread, holds.</summary>

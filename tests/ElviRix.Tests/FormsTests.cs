@@ -29,9 +29,7 @@ namespace ElviRix.Tests
         {
             m_Game = game;
             Environment.SetEnvironmentVariable("ELVIRIX_SERVER", game.Server.Server.Address);
-            List<NorroNexForm> forms = Field<List<NorroNexForm>>(Manager, "m_Forms");
-            m_Game.Invoke(() => forms.ForEach(f => f.Close()));
-            m_Game.RunUntil(() => Manager.ActiveForm == null);
+            m_Game.CloseForms();
         }
 
         NorroNexFormManager Manager => m_Game.Manager;
@@ -194,6 +192,9 @@ namespace ElviRix.Tests
             Submit(Session, Classic, 300);
             MyPlayer me = Register("max");
             Submit(Session, Classic, 200);
+            Follow(me, friend);
+            Follow(friend, me);
+            Session.CurrentPlayer = me;
 
             NorroNexLeaderboardSelectionForm selection = Open<NorroNexLeaderboardSelectionForm>(() => NorroNexFormFactory.Factory.ShowForm("Leaderboard"));
             NorroNexListView<LeaderboardProfile> boards = Field<NorroNexListView<LeaderboardProfile>>(selection, "m_ListView");
@@ -203,13 +204,12 @@ namespace ElviRix.Tests
             NorroNexLeaderboardForm form = (NorroNexLeaderboardForm)Manager.ActiveForm;
             NorroNexListView<Score> list = Field<NorroNexListView<Score>>(form, "m_ListView");
             NorroNexPivot pivot = Field<NorroNexPivot>(form, "m_Pivot");
-            m_Game.RunUntil(() => list.Items.Count == 2);
-            Assert.Equal(new[] { "300", "200" }, list.Items.Select(s => s.Value.ToString()));
-
-            foreach (int page in new[] { 1, 2 })
+            // Global, daily, weekly and the friends' scores, the best first.
+            foreach (int page in new[] { 0, 1, 2, 3 })
             {
                 m_Game.Invoke(() => pivot.FoucsIndex = page);
-                m_Game.RunUntil(() => list.Items.Count == 2);
+                m_Game.RunUntil(() => list.Items.Any(s => s.Account == me.AccountName) && list.Items.Any(s => s.Account == friend.AccountName));
+                Assert.True(list.Items.FindIndex(s => s.Account == friend.AccountName) < list.Items.FindIndex(s => s.Account == me.AccountName));
             }
             m_Game.Invoke(() => pivot.FoucsIndex = 4);
             m_Game.RunUntil(() => list.Items.Count == 1);
@@ -275,6 +275,204 @@ namespace ElviRix.Tests
             m_Game.RunUntil(() => list.Items.Count == 1);
             Assert.Equal("Classic", list.Items[0].LeaderboardName);
             Assert.Equal("42", list.Items[0].Value.ToString());
+        }
+        void Anonymous()
+        {
+            MyPlayer player = Session.CurrentPlayer;
+            if (!player.IsAnonymous)
+            {
+                Assert.True(Await(h => { player.LogoffCompleted += h; player.Logoff(); }).Result.ReturnValue);
+            }
+        }
+
+        static void Follow(MyPlayer follower, Player followed)
+        {
+            Assert.True(Await(h => { follower.AddFollowCompleted += h; follower.AddFollow(followed); }).Result.ReturnValue);
+        }
+
+        [Fact]
+        public void Startup_offers_the_anonymous_player_to_log_on_and_its_button_opens_the_logon_form()
+        {
+            Anonymous();
+            NorroNexStartupForm form = Open<NorroNexStartupForm>(() => NorroNexFormFactory.Factory.ShowForm("Startup"));
+            NorroNexButton logon = Field<NorroNexButton>(form, "m_ButtonLogon");
+            m_Game.RunUntil(() => logon.Text == Strings.LoginButton);
+            Tap(logon);
+            m_Game.RunUntil(() => Manager.ActiveForm is NorroNexLogonForm);
+        }
+
+        [Fact]
+        public void Lobby_pages_show_the_lobby_the_players_centre_and_friends()
+        {
+            MyPlayer friend = Register("amy");
+            MyPlayer me = Register("bob");
+            Follow(me, friend);
+            Follow(friend, me);
+            Session.CurrentPlayer = me;
+
+            NorroNexLobbyForm lobby = Open<NorroNexLobbyForm>(() => NorroNexFormFactory.Factory.ShowForm("Lobby"));
+            Assert.True(Field<NorroNexButton>(lobby, "m_ButtonLeaderboards").Visible);
+            Tap(Field<NorroNexButton>(lobby, "m_ButtonOnlinePlayer"));
+            NorroNexOnlinePlayerForm online = Open<NorroNexOnlinePlayerForm>(() => { });
+            NorroNexListView<OnlinePlayer> players = Field<NorroNexListView<OnlinePlayer>>(online, "m_ListView");
+            m_Game.RunUntil(() => players.Items.Count > 0);
+
+            NorroNexLobbyForm centre = Open<NorroNexLobbyForm>(() => NorroNexFormFactory.Factory.ShowForm("MyCenter"));
+            NorroNexLabel followers = Field<NorroNexLabel>(centre, "m_LabelFollowersCount");
+            m_Game.RunUntil(() => followers.Text == "1" && followers.Visible);
+            Assert.Equal(me.Title, Field<NorroNexButton>(centre, "m_ButtonTitle").Text);
+
+            NorroNexLobbyForm friends = Open<NorroNexLobbyForm>(() => NorroNexFormFactory.Factory.ShowForm("FirendsList"));
+            NorroNexListView<Player> list = Field<NorroNexListView<Player>>(friends, "m_FriendsListView");
+            m_Game.RunUntil(() => list.Items.Count == 1);
+            Assert.Equal(friend.ID, list.Items[0].ID);
+        }
+
+        [Fact]
+        public void Player_profile_follows_the_player_shown()
+        {
+            MyPlayer other = Register("cat");
+            Register("dov");
+            NorroNexPlayerProfileForm form = Open<NorroNexPlayerProfileForm>(() => new NorroNexPlayerProfileForm(Manager) { Player = new OnlinePlayer(other.ID, other.AccountName) }.Show());
+            NorroNexButton follow = Field<NorroNexButton>(form, "m_ButtonFriend");
+            m_Game.RunUntil(() => follow.Visible);
+            Tap(follow);
+            m_Game.RunUntil(() => Field<NorroNexLabel>(form, "m_LabelFriend").Visible && !follow.Visible);
+            Player shown = form.Player;
+            AsyncEventArgs e = Await(h => { Session.CurrentPlayer.ShowFollowCompleted += h; Session.CurrentPlayer.ShowFollow(shown); });
+            Assert.Equal(FollowState.FollowPlayer, ((Player)e.Result.Tag).FollowState);
+        }
+
+        [Fact]
+        public void Announcements_list_the_games_and_everyones_and_the_profile_shows_one()
+        {
+            NorroNexAnnouncementForm form = Open<NorroNexAnnouncementForm>(() => NorroNexFormFactory.Factory.ShowForm("Announcement"));
+            NorroNexListView<AnnouncementItem> list = Field<NorroNexListView<AnnouncementItem>>(form, "m_ListView");
+            m_Game.RunUntil(() => list.Items.Count == 2);
+            Assert.Contains(list.Items, a => a.Title == "Welcome");
+
+            Choose(list, a => a.Title == "Crazy mode");
+            NorroNexAnnouncementProfileForm profile = (NorroNexAnnouncementProfileForm)Manager.ActiveForm;
+            m_Game.RunUntil(() => Field<NorroNexLabel>(profile, "m_LabelDescription").Text == "The fish swim twice as fast in crazy mode.");
+        }
+
+        [Fact]
+        public void My_games_list_the_played_games_and_the_game_profile_shows_the_chosen_one()
+        {
+            Register("eli");
+            NorroNexMyGameForm form = Open<NorroNexMyGameForm>(() => new NorroNexMyGameForm(Manager).Show());
+            NorroNexListView<MyGame> list = Field<NorroNexListView<MyGame>>(form, "m_ListView");
+            m_Game.RunUntil(() => list.Items.Count == 1);
+            Assert.Equal("Fish", list.Items[0].Name);
+
+            Choose(list, g => true);
+            NorroNexGameProfileForm profile = (NorroNexGameProfileForm)Manager.ActiveForm;
+            NorroNexLabel title = Field<NorroNexLabel>(profile, "m_LabelTitle");
+            m_Game.RunUntil(() => title.Text == "Fish");
+        }
+
+        [Fact]
+        public void My_achievements_show_the_recent_ones_and_each_games_count()
+        {
+            MyPlayer me = Register("fox");
+            Achievement achievement = new Achievement(Session, "FIRST_GAME");
+            Assert.True(Await(h => { achievement.AwardCompleted += h; achievement.Award(); }).Result.ReturnValue);
+
+            NorroNexMyAchievementsForm form = Open<NorroNexMyAchievementsForm>(() => new NorroNexMyAchievementsForm(Manager) { MyPlayer = me }.Show());
+            NorroNexListView<GameAchievement> games = Field<NorroNexListView<GameAchievement>>(form, "m_ListView");
+            m_Game.RunUntil(() => games.Items.Count == 1);
+            Assert.Equal(new[] { "Fish", "1", "2" }, new[] { games.Items[0].GameName, games.Items[0].AwardCount.ToString(), games.Items[0].TotalCount.ToString() });
+            Assert.Equal("10", Field<NorroNexLabel[]>(form, "m_LabelList")[0].Text);
+
+            Choose(games, g => true);
+            NorroNexAchievementsForm achievements = (NorroNexAchievementsForm)Manager.ActiveForm;
+            NorroNexListView<Achievement> list = Field<NorroNexListView<Achievement>>(achievements, "m_ListView");
+            m_Game.RunUntil(() => list.Items.Count > 0);
+            Assert.Contains(list.Items, a => a.ID == "FIRST_GAME");
+        }
+
+        [Fact]
+        public void Promoted_games_list_the_games_of_the_chosen_kind()
+        {
+            NorroNexPromoteGamesForm form = Open<NorroNexPromoteGamesForm>(() => NorroNexFormFactory.Factory.ShowForm("ElviRixGames"));
+            NorroNexListView<MyGame> list = Field<NorroNexListView<MyGame>>(form, "m_ListView");
+            m_Game.RunUntil(() => list.Text == AppResources.NoItems);
+            m_Game.Invoke(() => Field<NorroNexPivot>(form, "m_Pivot").FoucsIndex = 1);
+            m_Game.RunUntil(() => list.Items.Count == 2);
+            Assert.Equal(new[] { "Fish", "Memory Cards" }, list.Items.Select(g => g.Name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void About_shows_the_games_profile_and_offers_the_store_while_on_trial()
+        {
+            NorroNexAboutForm form = Open<NorroNexAboutForm>(() => new NorroNexAboutForm(Manager).Show());
+            NorroNexLabel title = Field<NorroNexLabel>(form, "m_LabelTitle");
+            m_Game.RunUntil(() => title.Text == "Fish");
+            Assert.Equal("Author: Fish Studio", Field<NorroNexLabel>(form, "m_LabelAuthor").Text);
+            Assert.True(Field<NorroNexButton>(form, "m_ButtonMarketplace").Visible);
+        }
+
+        [Fact]
+        public void Social_sign_in_goes_through_the_browser_and_the_manager_restores_its_form_after_deactivation()
+        {
+            Anonymous();
+            TextWriter output = Console.Out;
+            StringWriter shown = new StringWriter();
+            Console.SetOut(shown);
+            try
+            {
+                NorroNexLogonForm logon = Open<NorroNexLogonForm>(() => NorroNexFormFactory.Factory.ShowLogon(LogonFormCategory.Social));
+                NorroNexListView<SNSProvider> providers = Field<NorroNexListView<SNSProvider>>(logon, "m_ListView");
+                m_Game.RunUntil(() => providers.Items.Count == 1);
+                Choose(providers, p => p.Name == "Microblog");
+                m_Game.RunUntil(() => Manager.ActiveForm.GetType().Name == "NorroNexSocialConnectForm" && shown.ToString().Contains("[Web browser]"));
+                m_Game.Invoke(() => Manager.Deactivated());
+
+                string address = shown.ToString().Split('\n').First(l => l.StartsWith("[Web browser]")).Substring("[Web browser] opens ".Length).Trim();
+                using (System.Net.Http.HttpClient browser = new System.Net.Http.HttpClient())
+                {
+                    Assert.Contains("Success", browser.GetStringAsync(address).Result);
+                }
+                // The phone ends the process; it comes back with no form.
+                m_Game.CloseForms();
+
+                m_Game.Invoke(() => Manager.Activated(new Microsoft.Phone.Shell.ActivatedEventArgs(false)));
+                m_Game.RunUntil(() => Manager.ActiveForm != null && Manager.ActiveForm.GetType().Name == "NorroNexSocialConnectForm"
+                    && Session.CurrentPlayer.Title == "Microblog player");
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+        }
+        [Fact]
+        public void Logon_centre_changes_the_photo_to_the_picture_chosen_and_cropped()
+        {
+            MyPlayer me = Register("gus");
+            string picture = Path.Combine(Path.GetTempPath(), "photo-" + Guid.NewGuid().ToString("N") + ".png");
+            m_Game.Invoke(() =>
+            {
+                Microsoft.Xna.Framework.Graphics.Texture2D texture = new Microsoft.Xna.Framework.Graphics.Texture2D(Manager.GraphicsDevice, 120, 160);
+                texture.SetData(Enumerable.Repeat(Microsoft.Xna.Framework.Color.Orange, 120 * 160).ToArray());
+                using (FileStream file = File.Create(picture))
+                {
+                    texture.SaveAsPng(file, 120, 160);
+                }
+            });
+            NorroNexLogonCenterForm centre = Open<NorroNexLogonCenterForm>(() => new NorroNexLogonCenterForm(Manager).Show());
+            Console.SetIn(new StringReader(picture + "\n"));
+            Tap(Field<NorroNexButton>(centre, "m_ButtonChangePhoto"));
+            NorroNexPictureSelectionForm selection = Open<NorroNexPictureSelectionForm>(() => { });
+            Assert.Equal(LogonCenterStates.SelectionPicture, centre.LogonCenterStates);
+            NorroNexButton ok = Field<NorroNexButton>(selection, "m_ButtonOK");
+            Tap(ok);
+            Tap(ok);
+            m_Game.RunUntil(() => Manager.ActiveForm == centre && centre.LogonCenterStates == LogonCenterStates.Normal && !string.IsNullOrEmpty(me.PhotoUrl));
+            using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
+            {
+                byte[] served = client.GetByteArrayAsync(me.PhotoUrl).Result;
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, served.Take(2));
+            }
         }
     }
 }

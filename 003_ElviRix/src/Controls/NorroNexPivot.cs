@@ -349,7 +349,9 @@ namespace ElviRix.Controls
         private void SetFlipPageAnimation(bool bLeftDirection)
         {
             // Every flip animates leftward or rightward by the focused item's width, ending at the
-            // strip's left edge.
+            // strip's left edge. A page chosen before LoadContent has nothing to animate yet.
+            if (m_Animation == null)
+                return;
             m_Animation.Type = AnimationType.Horizontal;
             
             if (bLeftDirection)

@@ -170,10 +170,9 @@ namespace ElviRix.Forms
             // CurrentSession is assumed non-null and to be an XGame; otherwise this cast throws.
             if (((XGame)FormManager.CurrentSession).Profile == null)
             {
-                // Completion of GetProfile is reported through the GetOnlinePlayersCompleted
-                // event; the handler is never removed, so each Initialize without a cached profile
-                // adds another subscription.
-                FormManager.CurrentSession.GetOnlinePlayersCompleted += new AsyncEventHandler(CurrentSession_GetOnlinePlayersCompleted);
+                // The handler is never removed, so each Initialize without a cached profile adds
+                // another subscription.
+                FormManager.CurrentSession.GameGetProfileCompleted += new AsyncEventHandler(CurrentSession_GetOnlinePlayersCompleted);
                 ((XGame)FormManager.CurrentSession).GetProfile();
             }
             else

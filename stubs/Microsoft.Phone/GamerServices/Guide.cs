@@ -28,6 +28,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static IAsyncResult BeginShowMessageBox(string title, string text, IEnumerable<string> buttons,
             int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
         {
+            IsVisible = true;
             List<string> list = new List<string>(buttons);
             Console.WriteLine("[Message box] " + title + ": " + text);
             for (int i = 0; i < list.Count; i++)
@@ -56,6 +57,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description,
             string defaultText, AsyncCallback callback, object state, bool usePasswordMode)
         {
+            IsVisible = true;
             Console.WriteLine("[Keyboard] " + title + ": " + description + (usePasswordMode ? " (password)" : ""));
             Console.WriteLine("Type the text (now \"" + (usePasswordMode ? "" : defaultText) + "\"):");
             return Show<string>(Console.ReadLine, callback, state);
@@ -68,7 +70,6 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         static Task<T> Show<T>(Func<T> answer, AsyncCallback callback, object state)
         {
-            IsVisible = true;
             Task<T> task = Task.Factory.StartNew(s => answer(), state);
             task.ContinueWith(t =>
             {

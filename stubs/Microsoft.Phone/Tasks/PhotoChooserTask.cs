@@ -1,9 +1,12 @@
 // Stand-in for the phone platform's Microsoft.Phone.Tasks.PhotoChooserTask and PhotoResult: where the
 // phone shows its picture library, this asks on the console for the path of an image file and reads
-// it from standard input; the game waits meanwhile, as the phone suspends it under its library, and
-// Completed then hands on the file's bytes, or no photo when the user gives none or no such file.
+// it from standard input; the game waits meanwhile, as the phone suspends it under its library. As on
+// the phone, Completed comes when the game runs again, in its next update, on its thread: it hands on
+// the file's bytes, or no photo when the user gives none or no such file.
 using System;
 using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework;
 
 namespace Microsoft.Phone.Tasks
 {
@@ -38,9 +41,41 @@ namespace Microsoft.Phone.Tasks
             {
                 photo = new MemoryStream(File.ReadAllBytes(path));
             }
+            // MonoGame keeps the running game to itself; without one, Completed comes at once.
+            Game game = (Game)typeof(Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            if (game == null)
+            {
+                OnCompleted(photo);
+            }
+            else
+            {
+                game.Components.Add(new Resume(game, () => OnCompleted(photo)));
+            }
+        }
+
+        void OnCompleted(Stream photo)
+        {
             if (Completed != null)
             {
                 Completed(this, new PhotoResult(photo));
+            }
+        }
+
+        /// <summary>Runs an action in the game's next update, once.</summary>
+        class Resume : GameComponent
+        {
+            readonly Action m_Action;
+
+            public Resume(Game game, Action action)
+                : base(game)
+            {
+                m_Action = action;
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                Game.Components.Remove(this);
+                m_Action();
             }
         }
     }

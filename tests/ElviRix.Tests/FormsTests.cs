@@ -88,10 +88,17 @@ namespace ElviRix.Tests
             m_Game.Invoke(() => NorroNexFormFactory.Factory.ShowForm(name));
         }
 
-        /// <summary>A new account, logged on as the session's current player.</summary>
+        static readonly List<MyPlayer> s_Players = new List<MyPlayer>();
+
+        /// <summary>
+        /// A new account, logged on as the session's current player. The players of earlier tests
+        /// leave: an answer that comes late for one of them no longer makes it current.
+        /// </summary>
         MyPlayer Register(string title)
         {
+            s_Players.ForEach(p => p.FeatureStates = FeatureStates.Start);
             MyPlayer player = new MyPlayer(Session);
+            s_Players.Add(player);
             SessionTests.Register(player, title + Guid.NewGuid().ToString("N").Substring(0, 8));
             Assert.Same(player, Session.CurrentPlayer);
             return player;
@@ -332,10 +339,13 @@ namespace ElviRix.Tests
         public void Player_profile_follows_the_player_shown()
         {
             MyPlayer other = Register("cat");
-            Register("dov");
+            MyPlayer me = Register("dov");
+            bool shownFollow = false;
+            me.ShowFollowCompleted += (sender, e) => shownFollow = true;
             NorroNexPlayerProfileForm form = Open<NorroNexPlayerProfileForm>(() => new NorroNexPlayerProfileForm(Manager) { Player = new OnlinePlayer(other.ID, other.AccountName) }.Show());
             NorroNexButton follow = Field<NorroNexButton>(form, "m_ButtonFriend");
-            m_Game.RunUntil(() => follow.Visible);
+            // The form's own questions (profile, follow state) are answered before the tap.
+            m_Game.RunUntil(() => shownFollow && form.Player.Profile != null && follow.Visible);
             Tap(follow);
             m_Game.RunUntil(() => Field<NorroNexLabel>(form, "m_LabelFriend").Visible && !follow.Visible);
             Player shown = form.Player;

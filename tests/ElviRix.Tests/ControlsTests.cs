@@ -12,13 +12,15 @@ using Xunit;
 
 namespace ElviRix.Tests
 {
-    public class ControlsTests : IClassFixture<FormsGame>
+    [Collection("Forms")]
+    public class ControlsTests
     {
         readonly FormsGame m_Game;
 
         public ControlsTests(FormsGame game)
         {
             m_Game = game;
+            m_Game.CloseForms();
         }
 
         class PlainForm : NorroNexForm

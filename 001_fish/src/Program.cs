@@ -3,7 +3,9 @@ using Microsoft.Xna.Framework.Input.Touch;
 namespace fish
 {
     /// <summary>
-    /// Starts the game; on the desktop the mouse stands in for the touch screen.
+    /// Starts the game; on the desktop the mouse stands in for the touch screen. As on the phone,
+    /// the process ends with the game, which is not disposed first: the sensor thread may still be
+    /// in the game's handlers.
     /// </summary>
     static class Program
     {

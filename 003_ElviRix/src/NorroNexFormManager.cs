@@ -551,16 +551,8 @@ namespace ElviRix
         [Obsolete("suggest use NorroNexGameManger to Create game session, don't use NorroNexFormManger OpenSession method")]
         public void OpenSession()
         {
-            // A fresh launch only creates the session; after resuming from suspension the session
-            // is also opened and its completion is handled here.
-            if (Microsoft.Phone.Shell.PhoneApplicationService.Current.StartupMode == Microsoft.Phone.Shell.StartupMode.Launch)
-            {
-                if (NorroNexGameManager.CurrentSession == null)
-                {
-                    this.CurrentSession = NorroNexGameManager.CreateSession(this.SecretKey);
-                }
-            }
-            else
+            // On a fresh launch as after resuming from suspension the session is created, opened
+            // and its completion is handled here.
             {
                 if (NorroNexGameManager.CurrentSession == null)
                 {

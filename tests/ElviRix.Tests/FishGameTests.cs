@@ -205,10 +205,8 @@ namespace ElviRix.Tests
             StringWriter shown = new StringWriter();
             using (FishGame game = FishGame.Start())
             {
-                // Game1 creates its session; it opens once the network answers, here at once.
-                GameSession session = Game1.manager.CurrentSession;
-                AsyncEventArgs opened = GameServerFixture.Await(h => { session.CreateSessionCompleted += h; session.Open(); });
-                Assert.True(opened.Result.ReturnValue, opened.Result.ErrorMessage);
+                // Game1 opens its session as it starts.
+                game.StepUntil(() => Game1.manager.CurrentSession.IsValid, 0.1f);
                 GameOver over = new GameOver();
                 over.initWithScore(1234);
                 Show(game, over);

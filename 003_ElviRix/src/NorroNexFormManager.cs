@@ -553,13 +553,11 @@ namespace ElviRix
         {
             // On a fresh launch as after resuming from suspension the session is created, opened
             // and its completion is handled here.
+            if (NorroNexGameManager.CurrentSession == null)
             {
-                if (NorroNexGameManager.CurrentSession == null)
-                {
-                    this.CurrentSession = NorroNexGameManager.CreateSession(this.SecretKey);
-                    this.CurrentSession.CreateSessionCompleted += new AsyncEventHandler(CurrentSession_CreateSessionCompleted);
-                    this.CurrentSession.Open();
-                }
+                this.CurrentSession = NorroNexGameManager.CreateSession(this.SecretKey);
+                this.CurrentSession.CreateSessionCompleted += new AsyncEventHandler(CurrentSession_CreateSessionCompleted);
+                this.CurrentSession.Open();
             }
         }
         /// <summary>

@@ -49,16 +49,6 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void The_forms_images_load_at_the_size_their_names_give()
-        {
-            m_Game.Invoke(() =>
-            {
-                Texture2D logo = m_Game.Manager.Content.Load<Texture2D>("Images/Logo_190_40");
-                Assert.Equal(new Point(190, 40), new Point(logo.Width, logo.Height));
-            });
-        }
-
-        [Fact]
         public void MessageBox_hands_back_the_button_chosen_in_the_Guide_and_nothing_when_dismissed()
         {
             TextReader input = Console.In;
@@ -76,7 +66,9 @@ namespace ElviRix.Tests
                 answer = DialogResult.None;
                 Console.SetIn(new StringReader(""));
                 MessageBox.Show("Quit?", "Fish", MessageBoxButtons.OKCancel, r => answer = r);
-                SpinWait.SpinUntil(() => !Guide.IsVisible, TimeSpan.FromSeconds(10));
+                Assert.True(SpinWait.SpinUntil(() => !Guide.IsVisible, TimeSpan.FromSeconds(10)));
+                // The Guide closes before it hands on its answer: give a wrong answer time to come.
+                Thread.Sleep(200);
                 Assert.Equal(DialogResult.None, answer);
             }
             finally

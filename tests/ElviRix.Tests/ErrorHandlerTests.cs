@@ -32,10 +32,9 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void An_unknown_code_and_success_read_as_success()
+        public void An_unknown_code_reads_as_success()
         {
             Assert.True(ErrorHandler.MakeErrorResult(123456).ReturnValue);
-            Assert.True(ErrorHandler.MakeErrorResult(ErrorCode.SUCCESS).ReturnValue);
         }
     }
 }

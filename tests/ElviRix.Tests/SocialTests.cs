@@ -171,14 +171,15 @@ namespace ElviRix.Tests
             GameSession session = OpenSession();
             Succeeds(Await(h => { session.GetSocialProvidersCompleted += h; session.GetSocialProviders(); }));
             SNSProvider network = session.SNSProviders.Single();
-            string token = Guid.NewGuid().ToString();
+            // As the sign-in page does: a fresh token of the session's opens the network's login.
+            session.ResetSocialLoginToken();
             using (HttpClient browser = new HttpClient())
             {
-                Assert.Contains("Login:Success", browser.GetStringAsync(network.LoginUrl + "?Token=" + token).Result);
+                Assert.Contains("Login:Success", browser.GetStringAsync(network.LoginUrl + "?Token=" + session.SocialLoginToken).Result);
             }
 
             MyPlayer player = new MyPlayer(session);
-            Succeeds(Await(h => { player.SocialLoginCompleted += h; player.SocialLogin(token); }));
+            Succeeds(Await(h => { player.SocialLoginCompleted += h; player.SocialLogin(); }));
             Assert.Equal(PlayerType.Social, player.Type);
             MyStatus post = new MyStatus(player.GetSNSContract(network));
             Succeeds(Await(h => { post.UpdateStatusCompleted += h; post.UpdateStatus("Shared"); }));

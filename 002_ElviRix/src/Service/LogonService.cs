@@ -78,7 +78,7 @@ namespace ElviRix.Service
                  {
                      transport.Parameters.Add("DeviceName", deviceName);
                  }
-                 string deviceFirmwareVersion = ElviRix.NorroNexDeviceManager.GetDeviceName();
+                 string deviceFirmwareVersion = ElviRix.NorroNexDeviceManager.GetDeviceFirmwareVersion();
                  if (deviceFirmwareVersion != null && deviceFirmwareVersion.Trim() != "")
                  {
                      transport.Parameters.Add("DeviceFirmwareVersion", deviceFirmwareVersion);

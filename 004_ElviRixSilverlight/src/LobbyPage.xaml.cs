@@ -64,8 +64,7 @@ namespace ElviRix.Silverlight
             // treated as relative to the application package.
             if (NorroNexSLFormManager.BackgroundImage != null && NorroNexSLFormManager.BackgroundImage.Trim() != "")
             {
-                BitmapImage bi1 = new BitmapImage();
-                bi1.UriSource = new System.Uri(NorroNexSLFormManager.BackgroundImage, UriKind.Relative);
+                BitmapImage bi1 = new BitmapImage(new System.Uri(NorroNexSLFormManager.BackgroundImage, UriKind.Relative));
                 this.imgBrush.ImageSource = bi1;
                 this.imgBrush.Stretch = Stretch.UniformToFill;
             }

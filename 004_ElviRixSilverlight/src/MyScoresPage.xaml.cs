@@ -48,8 +48,7 @@ namespace ElviRix.Silverlight
         {
             if (NorroNexSLFormManager.BackgroundImage != null && NorroNexSLFormManager.BackgroundImage.Trim() != "")
             {
-                BitmapImage bi = new BitmapImage();
-                bi.UriSource = new Uri(NorroNexSLFormManager.BackgroundImage, UriKind.Relative);
+                BitmapImage bi = new BitmapImage(new Uri(NorroNexSLFormManager.BackgroundImage, UriKind.Relative));
                 imgBrush.ImageSource = bi;
                 // Stretch is set here because the XAML brush leaves it at its default.
                 imgBrush.Stretch = Stretch.Fill;

@@ -204,8 +204,7 @@ namespace ElviRix.Silverlight
             // A null or whitespace-only background path keeps the default background.
             if (NorroNexSLFormManager.BackgroundImage != null && NorroNexSLFormManager.BackgroundImage.Trim() != "")
             {
-                BitmapImage bi = new BitmapImage();
-                bi.UriSource = new Uri(NorroNexSLFormManager.BackgroundImage, UriKind.Relative);
+                BitmapImage bi = new BitmapImage(new Uri(NorroNexSLFormManager.BackgroundImage, UriKind.Relative));
                 imgBrush.ImageSource = bi;
             }
 
@@ -264,8 +263,7 @@ namespace ElviRix.Silverlight
                         if (NorroNexGameManager.CurrentSession.CurrentPlayer.IsAnonymous)
                         {
 
-                            BitmapImage bi = new BitmapImage();
-                            bi.UriSource = new Uri("/ElviRix.Silverlight;component/Images/UnkownUser_90.png", UriKind.Relative);
+                            BitmapImage bi = new BitmapImage(new Uri("/ElviRix.Silverlight;component/Images/UnkownUser_90.png", UriKind.Relative));
                             imagePhoto.Source = bi;
                             imagePhoto.Visibility = Visibility.Visible;
 
@@ -279,8 +277,7 @@ namespace ElviRix.Silverlight
                             // with an empty string would not load.
                             if (url == null || url.Trim() == "")
                             {
-                                BitmapImage bi = new BitmapImage();
-                                bi.UriSource = new Uri("/ElviRix.Silverlight;component/Images/DefaultUser_90.png", UriKind.Relative);
+                                BitmapImage bi = new BitmapImage(new Uri("/ElviRix.Silverlight;component/Images/DefaultUser_90.png", UriKind.Relative));
                                 imagePhoto.Source = bi;
                             }
                             else

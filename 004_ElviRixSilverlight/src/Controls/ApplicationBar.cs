@@ -73,16 +73,16 @@ namespace ElviRix.Silverlight.Controls
                 if (page != null)
                 {
                     // Reserves the bar's height at the bottom of the page's first layout child: 72
-                    // in default mode, 30 in minimized mode. The casts throw unless the page
-                    // content is a Grid whose first child is a Grid.
+                    // in default mode, 30 in minimized mode. The cast throws unless the page
+                    // content is a Grid.
                     if (this.Mode == ApplicationBarMode.Default)
                     {
-                        ((Grid)((Grid)page.Content).Children[0]).Margin =
+                        ((FrameworkElement)((Grid)page.Content).Children[0]).Margin =
                             new Thickness(0, 0, 0, 72);
                     }
                     else
                     {
-                        ((Grid)((Grid)page.Content).Children[0]).Margin =
+                        ((FrameworkElement)((Grid)page.Content).Children[0]).Margin =
                             new Thickness(0, 0, 0, 30);
                     }
                 }

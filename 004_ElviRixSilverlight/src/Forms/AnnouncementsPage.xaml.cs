@@ -38,8 +38,7 @@ namespace ElviRix.Silverlight.Forms
         {
             if (NorroNexSLFormManager.BackgroundImage != null && NorroNexSLFormManager.BackgroundImage.Trim() != "")
             {
-                System.Windows.Media.Imaging.BitmapImage Im = new System.Windows.Media.Imaging.BitmapImage();
-                Im.UriSource = new Uri(NorroNexSLFormManager.BackgroundImage, UriKind.Relative);
+                System.Windows.Media.Imaging.BitmapImage Im = new System.Windows.Media.Imaging.BitmapImage(new Uri(NorroNexSLFormManager.BackgroundImage, UriKind.Relative));
                 imgBrush.ImageSource = Im;
                 imgBrush.Stretch = System.Windows.Media.Stretch.UniformToFill;
             }

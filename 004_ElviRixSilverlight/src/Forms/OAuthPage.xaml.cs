@@ -256,8 +256,7 @@ namespace ElviRix.Silverlight.Forms
             // relative URI.
             if (NorroNexSLFormManager.BackgroundImage != null && NorroNexSLFormManager.BackgroundImage.Trim() != "")
             {
-                BitmapImage image = new BitmapImage();
-                image.UriSource = new Uri(NorroNexSLFormManager.BackgroundImage, UriKind.Relative);
+                BitmapImage image = new BitmapImage(new Uri(NorroNexSLFormManager.BackgroundImage, UriKind.Relative));
                 this.imgBrush.ImageSource = image;
             }
             // The application title is set only when the session is valid and has a profile.

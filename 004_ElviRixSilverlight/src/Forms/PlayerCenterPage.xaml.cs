@@ -44,8 +44,7 @@ namespace ElviRix.Silverlight.Forms
             // resolved as a relative URI.
             if ((NorroNexSLFormManager.BackgroundImage != null) && (NorroNexSLFormManager.BackgroundImage.Trim() != ""))
             {
-                BitmapImage b = new BitmapImage();
-                b.UriSource = new Uri(NorroNexSLFormManager.BackgroundImage, UriKind.Relative);
+                BitmapImage b = new BitmapImage(new Uri(NorroNexSLFormManager.BackgroundImage, UriKind.Relative));
                 imgBrush.ImageSource = b;
                 imgBrush.Stretch = Stretch.Fill;
             }
@@ -384,9 +383,7 @@ namespace ElviRix.Silverlight.Forms
             }
             else
             {
-                BitmapImage b = new BitmapImage();
-                
-                b.UriSource = new Uri("/ElviRix.Silverlight;component/Images/UnkownUser_90.png", UriKind.Relative);
+                BitmapImage b = new BitmapImage(new Uri("/ElviRix.Silverlight;component/Images/UnkownUser_90.png", UriKind.Relative));
 
                 this.imagePhoto.Source = b;
             }

@@ -228,7 +228,7 @@ namespace ElviRix.Silverlight.Forms
                         foreach (SNSProvider sp in NorroNexGameManager.CurrentSession.SNSProviders)
                         {
                             Uri uri = new Uri(sp.Logo, UriKind.Absolute);
-                            BitmapImage image = new BitmapImage();
+                            BitmapImage image = new BitmapImage(uri);
                             ImageCheckBox cb = new ImageCheckBox()
                             {
                                 OriginalImageSource = image,
@@ -237,7 +237,6 @@ namespace ElviRix.Silverlight.Forms
                                 Margin = new Thickness(12, 0, 10, 0),
                                 Tag = sp
                             };
-                            image.UriSource = uri;
                             cb.Checked += new RoutedEventHandler(icb_Checked);
                             SNSProviders.Children.Add(cb);
                         }
@@ -264,7 +263,7 @@ namespace ElviRix.Silverlight.Forms
                     foreach (SNSProvider sp in NorroNexGameManager.CurrentSession.SNSProviders)
                     {
                         Uri uri = new Uri(sp.Logo, UriKind.Absolute);
-                        BitmapImage image = new BitmapImage();
+                        BitmapImage image = new BitmapImage(uri);
                         ImageCheckBox cb = new ImageCheckBox()
                         {
                             OriginalImageSource = image,
@@ -273,7 +272,6 @@ namespace ElviRix.Silverlight.Forms
                             Margin = new Thickness(12, 0, 10, 0),
                             Tag = sp
                         };
-                        image.UriSource = uri;
                         cb.Checked += new RoutedEventHandler(icb_Checked);
                         SNSProviders.Children.Add(cb);
                     }

@@ -1,10 +1,10 @@
 // Stand-in for the phone's Image.ImageOpened event, which WPF's Image lacks: here an attached event
-// (Images.ImageOpened), raised on an Image once the picture its Source names has been loaded.
+// (Images.ImageOpened), raised on every Image once the picture its Source names has been loaded.
 #if WINDOWS
 using System;
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Media.Imaging;
 
 namespace Microsoft.Phone.Controls
@@ -14,17 +14,26 @@ namespace Microsoft.Phone.Controls
         public static readonly RoutedEvent ImageOpenedEvent = EventManager.RegisterRoutedEvent(
             "ImageOpened", RoutingStrategy.Direct, typeof(EventHandler<RoutedEventArgs>), typeof(Images));
 
-        public static void AddImageOpenedHandler(DependencyObject element, EventHandler<RoutedEventArgs> handler)
+        /// <summary>Follows an Image's Source; a binding holds the Image weakly.</summary>
+        static readonly DependencyProperty WatchedSourceProperty = DependencyProperty.RegisterAttached(
+            "WatchedSource", typeof(object), typeof(Images), new PropertyMetadata(null, (o, e) => Watch((Image)o)));
+
+        /// <summary>
+        /// WPF wires an ImageOpened set in XAML with AddHandler(ImageOpenedEvent, ...), past
+        /// AddImageOpenedHandler, so every Image is watched from when it is loaded, by a class
+        /// handler registered once, when ImageOpenedEvent is first used.
+        /// </summary>
+        static Images()
         {
-            Image image = (Image)element;
-            image.AddHandler(ImageOpenedEvent, handler);
-            DependencyPropertyDescriptor.FromProperty(Image.SourceProperty, typeof(Image)).AddValueChanged(image, (s, e) => Watch(image));
-            Watch(image);
+            EventManager.RegisterClassHandler(typeof(Image), FrameworkElement.LoadedEvent, new RoutedEventHandler((s, e) =>
+            {
+                BindingOperations.SetBinding((Image)s, WatchedSourceProperty, new Binding { Source = s, Path = new PropertyPath(Image.SourceProperty) });
+            }));
         }
 
-        public static void RemoveImageOpenedHandler(DependencyObject element, EventHandler<RoutedEventArgs> handler)
+        public static void AddImageOpenedHandler(DependencyObject element, EventHandler<RoutedEventArgs> handler)
         {
-            ((Image)element).RemoveHandler(ImageOpenedEvent, handler);
+            ((Image)element).AddHandler(ImageOpenedEvent, handler);
         }
 
         static void Watch(Image image)

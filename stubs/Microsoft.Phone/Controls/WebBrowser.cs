@@ -1,8 +1,12 @@
-// Stand-in for the phone platform's Microsoft.Phone.Controls.WebBrowser: there is no browser engine
-// here, so the control only keeps the address it is sent to and raises Navigating for it; pages
-// never load, and Navigated, NavigationFailed and ScriptNotify are not raised.
+// Stand-in for the phone platform's Microsoft.Phone.Controls.WebBrowser: it shows its pages in
+// WPF's own WebBrowser and raises Navigating (which may cancel) and Navigated from it,
+// NavigationFailed where that browser shows its own error page instead, and, while IsScriptEnabled,
+// ScriptNotify for each window.external.notify(value) of the page (WPF's ObjectForScripting).
 #if WINDOWS
 using System;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 
@@ -30,11 +34,42 @@ namespace Microsoft.Phone.Controls
         public string Value { get; private set; }
     }
 
-    public class WebBrowser : Control
+    public class WebBrowser : ContentControl
     {
+        readonly System.Windows.Controls.WebBrowser m_Browser = new System.Windows.Controls.WebBrowser();
+
+        public WebBrowser()
+        {
+            Content = m_Browser;
+            m_Browser.ObjectForScripting = new External(this);
+            m_Browser.Navigating += (s, e) =>
+            {
+                NavigatingEventArgs args = new NavigatingEventArgs(e.Uri);
+                if (Navigating != null)
+                    Navigating(this, args);
+                e.Cancel = args.Cancel;
+            };
+            m_Browser.Navigated += (s, e) =>
+            {
+                // The browser's error pages are its own resources (res://), shown in place of the
+                // page it could not load.
+                if (e.Uri != null && e.Uri.Scheme == "res")
+                {
+                    if (NavigationFailed != null)
+                        NavigationFailed(this, Failure(e.Uri));
+                }
+                else if (Navigated != null)
+                    Navigated(this, e);
+            };
+        }
+
         public bool IsScriptEnabled { get; set; }
 
-        public Uri Source { get; set; }
+        public Uri Source
+        {
+            get { return m_Browser.Source; }
+            set { m_Browser.Source = value; }
+        }
 
         public event EventHandler<NavigatingEventArgs> Navigating;
 
@@ -46,11 +81,37 @@ namespace Microsoft.Phone.Controls
 
         public void Navigate(Uri uri)
         {
-            NavigatingEventArgs e = new NavigatingEventArgs(uri);
-            if (Navigating != null)
-                Navigating(this, e);
-            if (!e.Cancel)
-                Source = uri;
+            m_Browser.Navigate(uri);
+        }
+
+        /// <summary>
+        /// WPF makes its NavigationFailedEventArgs only itself: its constructor is not public, so
+        /// it is called here with the address and the error in the parameters of their types.
+        /// </summary>
+        static NavigationFailedEventArgs Failure(Uri uri)
+        {
+            ConstructorInfo constructor = typeof(NavigationFailedEventArgs).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic).First();
+            Exception error = new InvalidOperationException("The page could not be loaded: " + uri);
+            return (NavigationFailedEventArgs)constructor.Invoke(constructor.GetParameters().Select(p =>
+                p.ParameterType == typeof(Uri) ? uri : p.ParameterType == typeof(Exception) ? (object)error : null).ToArray());
+        }
+
+        /// <summary>What a page's script reaches as window.external.</summary>
+        [ComVisible(true)]
+        public class External
+        {
+            readonly WebBrowser m_Owner;
+
+            internal External(WebBrowser owner)
+            {
+                m_Owner = owner;
+            }
+
+            public void notify(string value)
+            {
+                if (m_Owner.IsScriptEnabled && m_Owner.ScriptNotify != null)
+                    m_Owner.ScriptNotify(m_Owner, new NotifyEventArgs(value));
+            }
         }
     }
 }

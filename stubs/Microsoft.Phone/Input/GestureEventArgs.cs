@@ -1,7 +1,7 @@
 // Stand-in for the phone platform's touch gestures: System.Windows.Input.GestureEventArgs and the
-// Tap and DoubleTap events that the phone gives every UIElement. WPF elements have no such events,
-// so here they are attached events (Gestures.Tap, Gestures.DoubleTap), raised on an element when
-// the left mouse button, or a finger, is released over it once or for the second time in a row.
+// Tap event that the phone gives every UIElement. WPF elements have no such event, so here it is an
+// attached event (Gestures.Tap), raised on every element under the left mouse button, or a finger,
+// when it is released, however quickly it follows the last one.
 #if WINDOWS
 using System;
 using System.Windows;
@@ -32,43 +32,21 @@ namespace Microsoft.Phone.Controls
         public static readonly RoutedEvent TapEvent = EventManager.RegisterRoutedEvent(
             "Tap", RoutingStrategy.Direct, typeof(EventHandler<GestureEventArgs>), typeof(Gestures));
 
-        public static readonly RoutedEvent DoubleTapEvent = EventManager.RegisterRoutedEvent(
-            "DoubleTap", RoutingStrategy.Direct, typeof(EventHandler<GestureEventArgs>), typeof(Gestures));
-
-        static readonly DependencyProperty IsHookedProperty = DependencyProperty.RegisterAttached(
-            "IsHooked", typeof(bool), typeof(Gestures), new PropertyMetadata(false));
+        /// <summary>
+        /// WPF wires a Tap set in XAML with AddHandler(TapEvent, ...), past AddTapHandler, so every
+        /// element raises it from a class handler, registered once, when TapEvent is first used.
+        /// </summary>
+        static Gestures()
+        {
+            EventManager.RegisterClassHandler(typeof(UIElement), UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler((s, e) =>
+            {
+                ((UIElement)s).RaiseEvent(new GestureEventArgs(TapEvent, e));
+            }), true);
+        }
 
         public static void AddTapHandler(DependencyObject element, EventHandler<GestureEventArgs> handler)
         {
-            Hook((UIElement)element);
             ((UIElement)element).AddHandler(TapEvent, handler);
-        }
-
-        public static void RemoveTapHandler(DependencyObject element, EventHandler<GestureEventArgs> handler)
-        {
-            ((UIElement)element).RemoveHandler(TapEvent, handler);
-        }
-
-        public static void AddDoubleTapHandler(DependencyObject element, EventHandler<GestureEventArgs> handler)
-        {
-            Hook((UIElement)element);
-            ((UIElement)element).AddHandler(DoubleTapEvent, handler);
-        }
-
-        public static void RemoveDoubleTapHandler(DependencyObject element, EventHandler<GestureEventArgs> handler)
-        {
-            ((UIElement)element).RemoveHandler(DoubleTapEvent, handler);
-        }
-
-        static void Hook(UIElement element)
-        {
-            if ((bool)element.GetValue(IsHookedProperty))
-                return;
-            element.SetValue(IsHookedProperty, true);
-            element.MouseLeftButtonUp += (s, e) =>
-            {
-                element.RaiseEvent(new GestureEventArgs(e.ClickCount > 1 ? DoubleTapEvent : TapEvent, e));
-            };
         }
     }
 }

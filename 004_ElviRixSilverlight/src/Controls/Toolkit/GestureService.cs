@@ -12,8 +12,13 @@ namespace ElviRix.Silverlight.Controls.Toolkit
     /// </summary>
     public static class GestureService
     {
+        /// <summary>
+        /// XAML sets the property without SetGestureListener, so the listener is attached when the
+        /// property is set.
+        /// </summary>
         public static readonly DependencyProperty GestureListenerProperty = DependencyProperty.RegisterAttached(
-            "GestureListener", typeof(GestureListener), typeof(GestureService), new PropertyMetadata(null));
+            "GestureListener", typeof(GestureListener), typeof(GestureService), new PropertyMetadata(null,
+                (o, e) => ((GestureListener)e.NewValue).Attach((UIElement)o)));
 
         public static GestureListener GetGestureListener(DependencyObject element)
         {
@@ -23,7 +28,6 @@ namespace ElviRix.Silverlight.Controls.Toolkit
         public static void SetGestureListener(DependencyObject element, GestureListener listener)
         {
             element.SetValue(GestureListenerProperty, listener);
-            listener.Attach((UIElement)element);
         }
     }
 

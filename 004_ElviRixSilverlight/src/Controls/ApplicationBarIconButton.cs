@@ -77,7 +77,7 @@ namespace ElviRix.Silverlight.Controls
             if (IconUri == null)
             {
                 // Assigning IconUri fires OnImageSourceChanged, which sets the brush.
-                IconUri = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("/CustomerAppBar;component/Images/default_button.png", System.UriKind.Relative));
+                IconUri = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("/ElviRix.Silverlight;component/Images/default_button.png", System.UriKind.Relative));
             }
             else
             {

@@ -25,15 +25,19 @@ namespace Microsoft.Phone.Controls
         /// </summary>
         static Images()
         {
-            EventManager.RegisterClassHandler(typeof(Image), FrameworkElement.LoadedEvent, new RoutedEventHandler((s, e) =>
-            {
-                BindingOperations.SetBinding((Image)s, WatchedSourceProperty, new Binding { Source = s, Path = new PropertyPath(Image.SourceProperty) });
-            }));
+            EventManager.RegisterClassHandler(typeof(Image), FrameworkElement.LoadedEvent, new RoutedEventHandler((s, e) => Follow((Image)s)));
         }
 
         public static void AddImageOpenedHandler(DependencyObject element, EventHandler<RoutedEventArgs> handler)
         {
             ((Image)element).AddHandler(ImageOpenedEvent, handler);
+            Follow((Image)element);
+        }
+
+        /// <summary>Binding again to the same Source changes nothing, so an Image is watched once.</summary>
+        static void Follow(Image image)
+        {
+            BindingOperations.SetBinding(image, WatchedSourceProperty, new Binding { Source = image, Path = new PropertyPath(Image.SourceProperty) });
         }
 
         static void Watch(Image image)

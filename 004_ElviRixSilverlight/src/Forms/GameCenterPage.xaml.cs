@@ -25,7 +25,7 @@ namespace ElviRix.Silverlight.Forms
     /// <summary>
     /// 游戏大厅主界面
     /// </summary>
-    public class GameCenterPage : PhoneApplicationPage
+    public partial class GameCenterPage : PhoneApplicationPage
     {
         private const int PAGE_SIZE = 30;
         private const int MAXSIZE = 999;
@@ -37,81 +37,6 @@ namespace ElviRix.Silverlight.Forms
 
         private bool _CanNextStatus = true;
         private string _LastPlayerId = string.Empty;
-
-        [DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            Application.LoadComponent(this, new Uri("/ElviRix.Silverlight;component/Forms/GameCenterPage.xaml", UriKind.Relative));
-            this.PhoneApplicationPage = (Microsoft.Phone.Controls.PhoneApplicationPage)base.FindName("PhoneApplicationPage");
-            this.GroupsInStoryboard = (System.Windows.Media.Animation.Storyboard)base.FindName("GroupsInStoryboard");
-            this.GroupsOutStoryboard = (System.Windows.Media.Animation.Storyboard)base.FindName("GroupsOutStoryboard");
-            this.ExpStoryboard = (System.Windows.Media.Animation.Storyboard)base.FindName("ExpStoryboard");
-            this.LayoutRoot = (System.Windows.Controls.Grid)base.FindName("LayoutRoot");
-            this.title = (System.Windows.Controls.TextBlock)base.FindName("title");
-            this.progressIndicator = (System.Windows.Controls.ProgressBar)base.FindName("progressIndicator");
-            this._NotificationBar = (System.Windows.Controls.StackPanel)base.FindName("_NotificationBar");
-            this._NewMessages = (System.Windows.Controls.StackPanel)base.FindName("_NewMessages");
-            this._NewMessagesCount = (System.Windows.Controls.TextBlock)base.FindName("_NewMessagesCount");
-            this._NewFriends = (System.Windows.Controls.StackPanel)base.FindName("_NewFriends");
-            this._NewFriendsCount = (System.Windows.Controls.TextBlock)base.FindName("_NewFriendsCount");
-            this.panorama = (Microsoft.Phone.Controls.Panorama)base.FindName("panorama");
-            this.myGameInfo = (System.Windows.Controls.StackPanel)base.FindName("myGameInfo");
-            this._GameName = (System.Windows.Controls.TextBlock)base.FindName("_GameName");
-            this._GameImage = (ElviRix.Silverlight.Controls.WrappedImage)base.FindName("_GameImage");
-            this._UserRating = (System.Windows.Controls.StackPanel)base.FindName("_UserRating");
-            this._LeaderboardTile = (ElviRix.Silverlight.Controls.StaticTile)base.FindName("_LeaderboardTile");
-            this._RankPanel = (System.Windows.Controls.StackPanel)base.FindName("_RankPanel");
-            this._Rank = (System.Windows.Controls.TextBlock)base.FindName("_Rank");
-            this._BeatRate = (System.Windows.Controls.TextBlock)base.FindName("_BeatRate");
-            this._OnlinePlayer = (ElviRix.Silverlight.Controls.DoubleSourceStaticTile)base.FindName("_OnlinePlayer");
-            this._Achievement = (ElviRix.Silverlight.Controls.StaticTile)base.FindName("_Achievement");
-            this._AwardCount = (System.Windows.Controls.TextBlock)base.FindName("_AwardCount");
-            this._TotalCount = (System.Windows.Controls.TextBlock)base.FindName("_TotalCount");
-            this._Announcement = (ElviRix.Silverlight.Controls.DoubleSourceStaticTile)base.FindName("_Announcement");
-            this._Version = (System.Windows.Controls.TextBlock)base.FindName("_Version");
-            this.scrollViewer = (System.Windows.Controls.ScrollViewer)base.FindName("scrollViewer");
-            this._RecentGamesListBox = (System.Windows.Controls.ListBox)base.FindName("_RecentGamesListBox");
-            this._FeaturedGamesListBox = (ElviRix.Silverlight.Controls.DynamicLoadListBox)base.FindName("_FeaturedGamesListBox");
-            this.PlayerProfile = (System.Windows.Controls.Grid)base.FindName("PlayerProfile");
-            this._UserAvatar = (ElviRix.Silverlight.Controls.WrappedImage)base.FindName("_UserAvatar");
-            this._ChangeAvatar = (System.Windows.Controls.Image)base.FindName("_ChangeAvatar");
-            this._UserName = (System.Windows.Controls.TextBlock)base.FindName("_UserName");
-            this._LevelPanel = (System.Windows.Controls.StackPanel)base.FindName("_LevelPanel");
-            this.grid = (System.Windows.Controls.Grid)base.FindName("grid");
-            this._ExpValue = (System.Windows.Controls.StackPanel)base.FindName("_ExpValue");
-            this._Level = (System.Windows.Controls.TextBlock)base.FindName("_Level");
-            this._ExpUpgradeValue = (System.Windows.Controls.TextBlock)base.FindName("_ExpUpgradeValue");
-            this._UserLevelBar = (System.Windows.Controls.ProgressBar)base.FindName("_UserLevelBar");
-            this._LoginButton = (System.Windows.Controls.Button)base.FindName("_LoginButton");
-            this._MedalPanel = (System.Windows.Controls.StackPanel)base.FindName("_MedalPanel");
-            this.PlayerFriends = (System.Windows.Controls.Grid)base.FindName("PlayerFriends");
-            this._FriendsPictureWall = (ElviRix.Silverlight.Controls.FlipTile)base.FindName("_FriendsPictureWall");
-            this._FriendsCount = (System.Windows.Controls.TextBlock)base.FindName("_FriendsCount");
-            this._MessagesTile = (ElviRix.Silverlight.Controls.StaticTile)base.FindName("_MessagesTile");
-            this._UnreadCount = (System.Windows.Controls.TextBlock)base.FindName("_UnreadCount");
-            this.LatestMessage = (System.Windows.Controls.TextBlock)base.FindName("LatestMessage");
-            this._MissionText = (System.Windows.Controls.TextBlock)base.FindName("_MissionText");
-            this._MissionsCount = (System.Windows.Controls.TextBlock)base.FindName("_MissionsCount");
-            this._TimelineListBox = (ElviRix.Silverlight.Controls.TimelineListBox)base.FindName("_TimelineListBox");
-            this._TimelineResult = (System.Windows.Controls.TextBlock)base.FindName("_TimelineResult");
-            this._GroupPanel = (System.Windows.Controls.Grid)base.FindName("_GroupPanel");
-            this.stackPanel = (System.Windows.Controls.StackPanel)base.FindName("stackPanel");
-            this._AllGroupButton = (System.Windows.Controls.Button)base.FindName("_AllGroupButton");
-            this._NormalGroupButton = (System.Windows.Controls.Button)base.FindName("_NormalGroupButton");
-            this._GameGroupButton = (System.Windows.Controls.Button)base.FindName("_GameGroupButton");
-            this._AnnouncementGroupButton = (System.Windows.Controls.Button)base.FindName("_AnnouncementGroupButton");
-            this.AppBar = (ElviRix.Silverlight.Controls.ApplicationBar)base.FindName("AppBar");
-            this.LogoffMenuItem = (ElviRix.Silverlight.Controls.ApplicationBarMenuItem)base.FindName("LogoffMenuItem");
-            this.SwitchMenuItem = (ElviRix.Silverlight.Controls.ApplicationBarMenuItem)base.FindName("SwitchMenuItem");
-            this.SettingsMenuItem = (ElviRix.Silverlight.Controls.ApplicationBarMenuItem)base.FindName("SettingsMenuItem");
-        }
-
-
 
         public GameCenterPage()
         {
@@ -133,7 +58,7 @@ namespace ElviRix.Silverlight.Forms
         {
             if (this._GroupPanel.Visibility == Visibility.Visible)
             {
-                this.GroupsOutStoryboard.Begin();
+                this.GroupsOutStoryboard.Begin(this);
                 // With the filter panel open, Back closes the panel instead of leaving the page.
                 e.Cancel = true;
             }
@@ -189,7 +114,7 @@ namespace ElviRix.Silverlight.Forms
                 }
                 if (this._GroupPanel.Visibility == Visibility.Visible)
                 {
-                    this.GroupsOutStoryboard.Begin();
+                    this.GroupsOutStoryboard.Begin(this);
                 }
             }
         }
@@ -304,11 +229,11 @@ namespace ElviRix.Silverlight.Forms
             if (this._GroupPanel.Visibility == Visibility.Collapsed)
             {
                 SetActivatedGroupButton();
-                this.GroupsInStoryboard.Begin();
+                this.GroupsInStoryboard.Begin(this);
             }
             else
             {
-                this.GroupsOutStoryboard.Begin();
+                this.GroupsOutStoryboard.Begin(this);
             }
         }
 
@@ -355,7 +280,7 @@ namespace ElviRix.Silverlight.Forms
                 NorroNexGuide.StatusCategory = StatusCategory.All;
                 RefreshHomeTimeline();
             }
-            this.GroupsOutStoryboard.Begin();
+            this.GroupsOutStoryboard.Begin(this);
         }
 
         private void _NormalGroupButton_Click(object sender, RoutedEventArgs e)
@@ -365,7 +290,7 @@ namespace ElviRix.Silverlight.Forms
                 NorroNexGuide.StatusCategory = StatusCategory.Normal;
                 RefreshHomeTimeline();
             }
-            this.GroupsOutStoryboard.Begin();
+            this.GroupsOutStoryboard.Begin(this);
         }
 
         private void _GameGroupButton_Click(object sender, RoutedEventArgs e)
@@ -375,7 +300,7 @@ namespace ElviRix.Silverlight.Forms
                 NorroNexGuide.StatusCategory = StatusCategory.GameNormal;
                 RefreshHomeTimeline();
             }
-            this.GroupsOutStoryboard.Begin();
+            this.GroupsOutStoryboard.Begin(this);
         }
 
         private void _AnnouncementGroupButton_Click(object sender, RoutedEventArgs e)
@@ -385,7 +310,7 @@ namespace ElviRix.Silverlight.Forms
                 NorroNexGuide.StatusCategory = StatusCategory.GameAnnouncement;
                 RefreshHomeTimeline();
             }
-            this.GroupsOutStoryboard.Begin();
+            this.GroupsOutStoryboard.Begin(this);
         }
         #endregion
 
@@ -1871,7 +1796,7 @@ namespace ElviRix.Silverlight.Forms
         #region 经验条动画
         private void SetExpAnimation()
         {
-            this.ExpStoryboard.Begin();
+            this.ExpStoryboard.Begin(this);
         }
         #endregion
 
@@ -1884,7 +1809,7 @@ namespace ElviRix.Silverlight.Forms
         {
             if (this._GroupPanel.Visibility == Visibility.Visible)
             {
-                this.GroupsOutStoryboard.Begin();
+                this.GroupsOutStoryboard.Begin(this);
             }
         }
 
@@ -1901,68 +1826,22 @@ namespace ElviRix.Silverlight.Forms
         internal static GameCenterPage _Current = null;
 
         private int recentGameCounts = 0;
-        internal System.Windows.Media.Animation.Storyboard GroupsInStoryboard;
-        internal System.Windows.Media.Animation.Storyboard GroupsOutStoryboard;
-        internal System.Windows.Media.Animation.Storyboard ExpStoryboard;
-        internal System.Windows.Controls.Grid LayoutRoot;
-        internal System.Windows.Controls.TextBlock title;
-        internal System.Windows.Controls.ProgressBar progressIndicator;
-        internal System.Windows.Controls.StackPanel _NotificationBar;
-        internal System.Windows.Controls.StackPanel _NewMessages;
-        internal System.Windows.Controls.TextBlock _NewMessagesCount;
-        internal System.Windows.Controls.StackPanel _NewFriends;
-        internal System.Windows.Controls.TextBlock _NewFriendsCount;
-        internal Microsoft.Phone.Controls.Panorama panorama;
-        internal System.Windows.Controls.StackPanel myGameInfo;
-        internal System.Windows.Controls.TextBlock _GameName;
-        internal ElviRix.Silverlight.Controls.WrappedImage _GameImage;
-        internal System.Windows.Controls.StackPanel _UserRating;
-        internal ElviRix.Silverlight.Controls.StaticTile _LeaderboardTile;
-        internal System.Windows.Controls.StackPanel _RankPanel;
-        internal System.Windows.Controls.TextBlock _Rank;
-        internal System.Windows.Controls.TextBlock _BeatRate;
-        internal ElviRix.Silverlight.Controls.DoubleSourceStaticTile _OnlinePlayer;
-        internal ElviRix.Silverlight.Controls.StaticTile _Achievement;
-        internal System.Windows.Controls.TextBlock _AwardCount;
-        internal System.Windows.Controls.TextBlock _TotalCount;
-        internal ElviRix.Silverlight.Controls.DoubleSourceStaticTile _Announcement;
-        internal System.Windows.Controls.TextBlock _Version;
-        internal System.Windows.Controls.ScrollViewer scrollViewer;
-        internal System.Windows.Controls.ListBox _RecentGamesListBox;
-        internal ElviRix.Silverlight.Controls.DynamicLoadListBox _FeaturedGamesListBox;
-        internal System.Windows.Controls.Grid PlayerProfile;
-        internal ElviRix.Silverlight.Controls.WrappedImage _UserAvatar;
-        internal System.Windows.Controls.Image _ChangeAvatar;
-        internal System.Windows.Controls.TextBlock _UserName;
-        internal System.Windows.Controls.StackPanel _LevelPanel;
-        internal System.Windows.Controls.Grid grid;
-        internal System.Windows.Controls.StackPanel _ExpValue;
-        internal System.Windows.Controls.TextBlock _Level;
-        internal System.Windows.Controls.TextBlock _ExpUpgradeValue;
-        internal System.Windows.Controls.ProgressBar _UserLevelBar;
-        internal System.Windows.Controls.Button _LoginButton;
-        internal System.Windows.Controls.StackPanel _MedalPanel;
-        internal System.Windows.Controls.Grid PlayerFriends;
-        internal ElviRix.Silverlight.Controls.FlipTile _FriendsPictureWall;
-        internal System.Windows.Controls.TextBlock _FriendsCount;
-        internal ElviRix.Silverlight.Controls.StaticTile _MessagesTile;
-        internal System.Windows.Controls.TextBlock _UnreadCount;
-        internal System.Windows.Controls.TextBlock LatestMessage;
-        internal System.Windows.Controls.TextBlock _MissionText;
-        internal System.Windows.Controls.TextBlock _MissionsCount;
-        internal ElviRix.Silverlight.Controls.TimelineListBox _TimelineListBox;
-        internal System.Windows.Controls.TextBlock _TimelineResult;
-        internal System.Windows.Controls.Grid _GroupPanel;
-        internal System.Windows.Controls.StackPanel stackPanel;
-        internal System.Windows.Controls.Button _AllGroupButton;
-        internal System.Windows.Controls.Button _NormalGroupButton;
-        internal System.Windows.Controls.Button _GameGroupButton;
-        internal System.Windows.Controls.Button _AnnouncementGroupButton;
-        internal Microsoft.Phone.Controls.PhoneApplicationPage PhoneApplicationPage;
-        internal ElviRix.Silverlight.Controls.ApplicationBar AppBar;
-        internal ElviRix.Silverlight.Controls.ApplicationBarMenuItem LogoffMenuItem;
-        internal ElviRix.Silverlight.Controls.ApplicationBarMenuItem SwitchMenuItem;
-        internal ElviRix.Silverlight.Controls.ApplicationBarMenuItem SettingsMenuItem;
-        private bool _contentLoaded;
+
+        // The view's storyboards stand in the page's resources, read by key. They are begun with
+        // the page, the name scope in which their targets (_GroupPanel, _UserLevelBar) are found.
+        private System.Windows.Media.Animation.Storyboard GroupsInStoryboard
+        {
+            get { return (System.Windows.Media.Animation.Storyboard)this.Resources["GroupsInStoryboard"]; }
+        }
+
+        private System.Windows.Media.Animation.Storyboard GroupsOutStoryboard
+        {
+            get { return (System.Windows.Media.Animation.Storyboard)this.Resources["GroupsOutStoryboard"]; }
+        }
+
+        private System.Windows.Media.Animation.Storyboard ExpStoryboard
+        {
+            get { return (System.Windows.Media.Animation.Storyboard)this.Resources["ExpStoryboard"]; }
+        }
     }
 }

@@ -51,7 +51,7 @@ namespace GameServer
             }
             m_Sessions.Add(session.ID, session);
             m_Devices[(call["Device_ID"] ?? "", game)] = DateTime.UtcNow;
-            return new XElement("Session", SessionOwner(session), GameSession(session),
+            return new XElement("Session", SessionOwner(session), GameSession(session), GameProfile(game, session),
                 new XElement("Leaderboards", game.Boards.Select(Leaderboard)), ValidList(session.Player));
         }
 

@@ -46,11 +46,16 @@ namespace GameServer
                 new XAttribute("DownloadNumber", Downloads(g)), new XAttribute("OnlineDeviceCount", m_Sessions.Values.Count(s => s.Game == g))))));
         }
 
-        /// <summary>A game's profile, with what the session's player has earned in it and which of their friends play it.</summary>
         XElement GetGameProfile(Call call)
         {
             Session session = SessionOf(call);
             Game game = m_Games.FirstOrDefault(g => g.ID == call["Game_ID"]) ?? throw new Refusal(1001, "No such game: " + call["Game_ID"]);
+            return GameProfile(game, session);
+        }
+
+        /// <summary>A game's profile, with what the session's player has earned in it and which of their friends play it.</summary>
+        XElement GameProfile(Game game, Session session)
+        {
             Account viewer = session.Player;
             return new XElement("Game", new XElement("ID", game.ID), new XElement("Name", game.Name), new XElement("Description", game["Description"]),
                 new XElement("Developer", new XAttribute("ID", game["DeveloperId"]), new XAttribute("Email", game["Email"]), game["Developer"]),

@@ -35,6 +35,7 @@ namespace ElviRix.Tests
         {
             GameSession session = OpenSession();
             Assert.Equal("fish", session.GameID);
+            Assert.Equal("Fish", session.Profile.Name);
             Assert.Equal(PlayerType.Anonymous, session.CurrentPlayer.Type);
             Assert.StartsWith("Guest ", session.CurrentPlayer.Title);
             Assert.Equal(new[] { "YOUR_LEADERBOARD_ID", "00000000-0000-0000-0000-000000000000" }, session.LeaderboardProfiles.ConvertAll(p => p.ID));

@@ -81,7 +81,7 @@ namespace GameServer
             {
                 throw new Refusal(1003, "The account name is taken.");
             }
-            Account account = new Account { Name = name, Password = password, Title = call["Title"] ?? name };
+            Account account = new Account { Name = name, Password = password, Title = call["Title"] ?? name, PhotoUrl = Blank };
             m_Accounts.Add(account);
             return LoggedOn(session, account);
         }
@@ -246,7 +246,7 @@ namespace GameServer
             Account account = AccountOf(who);
             if (account == null)
             {
-                return new object[] { new XAttribute("Type", "Anonymous"), new XAttribute("Anonymous", who), new XAttribute("UID", Uid(who)), new XAttribute("PhotoUrl", "") };
+                return new object[] { new XAttribute("Type", "Anonymous"), new XAttribute("Anonymous", who), new XAttribute("UID", Uid(who)), new XAttribute("PhotoUrl", Blank) };
             }
             return new object[] { new XAttribute("Type", "Normal"), new XAttribute("PlayerID", account.ID), new XAttribute("Account", account.Name),
                 new XAttribute("Title", account.Title), new XAttribute("PhotoUrl", account.PhotoUrl) };

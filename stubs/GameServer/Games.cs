@@ -41,7 +41,7 @@ namespace GameServer
             List<Game> list = games.ToList();
             return new XElement("Games", new XAttribute("IsHaveData", call.More(list.Count)), new XElement("Games", call.Page(list).Select(g => new XElement("Game",
                 new XAttribute("ID", g.ID), new XAttribute("Name", g.Name), new XAttribute("Description", g["Description"]), new XAttribute("MicroDescription", g["Description"]),
-                new XAttribute("PhotoUrl", ""), new XAttribute("PromotionIcon", ""), new XAttribute("Developer", g["Developer"]), new XAttribute("DeveloperId", g["DeveloperId"]),
+                new XAttribute("PhotoUrl", Blank), new XAttribute("PromotionIcon", Blank), new XAttribute("Developer", g["Developer"]), new XAttribute("DeveloperId", g["DeveloperId"]),
                 new XAttribute("MarketplaceId", g["MarketplaceId"]), new XAttribute("Price", g["Price"]), new XAttribute("Category", (string)CategoryOf(g).Attribute("Description")),
                 new XAttribute("DownloadNumber", Downloads(g)), new XAttribute("OnlineDeviceCount", m_Sessions.Values.Count(s => s.Game == g))))));
         }
@@ -62,7 +62,7 @@ namespace GameServer
                 new XElement("Price", new XAttribute("Currency", game["Currency"]), game["Price"]), new XElement("Version", game["Version"]),
                 new XElement("VersionName", game["Version"]), new XElement("Category", (string)CategoryOf(game).Attribute("Description")),
                 new XElement("Released", game["Released"]), new XElement("SupportDevices", "Windows Phone"), new XElement("GameRating", game["GameRating"]),
-                new XElement("ElviRixFeature", ""), new XElement("URL", ""), new XElement("ImageURL", ""), new XElement("GameEvaluation", 0), new XElement("Tag", game["Tag"]),
+                new XElement("ElviRixFeature", ""), new XElement("URL", ""), new XElement("ImageURL", Blank), new XElement("GameEvaluation", 0), new XElement("Tag", game["Tag"]),
                 new XElement("DownloadNumber", Downloads(game)), new XElement("OnlineDeviceCount", m_Sessions.Values.Count(s => s.Game == game)),
                 new XElement("MarketplaceID", game["MarketplaceId"]),
                 new XElement("Achievements", new XAttribute("Total", game.Achievements.Count()), new XAttribute("Earned", game.Achievements.Count(a => EarnedOf(a, session.Who) != null))),
@@ -85,7 +85,7 @@ namespace GameServer
             string device = call["DeviceId"] ?? "";
             return new XElement("Games", new XElement("Items", m_Devices.Where(d => d.Key.Device == device).Select(d => new XElement("Item",
                 new XElement("Id", d.Key.Game.ID), new XElement("Name", d.Key.Game.Name), new XElement("Description", d.Key.Game["Description"]),
-                new XElement("PhotoUrl", ""), new XElement("MarketplaceId", d.Key.Game["MarketplaceId"]), new XElement("LastAccess", new XAttribute("LastActivityTime", Stamp(d.Value)))))));
+                new XElement("PhotoUrl", Blank), new XElement("MarketplaceId", d.Key.Game["MarketplaceId"]), new XElement("LastAccess", new XAttribute("LastActivityTime", Stamp(d.Value)))))));
         }
 
         /// <summary>The registered players with a session of the session's game open.</summary>

@@ -73,7 +73,7 @@ namespace GameServer
                     new XElement("Points", earned.Sum(e => (int)e.Achievement.Attribute("Point"))), new XElement("MyGames", account.Played.Count),
                     new XElement("FavoriteGames", 0), new XElement("MyAchievements", earned.Count), new XElement("PhotoUrl", account.PhotoUrl)),
                 new XElement("Games", account.Played.Select(p => new XElement("Game", new XAttribute("Id", p.Key.ID), new XAttribute("Title", p.Key.Name),
-                    new XAttribute("Developer", p.Key["Developer"]), new XAttribute("PhotoUrl", ""), new XAttribute("MarketplaceId", p.Key["MarketplaceId"]),
+                    new XAttribute("Developer", p.Key["Developer"]), new XAttribute("PhotoUrl", Blank), new XAttribute("MarketplaceId", p.Key["MarketplaceId"]),
                     new XElement("LastAccess", new XAttribute("DateTime", Stamp(p.Value)))))));
         }
 
@@ -83,7 +83,7 @@ namespace GameServer
             List<KeyValuePair<Game, DateTime>> played = account.Played.OrderByDescending(p => p.Value).ToList();
             return new XElement("MyGames", new XAttribute("IsHaveData", call.More(played.Count)), new XElement("Games", call.Page(played).Select(p => new XElement("Game",
                 new XAttribute("ID", p.Key.ID), new XAttribute("Name", p.Key.Name), new XAttribute("Developer", p.Key["Developer"]), new XAttribute("DeveloperId", p.Key["DeveloperId"]),
-                new XAttribute("UserRating", 0), new XAttribute("MarketplaceId", p.Key["MarketplaceId"]), new XAttribute("PhotoUrl", ""),
+                new XAttribute("UserRating", 0), new XAttribute("MarketplaceId", p.Key["MarketplaceId"]), new XAttribute("PhotoUrl", Blank),
                 new XElement("LastAccess", new XAttribute("DateTime", Stamp(p.Value))), new XElement("Achievements", new XAttribute("Total", p.Key.Achievements.Count()),
                     new XAttribute("Earned", p.Key.Achievements.Count(a => EarnedOf(a, account.ID) != null)))))));
         }
@@ -324,7 +324,7 @@ namespace GameServer
         {
             return new XElement("ValidList", m_Data.Elements("Provider").Select(p => new XElement("Item",
                 new XElement("ProviderId", (string)p.Attribute("ID")), new XElement("Name", (string)p.Attribute("Name")),
-                new XElement("Logo", Address + "/files/logo-" + (string)p.Attribute("ID")), new XElement("LoginUrl", Address + "/sns/" + (string)p.Attribute("ID")),
+                new XElement("Logo", Blank), new XElement("LoginUrl", Address + "/sns/" + (string)p.Attribute("ID")),
                 new XElement("Url", (string)p.Attribute("Url")), account != null && account.Contracts.ContainsKey(p) ? account.Contracts[p] : null)));
         }
 
@@ -345,7 +345,7 @@ namespace GameServer
             if (account == null)
             {
                 string name = (string)provider.Attribute("Name");
-                account = new Account { Name = name + "-" + (m_Accounts.Count + 1), Title = name + " player", Social = true };
+                account = new Account { Name = name + "-" + (m_Accounts.Count + 1), Title = name + " player", PhotoUrl = Blank, Social = true };
                 m_Accounts.Add(account);
                 m_SignIns[query["Token"]] = account;
             }

@@ -459,6 +459,7 @@ namespace ElviRix.Tests
         public void Logon_centre_changes_the_photo_to_the_picture_chosen_and_cropped()
         {
             MyPlayer me = Register("gus");
+            string blank = me.PhotoUrl;
             string picture = Path.Combine(Path.GetTempPath(), "photo-" + Guid.NewGuid().ToString("N") + ".png");
             m_Game.Invoke(() =>
             {
@@ -477,7 +478,7 @@ namespace ElviRix.Tests
             NorroNexButton ok = Field<NorroNexButton>(selection, "m_ButtonOK");
             Tap(ok);
             Tap(ok);
-            m_Game.RunUntil(() => Manager.ActiveForm == centre && centre.LogonCenterStates == LogonCenterStates.Normal && !string.IsNullOrEmpty(me.PhotoUrl));
+            m_Game.RunUntil(() => Manager.ActiveForm == centre && centre.LogonCenterStates == LogonCenterStates.Normal && me.PhotoUrl != blank);
             using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
             {
                 byte[] served = client.GetByteArrayAsync(me.PhotoUrl).Result;

@@ -149,6 +149,7 @@ namespace ElviRix.Tests
         {
             MyPlayer ivy = NewPlayer("ivy");
             byte[] photo = { 137, 80, 78, 71, 9, 8, 7 };
+            WaitFor(() => ivy.Photo.Datas != null);
             Succeeds(Await(h => { ivy.UploadPhotoCompleted += h; ivy.UploadPhoto(photo); }));
             Succeeds(Await(h => { ivy.PlayerGetProfileCompleted += h; ivy.GetProfile(); }));
             WaitFor(() => ivy.Photo != null && ivy.Photo.Datas != null);

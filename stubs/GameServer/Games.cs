@@ -53,20 +53,31 @@ namespace GameServer
             return GameProfile(game, session);
         }
 
-        /// <summary>A game's profile, with what the session's player has earned in it and which of their friends play it.</summary>
+        /// <summary>
+        /// A game's profile, with the average of the ratings given with its scores, what the
+        /// session's player has earned in it and which of their friends play it.
+        /// </summary>
         XElement GameProfile(Game game, Session session)
         {
             Account viewer = session.Player;
+            List<float> ratings = Ratings(game, null).ToList();
             return new XElement("Game", new XElement("ID", game.ID), new XElement("Name", game.Name), new XElement("Description", game["Description"]),
                 new XElement("Developer", new XAttribute("ID", game["DeveloperId"]), new XAttribute("Email", game["Email"]), game["Developer"]),
                 new XElement("Price", new XAttribute("Currency", game["Currency"]), game["Price"]), new XElement("Version", game["Version"]),
                 new XElement("VersionName", game["Version"]), new XElement("Category", (string)CategoryOf(game).Attribute("Description")),
-                new XElement("Released", game["Released"]), new XElement("SupportDevices", "Windows Phone"), new XElement("GameRating", game["GameRating"]),
-                new XElement("ElviRixFeature", ""), new XElement("URL", ""), new XElement("ImageURL", Blank), new XElement("GameEvaluation", 0), new XElement("Tag", game["Tag"]),
+                new XElement("Released", game["Released"]), new XElement("SupportDevices", game["SupportDevices"]), new XElement("GameRating", game["GameRating"]),
+                new XElement("ElviRixFeature", ""), new XElement("URL", ""), new XElement("ImageURL", Blank),
+                new XElement("GameEvaluation", ratings.Count > 0 ? ratings.Average().ToString() : ""), new XElement("Tag", game["Tag"]),
                 new XElement("DownloadNumber", Downloads(game)), new XElement("OnlineDeviceCount", m_Sessions.Values.Count(s => s.Game == game)),
                 new XElement("MarketplaceID", game["MarketplaceId"]),
                 new XElement("Achievements", new XAttribute("Total", game.Achievements.Count()), new XAttribute("Earned", game.Achievements.Count(a => EarnedOf(a, session.Who) != null))),
                 new XElement("Friends", viewer == null ? null : m_Accounts.Where(a => FollowState(viewer, a) == 3 && a.Played.ContainsKey(game)).Select(a => Friend(viewer, a))));
+        }
+
+        /// <summary>The ratings given with the scores of the game's leaderboards, by the player who or by everyone (null); 0 is none given.</summary>
+        IEnumerable<float> Ratings(Game game, string who)
+        {
+            return m_Entries.Where(e => game.Boards.Contains(e.Board) && (who == null || e.Who == who)).Select(e => float.Parse(e.Rating)).Where(r => r > 0);
         }
 
         XElement CategoryOf(Game game)

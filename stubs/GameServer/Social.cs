@@ -83,7 +83,8 @@ namespace GameServer
             List<KeyValuePair<Game, DateTime>> played = account.Played.OrderByDescending(p => p.Value).ToList();
             return new XElement("MyGames", new XAttribute("IsHaveData", call.More(played.Count)), new XElement("Games", call.Page(played).Select(p => new XElement("Game",
                 new XAttribute("ID", p.Key.ID), new XAttribute("Name", p.Key.Name), new XAttribute("Developer", p.Key["Developer"]), new XAttribute("DeveloperId", p.Key["DeveloperId"]),
-                new XAttribute("UserRating", 0), new XAttribute("MarketplaceId", p.Key["MarketplaceId"]), new XAttribute("PhotoUrl", Blank),
+                new XAttribute("UserRating", (int)Math.Round(Ratings(p.Key, account.ID).DefaultIfEmpty().Average())), new XAttribute("MarketplaceId", p.Key["MarketplaceId"]),
+                new XAttribute("PhotoUrl", Blank),
                 new XElement("LastAccess", new XAttribute("DateTime", Stamp(p.Value))), new XElement("Achievements", new XAttribute("Total", p.Key.Achievements.Count()),
                     new XAttribute("Earned", p.Key.Achievements.Count(a => EarnedOf(a, account.ID) != null)))))));
         }
@@ -254,12 +255,13 @@ namespace GameServer
             return new XElement(list, new XAttribute("IsHaveData", call.More(statuses.Count)), call.Page(statuses).Select(s => StatusElement(item, s)));
         }
 
-        /// <summary>A status with its publisher, and the status it passes on (or that one's deletion).</summary>
+        /// <summary>A status with its source (the game it was posted from), its publisher, and the status it passes on (or that one's deletion).</summary>
         XElement StatusElement(string name, Status status)
         {
             Account publisher = status.Publisher;
             return new XElement(name, new XElement("ID", status.ID), new XElement("Type", "Normal"), new XElement("Text", status.Text),
-                new XElement("DateTime", Stamp(status.Time)), new XElement("Sources", "ElviRix"), new XElement("Gameid", status.GameID ?? ""),
+                new XElement("DateTime", Stamp(status.Time)), new XElement("Sources", m_Games.Where(g => g.ID == status.GameID).Select(g => g.Name).FirstOrDefault() ?? ""),
+                new XElement("Gameid", status.GameID ?? ""),
                 new XElement("Image", status.Image), new XElement("CommentCount", status.Comments.Count), new XElement("RtCount", status.Reposts.Count),
                 new XElement("Publisher", new XElement("ID", publisher.ID), new XElement("Account", publisher.Name), new XElement("Title", publisher.Title),
                     new XElement("OnlineState", IsOnline(publisher) ? 0 : 1), new XElement("PhotoUrl", publisher.PhotoUrl)),

@@ -90,9 +90,10 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void The_games_and_everyones_announcements_are_listed()
+        public void Announcements_read_again_are_listed_once()
         {
             Announcement announcement = new Announcement(OpenSession());
+            Succeeds(Await(h => { announcement.GetListCompleted += h; announcement.GetList(); }));
             Succeeds(Await(h => { announcement.GetListCompleted += h; announcement.GetList(); }));
             Assert.Equal(new[] { "Crazy mode", "Welcome" }, announcement.List.Select(a => a.Title));
         }

@@ -35,8 +35,7 @@ namespace ElviRix.Service
         }
 
         /// <summary>
-        /// Streams Item elements into announcement.List. Items are appended, so earlier entries are
-        /// kept.
+        /// Streams Item elements into announcement.List, which then holds this reply's items only.
         /// </summary>
         private AsyncProcessResult ParseXMLGetList(NorroNexTransport Transport, Object Target)
         {
@@ -60,6 +59,7 @@ namespace ElviRix.Service
             // time.
             lock (announcement)
             {
+                announcement.List.Clear();
                 StringReader SR = new StringReader(data);
                 XmlReader Reader = XmlReader.Create(SR);
 

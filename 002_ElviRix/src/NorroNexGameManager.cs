@@ -274,11 +274,10 @@ namespace ElviRix
                             m_CurrentSession.CurrentPlayer = player;
                         }
 
-                        // The profile is rebuilt only when "ProfileID" was saved, yet ProfileID
-                        // itself is never copied back to the new GameProfile.
                         if (PhoneApplicationService.Current.State.ContainsKey("ProfileID"))
                         {
                             GameProfile gameprofile = new GameProfile();
+                            gameprofile.ID = (string)PhoneApplicationService.Current.State["ProfileID"];
 
                             if (PhoneApplicationService.Current.State.ContainsKey("Name"))
                             {

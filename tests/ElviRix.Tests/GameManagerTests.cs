@@ -7,12 +7,13 @@ namespace ElviRix.Tests
     public class GameManagerTests
     {
         [Fact]
-        public void Deactivated_then_Activated_restores_the_session_and_player()
+        public void Deactivated_then_Activated_restores_the_session_its_game_and_player()
         {
             GameSession session = NorroNexGameManager.CreateSession("SUSPEND_SECRET");
             session.ID = "session-1";
             session.GameID = "game-1";
             session.TimeOut = 600;
+            session.Profile = new GameProfile { ID = "game-1" };
             MyPlayer player = session.CurrentPlayer;
             player.ID = "player-1";
             player.AccountName = "ann";
@@ -30,6 +31,7 @@ namespace ElviRix.Tests
             Assert.Equal("session-1", restored.ID);
             Assert.Equal("game-1", restored.GameID);
             Assert.Equal(600, restored.TimeOut);
+            Assert.Equal("game-1", restored.Profile.ID);
             Assert.Equal("player-1", restored.CurrentPlayer.ID);
             Assert.Equal("ann", restored.CurrentPlayer.AccountName);
             Assert.Equal("ticket-1", restored.CurrentPlayer.PlayerTicket);

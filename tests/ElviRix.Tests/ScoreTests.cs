@@ -50,17 +50,23 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void A_score_submitted_while_the_server_is_unreachable_is_sent_when_the_next_session_opens()
+        public void A_score_submitted_while_the_server_is_unreachable_is_sent_with_its_rating_and_comment_when_the_next_session_opens()
         {
             GameSession session = OpenSession();
             string server = Environment.GetEnvironmentVariable("ELVIRIX_SERVER");
             Environment.SetEnvironmentVariable("ELVIRIX_SERVER", "http://127.0.0.1:" + FreePort());
-            AsyncEventArgs e = Submit(session, Crazy, 777);
+            Leaderboard offline = new Leaderboard(session, Crazy);
+            AsyncEventArgs e = Await(h => { offline.SubmitScoreCompleted += h; offline.SubmitScore(777, 4, "Nice"); });
             Environment.SetEnvironmentVariable("ELVIRIX_SERVER", server);
             Assert.True(ErrorHandler.IsNetworkError(e.Result.ErrorCode));
             session.Close();
 
-            GameSession next = OpenSession();
+            // The next start reads the queue back from storage, then sends it once its session opens.
+            GameSession next = NorroNexGameManager.CreateSession(FishSecretKey);
+            Leaderboard queue = new Leaderboard(next, Crazy);
+            Await(h => { queue.GetLocalScoresCompleted += h; queue.GetLocalScores(); });
+            Assert.Equal(new object[] { 4f, "Nice" }, new object[] { queue.Scores.Single().UserRating, queue.Scores.Single().Comments });
+            Assert.True(Await(h => { next.CreateSessionCompleted += h; next.Open(); }).Result.ReturnValue);
             WaitFor(() => HighScores(next, Crazy).Scores.Count > 0);
             Leaderboard board = HighScores(next, Crazy);
             Assert.Equal(777, board.Scores.Single().Value);

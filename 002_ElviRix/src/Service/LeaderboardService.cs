@@ -971,6 +971,8 @@ namespace ElviRix.Service
                                                     score.PlayerID = xr.GetAttribute("PlayerID");
                                                     score.Title = xr.GetAttribute("Title");
                                                 }
+                                                score.UserRating = Convert.ToSingle(xr.GetAttribute("UserRating"));
+                                                score.Comments = xr.GetAttribute("Comments");
 
                                                 lock (m_LocalLeaderboard)
                                                 {

@@ -182,6 +182,7 @@ namespace ElviRix.Tests
             MyPlayer player = new MyPlayer(session);
             Succeeds(Await(h => { player.SocialLoginCompleted += h; player.SocialLogin(); }));
             Assert.Equal(PlayerType.Social, player.Type);
+            Assert.Equal(network.Name, session.SocialLoginProviderName);
             MyStatus post = new MyStatus(player.GetSNSContract(network));
             Succeeds(Await(h => { post.UpdateStatusCompleted += h; post.UpdateStatus("Shared"); }));
         }

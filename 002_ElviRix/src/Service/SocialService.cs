@@ -325,6 +325,9 @@ namespace ElviRix.Service
 
                 //providers which the player was currenly connected.
                 ParseProviders(player.CurrentSession, player, root.Element("ValidList"));
+                // The network signed in with is the one whose contract is of the Login kind.
+                SNSContract login = player.WritableSNSContracts.FirstOrDefault(c => c.Type == SNSContractType.Login);
+                player.CurrentSession.SocialLoginProviderName = login != null ? login.Provider.Name : null;
                 // Type is set to Social only after every section parsed without throwing.
                 player.Type = PlayerType.Social;
             }

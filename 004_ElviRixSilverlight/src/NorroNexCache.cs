@@ -71,7 +71,7 @@ namespace ElviRix.Silverlight
 
         /// <summary>
         /// Adds the player to the end of the list for its state and leaves the other lists alone.
-        /// Unknown clears the player from all three lists. States not listed do nothing.
+        /// None clears the player from all three lists. States not listed do nothing.
         /// </summary>
         public static void AppendToFriendCache(Player player)
         {
@@ -95,9 +95,9 @@ namespace ElviRix.Silverlight
         }
 
         /// <summary>
-        /// Moves the player to the front of the list for its state. Following and FollowedBy also
-        /// drop the player from the other two lists. FriendOrMutual only inserts into Friends, and
-        /// Unknown removes from all three.
+        /// Moves the player to the front of the list for its state. FollowPlayer and FollowMe also
+        /// drop the player from the other two lists. Friends only inserts into Friends, and None
+        /// removes from all three.
         /// </summary>
         public static void RefreshFriendCache(Player player)
         {

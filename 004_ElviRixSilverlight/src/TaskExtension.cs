@@ -16,7 +16,7 @@ namespace ElviRix.Silverlight
         {
             bool result = false;
 
-            // Only NotStarted and InProgress count as activated; Completed, Expired, Rewarded and
+            // Only Activated and Tracking count as activated; Finished, Abandoned, Failed and
             // any unknown state return false.
             switch (item.State)
             {

@@ -57,7 +57,7 @@ namespace ElviRix.Controls
         public NorroNexListView(ElviRix.Forms.NorroNexForm form)
             : base(form)
         {
-            // Row height follows the screen mode: 61 pixels in Normal mode, 101 otherwise.
+            // Row height follows the screen mode: 61 pixels in Landscape mode, 101 otherwise.
             if (form.FormManager.ScreenMode == ScreenMode.Landscape)
             {
                 ItemHeight = 61;

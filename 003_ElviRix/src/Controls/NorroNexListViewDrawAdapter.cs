@@ -68,7 +68,7 @@ namespace ElviRix.Controls
         public DefaultListViewDrawAdapter(NorroNexControl Control, string titleProperty)
             : base(Control)
         {
-            // A title property name is required. In Normal mode text sits at the row top,
+            // A title property name is required. In Landscape mode text sits at the row top,
             // otherwise 25 px lower.
             if (titleProperty == null || titleProperty.Trim() == "")
                 throw new NullReferenceException();

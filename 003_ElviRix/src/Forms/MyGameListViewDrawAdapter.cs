@@ -23,7 +23,7 @@ namespace ElviRix.Forms
             }
             m_FormManager = Control.Owner.FormManager;
             m_FavoriteImage = m_FormManager.Content.Load<Texture2D>("Images/Favorite_40");
-            // Text starts right of the game picture: 125 pixels in the BIG screen mode, 90
+            // Text starts right of the game picture: 125 pixels in the Landscape screen mode, 90
             // otherwise.
             TextLeft = m_FormManager.ScreenMode == ScreenMode.Landscape ? 125 : 90;
         }
@@ -62,7 +62,7 @@ namespace ElviRix.Forms
             }
             if (m_FavoriteImage != null)
             {
-                // In BIG mode the icon and rating sit on the item's first line at the right;
+                // In Landscape mode the icon and rating sit on the item's first line at the right;
                 // otherwise they drop about 50 pixels to a second line.
                 SpriteBatch.Draw(m_FavoriteImage, m_FormManager.ScreenMode == ScreenMode.Landscape
                                         ? new Vector2(660 + Rectangle.Left, CurrentItemTop + 10)

@@ -69,8 +69,8 @@ namespace ElviRix.Forms
                 string GameName = text;
                 if (m_FormManager.ScreenMode == ScreenMode.Landscape)
                 {
-                    // Only BIG mode shortens the name: past 16 characters it keeps the first 16
-                    // and adds "...".
+                    // Only Landscape mode shortens the name: past 16 characters it keeps the first
+                    // 16 and adds "...".
                     GameName = text.Length > 16 ? text.Substring(0, 16) + "..." : text;
                 }
 
@@ -83,8 +83,8 @@ namespace ElviRix.Forms
             if (score.Value != null)
             {
                 string value = ((Object)(score.Value)).ToString();
-                // Values longer than the limit are cut and given "...": 12 characters in BIG mode,
-                // 18 otherwise.
+                // Values longer than the limit are cut and given "...": 12 characters in Landscape
+                // mode, 18 otherwise.
                 int maxLength = m_FormManager.ScreenMode == ScreenMode.Landscape ? 12 : 18;
                 if (value.Length > maxLength)
                 {

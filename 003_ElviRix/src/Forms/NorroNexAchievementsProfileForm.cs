@@ -73,7 +73,7 @@ namespace ElviRix.Forms
             m_LabelDateTime.Text = "";
             m_LabelDateTime.FontScale = 0.8f;
             AddControl(m_LabelDateTime);
-            // Two fixed layouts. Normal mode is laid out across an 800 px width, the other mode
+            // Two fixed layouts. Landscape mode is laid out across an 800 px width, the other mode
             // stacks fields in a 480 px column.
             if (FormManager.ScreenMode == ScreenMode.Landscape)
             {

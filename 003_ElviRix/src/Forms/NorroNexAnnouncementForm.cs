@@ -36,8 +36,8 @@ namespace ElviRix.Forms
             AddControl(m_BackButton);
 
             m_Pivot = new NorroNexPivot(this);
-            // Sizes follow the screen mode: BIG uses an 800-pixel-wide layout, the other mode a
-            // 480-pixel-wide one.
+            // Sizes follow the screen mode: Landscape uses an 800-pixel-wide layout, the other mode
+            // a 480-pixel-wide one.
             m_Pivot.LeftSpace = FormManager.ScreenMode == ScreenMode.Landscape ? 100 : 15;
             m_Pivot.AddPage(AppResources.AnnouncementFormTitle);
             m_Pivot.Rectangle = FormManager.ScreenMode == ScreenMode.Landscape ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);

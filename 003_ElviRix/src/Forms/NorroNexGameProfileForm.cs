@@ -15,7 +15,7 @@ namespace ElviRix.Forms
         private GameProfile Profile = null;
 
         /// <summary>
-        /// Layout is fixed per screen mode: FullScreenVertical uses an 800-wide pivot, any other
+        /// Layout is fixed per screen mode: Landscape uses an 800-wide pivot, any other
         /// mode a 480-wide one, so every rectangle below depends on that branch.
         /// </summary>
         protected internal NorroNexGameProfileForm(NorroNexFormManager manager)
@@ -31,7 +31,7 @@ namespace ElviRix.Forms
 
             // Pivot
             m_Pivot = new Controls.NorroNexPivot(this);
-            // The wider left space in FullScreenVertical mode leaves room for the back button at x
+            // The wider left space in Landscape mode leaves room for the back button at x
             // 15..95.
             m_Pivot.LeftSpace = (this.FormManager.ScreenMode == ScreenMode.Landscape) ? 100 : 15;
             AddControl(m_Pivot);
@@ -123,7 +123,7 @@ namespace ElviRix.Forms
             }
 
             // Four hidden photo slots, 90 pixels apart; slot 3 starts at x 325 (55 + 3 * 90) in
-            // FullScreenVertical mode and at x 365 otherwise.
+            // Landscape mode and at x 365 otherwise.
             for (int i=0; i<4; i++)
             {
                 NorroNexPhotoControl photo = new NorroNexPhotoControl(this);

@@ -86,7 +86,7 @@ namespace ElviRix.Forms
             Texture2D img = StatesImage[(int)player.OnlineStates];
             if (img != null)
             {
-                // The icon sits at the right of the row in Normal mode and lower in the row
+                // The icon sits at the right of the row in Landscape mode and lower in the row
                 // otherwise.
                 SpriteBatch.Draw(img, m_FormManager.ScreenMode == ScreenMode.Landscape ?
                     new Vector2(Rectangle.Left + 700, CurrentItemTop + 10) :

@@ -24,7 +24,7 @@ namespace ElviRix.Forms
             }
             this.formManager = control.Owner.FormManager;
             this.textLeft = this.formManager.ScreenMode == ScreenMode.Landscape ? 110 : 90;
-            // In the non-BIG mode the whole row is moved 20 pixels down.
+            // In Portrait mode the whole row is moved 20 pixels down.
             this.topOffset = this.formManager.ScreenMode == ScreenMode.Landscape ? 0 : 20;
         }
 

@@ -6,8 +6,8 @@ namespace ElviRix.Silverlight.Controls
     public class FollowStateToBooleanConverter : IValueConverter
     {
         /// <summary>
-        /// True only when the current user follows the player, which is Following or BothFollow.
-        /// BeFollowed alone is false.
+        /// True only when the current user follows the player, which is FollowPlayer or Friends.
+        /// FollowMe alone is false.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -27,7 +27,7 @@ namespace ElviRix.Silverlight.Controls
                 case FollowState.Friends:
                     result = true;
                     break;
-                // Unknown and any undefined value count as not followed.
+                // Any undefined value counts as not followed.
                 default:
                     result = false;
                     break;

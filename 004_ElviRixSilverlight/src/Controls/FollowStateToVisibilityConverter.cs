@@ -19,7 +19,7 @@ namespace ElviRix.Silverlight.Controls
 
             Visibility result = Visibility.Collapsed;
             // Parameter false: only mutual follows are visible. SearchPage passes "false" to its
-            // follow icon, so it shows only for BothFollow.
+            // follow icon, so it shows only for Friends.
             if (!recomended)
             {
                 switch (state)
@@ -41,9 +41,8 @@ namespace ElviRix.Silverlight.Controls
             }
             else
             {
-                // Parameter true: visible whenever the user does not yet follow the player,
-                // including Unknown. This matches the states for which FollowRecommented_Tap sends
-                // a follow.
+                // Parameter true: visible whenever the user does not yet follow the player. This
+                // matches the states for which FollowRecommented_Tap sends a follow.
                 switch (state)
                 {
                     case FollowState.None:

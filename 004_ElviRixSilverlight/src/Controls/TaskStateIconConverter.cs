@@ -30,7 +30,7 @@ namespace ElviRix.Silverlight.Controls
                 case TaskState.Activated:
                 case TaskState.Abandoned:
                 case TaskState.Failed:
-                    // Locked, Unknown and Unfinished share one icon, the same grouping as
+                    // Activated, Abandoned and Failed share one icon, the same grouping as
                     // TaskStateTextConverter.
                     result = "/ElviRix.Silverlight;component/Images/Task/Task_unlock.png";
 

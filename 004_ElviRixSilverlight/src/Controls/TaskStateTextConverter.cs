@@ -27,7 +27,7 @@ namespace ElviRix.Silverlight.Controls
                     result = AppResources.TaskPage_FinishedText;
                     break;
                 case TaskState.Activated:
-                // Locked, Unknown and Unfinished all show the same unfinished text.
+                // Activated, Abandoned and Failed all show the same unfinished text.
                 case TaskState.Abandoned:
                 case TaskState.Failed:
                     result = AppResources.TaskPage_UnfinishedText;

@@ -346,7 +346,7 @@ namespace ElviRix.Silverlight.Forms
             if (!PagingHelper.CanNext(_lbWeekly, MAXSIZE)) return;
             _IsSearchingWeekly = true;
             _WeeklyLeaderboardListBox.IsLoadVisible = true;
-            // The paging rule matches SearchGlobal, using the ThisWeek range.
+            // The paging rule matches SearchGlobal, using the Weekly range.
             if (_SearchWeeklySuccess)
                 _lbWeekly.GetHighScores(ScoreTimeRange.Weekly, _lbWeekly.Offset + PAGE_SIZE, Math.Min(MAXSIZE - _lbWeekly.Offset - PAGE_SIZE, PAGE_SIZE));
             else

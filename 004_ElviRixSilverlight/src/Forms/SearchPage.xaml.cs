@@ -653,7 +653,7 @@ namespace ElviRix.Silverlight.Forms
                     if (NorroNexGameManager.CurrentSession.CurrentPlayer.ID != player.ID)
                     {
                         // Only sends a request when the current user is not yet following this
-                        // player. Following and BothFollow are ignored.
+                        // player. FollowPlayer and Friends are ignored.
                         if (player.FollowState == FollowState.None || player.FollowState == FollowState.FollowMe)
                         {
                             NorroNexGameManager.CurrentSession.CurrentPlayer.AddFollowCompleted += new AsyncEventHandler(CurrentPlayer_AddFollowCompleted);

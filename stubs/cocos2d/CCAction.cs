@@ -96,39 +96,19 @@ namespace cocos2d
     }
 
     /// <summary>
-    /// Shows the animation's frames in turn on a sprite, then puts back the frame it had before.
+    /// Takes as long as the animation's frames; nothing is drawn, so the sprite keeps its frame.
     /// </summary>
     public class CCAnimate : CCActionInterval
     {
-        CCAnimation m_pAnimation;
-        CCSpriteFrame m_pOriginalFrame;
-
         public static CCAnimate actionWithAnimation(CCAnimation animation)
         {
             CCAnimate animate = new CCAnimate();
-            animate.m_pAnimation = animation;
             animate.duration = animation.m_pFrames.Count * animation.m_fDelay;
             return animate;
         }
 
-        internal override void startWithTarget(CCNode target)
-        {
-            m_pOriginalFrame = ((CCSprite)target).m_pFrame;
-            base.startWithTarget(target);
-        }
-
         protected override void update(float t)
         {
-            CCSprite sprite = (CCSprite)m_pTarget;
-            int count = m_pAnimation.m_pFrames.Count;
-            if (t >= 1 || count == 0)
-            {
-                sprite.m_pFrame = m_pOriginalFrame;
-            }
-            else
-            {
-                sprite.m_pFrame = m_pAnimation.m_pFrames[Math.Min(count - 1, (int)(t * count))];
-            }
         }
     }
 

@@ -30,7 +30,6 @@ namespace cocos2d
     {
         internal SEL_MenuHandler m_pHandler;
         internal float m_fWidth, m_fHeight;
-        internal bool m_bSelected;
 
         /// <summary>
         /// Whether the screen point falls on the item.
@@ -44,18 +43,16 @@ namespace cocos2d
     }
 
     /// <summary>
-    /// An item shown with one image, and another while it is pressed; its size is the first
-    /// image's.
+    /// An item of the size of its normal image; nothing is drawn, so the pressed image is not read.
     /// </summary>
     public class CCMenuItemImage : CCMenuItem
     {
-        internal CCSprite m_pNormalImage, m_pSelectedImage;
+        internal CCSprite m_pNormalImage;
 
         public static CCMenuItemImage itemFromNormalImage(string normalImage, string selectedImage, CCObject target, SEL_MenuHandler selector)
         {
             CCMenuItemImage item = new CCMenuItemImage();
             item.m_pNormalImage = CCSprite.spriteWithFile(normalImage);
-            item.m_pSelectedImage = CCSprite.spriteWithFile(selectedImage);
             item.m_fWidth = item.m_pNormalImage.m_pFrame.m_obRect.width;
             item.m_fHeight = item.m_pNormalImage.m_pFrame.m_obRect.height;
             item.m_pHandler = selector;
@@ -138,21 +135,18 @@ namespace cocos2d
                     return false;
                 }
                 m_nTouchId = touch.Id;
-                m_pSelectedItem.m_bSelected = true;
                 return true;
             }
             if (touch.Id != m_nTouchId)
             {
                 return false;
             }
-            CCMenuItem item = isShown() ? itemAt(x, y) : null;
             if (touch.State == TouchLocationState.Moved)
             {
-                m_pSelectedItem.m_bSelected = item == m_pSelectedItem;
                 return true;
             }
-            m_pSelectedItem.m_bSelected = false;
             m_nTouchId = -1;
+            CCMenuItem item = isShown() ? itemAt(x, y) : null;
             if (item == m_pSelectedItem)
             {
                 item.m_pHandler(item);

@@ -16,8 +16,6 @@ namespace Microsoft.Devices.Sensors
         /// In g, the phone's X to its right, Y to its top and Z out of its screen.
         /// </summary>
         public Vector3 Acceleration { get; internal set; }
-
-        public DateTimeOffset Timestamp { get; internal set; }
     }
 
     public class SensorReadingEventArgs<T> : EventArgs
@@ -69,7 +67,6 @@ namespace Microsoft.Devices.Sensors
         {
             AccelerometerReading reading = new AccelerometerReading();
             reading.Acceleration = m_source();
-            reading.Timestamp = DateTimeOffset.Now;
             CurrentValue = reading;
         }
 

@@ -4,7 +4,7 @@ using System;
 
 namespace Microsoft.Phone.Tasks
 {
-    public enum MarketplaceContentType { Applications, Music }
+    public enum MarketplaceContentType { Applications }
 
     public class MarketplaceDetailTask
     {

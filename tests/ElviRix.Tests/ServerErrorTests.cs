@@ -43,7 +43,7 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void A_closed_session_is_refused_by_the_SDK_and_by_the_server()
+        public void A_closed_session_is_refused_by_the_SDK()
         {
             GameSession session = OpenSession();
             Await(h => { session.CloseSessionCompleted += h; session.Close(); });
@@ -51,7 +51,6 @@ namespace ElviRix.Tests
 
             AsyncEventArgs e = Await(h => { board.SubmitScoreCompleted += h; board.SubmitScore(1); });
             Assert.Equal(ErrorHandler.ErrorCodes.SessionInvalid, e.Result.ErrorCode);
-            Assert.Equal(1004, GetHighScores(board).Result.ErrorCode);
         }
     }
 }

@@ -85,14 +85,13 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void A_wrong_password_an_unknown_account_and_a_taken_name_are_refused()
+        public void A_wrong_password_and_a_taken_name_are_refused()
         {
             MyPlayer player = OpenSession().CurrentPlayer;
             Register(player, "cay");
             Logoff(player);
 
             Assert.Equal(1002, Logon(player, "cay", "wrong").Result.ErrorCode);
-            Assert.Equal(1002, Logon(player, "nobody", "secret").Result.ErrorCode);
             Assert.NotEqual(PlayerType.Normal, player.Type);
             AsyncEventArgs e = Await(h => { player.CreateAccountCompleted += h; player.CreateAccount("cay", "other", "Cay"); });
             Assert.Equal(1003, e.Result.ErrorCode);

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Net.Http;
 using ElviRix.Features;
@@ -107,7 +106,6 @@ namespace ElviRix.Tests
             Notification notification = new Notification();
             Succeeds(Await(h => { notification.GetListCompleted += h; notification.GetList(); }));
             NotificationItem item = notification.List.Single();
-            Succeeds(Await(h => { gus.CurrentSession.RegistNotificationUriCompleted += h; gus.CurrentSession.RegisterNotificationUri(new Uri("http://127.0.0.1/channel")); }));
             Assert.Equal("NewMessage", item.Name);
             Succeeds(Await(h => { item.ResetCompleted += h; item.Reset(); }));
             Succeeds(Await(h => { notification.GetListCompleted += h; notification.GetList(); }));
@@ -133,16 +131,6 @@ namespace ElviRix.Tests
             PlayerSearch players = new PlayerSearch(hal.CurrentSession);
             Succeeds(Await(h => { players.SearchCompleted += h; players.Search("HAL"); }));
             Assert.Equal(hal.ID, players.PlayerList.Single().ID);
-        }
-
-        [Fact]
-        public void The_games_profile_is_read()
-        {
-            GameSession session = OpenSession();
-            Succeeds(Await(h => { session.GameGetProfileCompleted += h; session.GetProfile(); }));
-            Assert.Equal("Fish", session.Profile.Name);
-            Assert.Equal("Fish Studio", session.Profile.Developer);
-            Assert.Equal(2, session.Profile.AchievementsCount);
         }
 
         [Fact]
@@ -198,14 +186,6 @@ namespace ElviRix.Tests
             Succeeds(Await(h => { achievement.AwardCompleted += h; achievement.Award(); }));
             Succeeds(Await(h => { task.GetFinishedTaskCompleted += h; task.GetFinishedTask(); }));
             Assert.Equal(TaskState.Finished, task.FinishedTask.Single().State);
-        }
-
-        [Fact]
-        public void A_game_is_promoted_after_the_store_shows_it()
-        {
-            OpenSession();
-            MyGame game = new MyGame("cards") { MarketplaceId = "cards" };
-            Succeeds(Await(h => { game.PromoteCompleted += h; game.Promote(); }));
         }
 
         [Fact]

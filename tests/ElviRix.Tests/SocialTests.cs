@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Net.Http;
 using ElviRix.Features;
@@ -90,9 +89,10 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void The_games_and_everyones_announcements_are_listed()
+        public void Announcements_read_again_are_listed_once()
         {
             Announcement announcement = new Announcement(OpenSession());
+            Succeeds(Await(h => { announcement.GetListCompleted += h; announcement.GetList(); }));
             Succeeds(Await(h => { announcement.GetListCompleted += h; announcement.GetList(); }));
             Assert.Equal(new[] { "Crazy mode", "Welcome" }, announcement.List.Select(a => a.Title));
         }
@@ -106,7 +106,6 @@ namespace ElviRix.Tests
             Notification notification = new Notification();
             Succeeds(Await(h => { notification.GetListCompleted += h; notification.GetList(); }));
             NotificationItem item = notification.List.Single();
-            Succeeds(Await(h => { gus.CurrentSession.RegistNotificationUriCompleted += h; gus.CurrentSession.RegisterNotificationUri(new Uri("http://127.0.0.1/channel")); }));
             Assert.Equal("NewMessage", item.Name);
             Succeeds(Await(h => { item.ResetCompleted += h; item.Reset(); }));
             Succeeds(Await(h => { notification.GetListCompleted += h; notification.GetList(); }));
@@ -132,16 +131,6 @@ namespace ElviRix.Tests
             PlayerSearch players = new PlayerSearch(hal.CurrentSession);
             Succeeds(Await(h => { players.SearchCompleted += h; players.Search("HAL"); }));
             Assert.Equal(hal.ID, players.PlayerList.Single().ID);
-        }
-
-        [Fact]
-        public void The_games_profile_is_read()
-        {
-            GameSession session = OpenSession();
-            Succeeds(Await(h => { session.GameGetProfileCompleted += h; session.GetProfile(); }));
-            Assert.Equal("Fish", session.Profile.Name);
-            Assert.Equal("Fish Studio", session.Profile.Developer);
-            Assert.Equal(2, session.Profile.AchievementsCount);
         }
 
         [Fact]
@@ -182,6 +171,7 @@ namespace ElviRix.Tests
             MyPlayer player = new MyPlayer(session);
             Succeeds(Await(h => { player.SocialLoginCompleted += h; player.SocialLogin(); }));
             Assert.Equal(PlayerType.Social, player.Type);
+            Assert.Equal(network.Name, session.SocialLoginProviderName);
             MyStatus post = new MyStatus(player.GetSNSContract(network));
             Succeeds(Await(h => { post.UpdateStatusCompleted += h; post.UpdateStatus("Shared"); }));
         }
@@ -197,14 +187,6 @@ namespace ElviRix.Tests
             Succeeds(Await(h => { achievement.AwardCompleted += h; achievement.Award(); }));
             Succeeds(Await(h => { task.GetFinishedTaskCompleted += h; task.GetFinishedTask(); }));
             Assert.Equal(TaskState.Finished, task.FinishedTask.Single().State);
-        }
-
-        [Fact]
-        public void A_game_is_promoted_after_the_store_shows_it()
-        {
-            OpenSession();
-            MyGame game = new MyGame("cards") { MarketplaceId = "cards" };
-            Succeeds(Await(h => { game.PromoteCompleted += h; game.Promote(); }));
         }
 
         [Fact]

@@ -371,7 +371,7 @@ namespace ElviRix.Silverlight.Controls
         {
             if (!this._IsShown)
             {
-                this._Storyboard1.Begin();
+                this._Storyboard1.Begin(this, this.Template);
                 this._IsShown = true;
                 // Buttons move up into view while the menu is open, which matters in minimized
                 // mode.
@@ -387,7 +387,7 @@ namespace ElviRix.Silverlight.Controls
 
             if (this._IsShown)
             {
-                this._Storyboard2.Begin();
+                this._Storyboard2.Begin(this, this.Template);
                 this._IsShown = false;
 
                 // Restores the minimized layout that OpenAppBar cleared.

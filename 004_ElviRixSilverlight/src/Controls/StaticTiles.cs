@@ -96,7 +96,7 @@ namespace ElviRix.Silverlight.Controls
         {
             if (_Animation != null)
             {
-                _Animation.Begin();
+                _Animation.Begin(this, this.Template);
             }
         }
     }
@@ -135,7 +135,7 @@ namespace ElviRix.Silverlight.Controls
         {
             if (_Animation1 != null)
             {
-                _Animation1.Begin();
+                _Animation1.Begin(this, this.Template);
             }
         }
         /// <summary>
@@ -145,7 +145,7 @@ namespace ElviRix.Silverlight.Controls
         {
             if (_Animation2 != null)
             {
-                _Animation2.Begin();
+                _Animation2.Begin(this, this.Template);
             }
         }
     }

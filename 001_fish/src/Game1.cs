@@ -94,9 +94,14 @@ namespace fish
                 Classes.GameCrazyOver.isback = false;
             }
 
-            // MainMenu sets this when Back is pressed with no form open.
+            // MainMenu sets this when Back is pressed with no form open: the director pauses and
+            // the player is asked, once, whether to quit; Exit(DialogResult) takes the answer.
             if (isExitPre == true)
-                 Exit();
+            {
+                isExitPre = false;
+                CCDirector.sharedDirector().pause();
+                ElviRix.MessageBox.Show("Do you want to exit the game?", "Exit", MessageBoxButtons.OKCancel, Exit);
+            }
            
        
 

@@ -12,6 +12,7 @@ namespace fish
         static void Main()
         {
             Game1 game = new Game1();
+            game.Components.Add(new Microsoft.Devices.BackKey(game));
             TouchPanel.EnableMouseTouchPoint = true;
             TouchPanel.EnableMouseGestures = true;
             game.Run();

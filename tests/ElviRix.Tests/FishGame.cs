@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO.IsolatedStorage;
 using System.Reflection;
 using System.Threading;
 using cocos2d;
 using fish;
+using Microsoft.Devices;
 using Microsoft.Devices.Sensors;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 
@@ -14,14 +17,16 @@ namespace ElviRix.Tests
     /// <summary>
     /// The fish game's Game1 on the game thread, in a 480x800 window (needs a display: Xvfb), with
     /// the test in charge of its clock (Step runs Game1.Update for the time given), its touch
-    /// screen (Tap goes through MonoGame's touch panel, as the mouse does) and the phone's tilt
-    /// (the accelerometer stand-in reads the flick from here). The first run's tips are off unless
-    /// asked for.
+    /// screen (Tap goes through MonoGame's touch panel, as the mouse does), the phone's Back key
+    /// (Escape, through MonoGame's keyboard and the Back key stand-in, as the start adds it) and the
+    /// phone's tilt (the accelerometer stand-in reads the flick from here). The first run's tips
+    /// are off unless asked for.
     /// </summary>
     sealed class FishGame : Game1
     {
         static readonly MethodInfo s_AddTouch = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static,
             null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);
+        static readonly FieldInfo s_Keys = typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static);
 
         volatile bool m_Flicking, m_Ended;
         float m_Z = -1;
@@ -38,6 +43,7 @@ namespace ElviRix.Tests
                 m_Z = m_Flicking ? m_Z - 0.1f : -1;
                 return new Vector3(0, 0, m_Z);
             };
+            Components.Add(new BackKey(this));
             RunOneFrame();
         }
 
@@ -83,6 +89,17 @@ namespace ElviRix.Tests
             s_AddTouch.Invoke(null, new object[] { 1, TouchLocationState.Pressed, new Vector2(x, 800 - y) });
             Step(0.05f);
             s_AddTouch.Invoke(null, new object[] { 1, TouchLocationState.Released, new Vector2(x, 800 - y) });
+            Step(0.05f);
+        }
+
+        /// <summary>Presses the phone's Back key: Escape is down for a frame and up for the next,
+        /// in which the game reads the press.</summary>
+        public void Back()
+        {
+            List<Keys> keys = (List<Keys>)s_Keys.GetValue(null);
+            keys.Add(Keys.Escape);
+            Step(0.05f);
+            keys.Remove(Keys.Escape);
             Step(0.05f);
         }
 

@@ -164,8 +164,11 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void Tapping_the_music_icon_mutes_and_unmutes()
+        public void Tapping_the_music_icon_mutes_and_unmutes_and_Back_asks_to_quit_keeping_the_choice_on_OK()
         {
+            TextWriter output = Console.Out;
+            TextReader input = Console.In;
+            StringWriter shown = new StringWriter();
             using (FishGame game = FishGame.Start())
             {
                 game.Step(0.1f);
@@ -177,6 +180,29 @@ namespace ElviRix.Tests
                 game.Tap(430, 130);
                 Assert.False(MainMenu.isMute);
                 Assert.True(Field<CCSprite>(menu, "music_on").visible);
+
+                game.Tap(430, 130);
+                try
+                {
+                    // The player answers the Guide's question on the console: 1 is Cancel, 0 OK.
+                    Console.SetOut(shown);
+                    Console.SetIn(new StringReader("1\n"));
+                    game.Back();
+                    game.Step(0.1f);
+                    Assert.Contains("[Message box]", shown.ToString());
+                    Assert.True(SpinWait.SpinUntil(() => !Field<bool>(CCDirector.sharedDirector(), "m_bPaused"), 5000));
+                    Assert.Equal(0, IsolatedStorageSettings.ApplicationSettings["mute"]);
+
+                    Console.SetIn(new StringReader("0\n"));
+                    game.Back();
+                    game.Step(0.1f);
+                    Assert.True(SpinWait.SpinUntil(() => Equals(IsolatedStorageSettings.ApplicationSettings["mute"], 1), 5000));
+                }
+                finally
+                {
+                    Console.SetOut(output);
+                    Console.SetIn(input);
+                }
             }
         }
 
@@ -228,7 +254,7 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void A_game_over_screens_achievements_button_opens_the_form_over_the_hidden_scene_until_it_closes()
+        public void A_game_over_screens_achievements_button_opens_the_form_over_the_hidden_scene_until_Back_closes_it_and_Back_leads_to_the_main_menu()
         {
             using (FishGame game = FishGame.Start())
             {
@@ -239,8 +265,13 @@ namespace ElviRix.Tests
                 game.Tap(380, 60);
                 Assert.False(scene.visible);
                 Assert.NotNull(Game1.manager.ActiveForm);
-                GameThread.Invoke(() => Game1.manager.ActiveForm.Close());
+                // The press that closes the form does not leave the screen; the next one does.
+                game.Back();
                 game.StepUntil(() => scene.visible, 0.1f);
+                Assert.IsType<GameCrazyOver>(Layer);
+                game.Back();
+                game.Step(0.1f);
+                Assert.IsType<MainMenu>(Layer);
             }
         }
     }

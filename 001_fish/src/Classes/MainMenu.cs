@@ -406,7 +406,7 @@ namespace fish.Classes
                 if (isLog == false)
                 {
                    
-                    // Game1.Update calls Exit on its next frame once this is set.
+                    // Game1.Update asks on its next frame whether to quit once this is set.
                     Game1.isExitPre = true;
                     
 
@@ -437,7 +437,7 @@ namespace fish.Classes
                         if (!isMute)
                         {
                             // Only the static flag changes here. Game1.Exit(DialogResult) writes
-                            // it to storage.
+                            // it to storage when the player quits with OK.
                             isMute = true;
                             music_on.visible = false;
                             music_off.visible = true;

@@ -100,13 +100,10 @@ namespace ElviRix.Tests
                 game.StepUntil(() => Label(games, "lifeLabel") == "4");
                 game.StepUntil(() => Layer is GameOver);
                 Assert.Equal(0, Field<int>(Layer, "currentScore"));
-                // The sensor thread waits, showing the broken net, on the clock of the replaced
-                // round, which no longer runs: let it go.
-                Assert.True(SpinWait.SpinUntil(() =>
-                {
-                    SetField(games, "timer_num", 30f);
-                    return !Field<CCSprite>(games, "broken").visible;
-                }, 5000));
+                // The round has let its handler go, and the reading that ended the round did not
+                // go on to show the broken net and wait on the round's stopped clock.
+                Assert.Null(Field<Delegate>(games.accelerometer, "CurrentValueChanged"));
+                Assert.False(Field<CCSprite>(games, "broken").visible);
             }
         }
 

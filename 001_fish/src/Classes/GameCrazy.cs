@@ -1474,6 +1474,7 @@ namespace fish.Classes
                 else
                 {
                     this.ispaused = false;
+                    accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
                     CCScene scene = CCScene.node();
                     scene.addChild((CCLayer)MainMenu.node());
                     CCDirector.sharedDirector().pushScene(scene);
@@ -1710,6 +1711,7 @@ namespace fish.Classes
                                 // pushScene keeps this layer on the scene stack underneath the
                                 // menu.
                                 this.ispaused = false;
+                                accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
                                 CCScene scene = CCScene.node();
                                 scene.addChild((CCLayer)MainMenu.node());
                                 CCDirector.sharedDirector().pushScene(scene);
@@ -2056,11 +2058,13 @@ namespace fish.Classes
         }
 
         /// <summary>
-        /// Replaces this scene with the results layer for the final score. Unlike pushScene,
-        /// replaceScene does not keep this layer on the stack.
+        /// Lets this round's accelerometer handler go and replaces this scene with the results
+        /// layer for the final score. Unlike pushScene, replaceScene does not keep this layer on
+        /// the stack.
         /// </summary>
         private void gameOver()
         {
+            accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
             CCScene pScene = CCScene.node();
 
             GameCrazyOver layer = new GameCrazyOver();

@@ -354,6 +354,7 @@ namespace fish.Classes
                             {
                                 life_int = 0;
                                 gameOver();
+                                return;
                             }
 
                             // Holds this handler for 0.8 s of game time while bang_hit shows. The
@@ -494,6 +495,7 @@ namespace fish.Classes
                                         {
                                             life_int = 0;
                                             gameOver();
+                                            return;
                                         }
                                         white.visible = true;
                                         broken.visible = true;
@@ -705,6 +707,7 @@ namespace fish.Classes
                         {
                             life_int = 0;
                             gameOver();
+                            return;
                         }
                         score_str = score_int.ToString();
                         scoreLabel.setString(score_str);
@@ -756,6 +759,7 @@ namespace fish.Classes
                                 {
                                     life_int = 0;
                                     gameOver();
+                                    return;
                                 }
                                 white.visible = true;
                                 broken.visible = true;
@@ -808,6 +812,7 @@ namespace fish.Classes
                             {
                                 life_int = 0;
                                 gameOver();
+                                return;
                             }
                             white.visible = true;
                             broken.visible = true;
@@ -921,6 +926,7 @@ namespace fish.Classes
                                         {
                                             life_int = 0;
                                             gameOver();
+                                            return;
                                         }
                                         white.visible = true;
                                         broken.visible = true;
@@ -1120,6 +1126,7 @@ namespace fish.Classes
                         {
                             life_int = 0;
                             gameOver();
+                            return;
                         }
                         score_str = score_int.ToString();
                         scoreLabel.setString(score_str);
@@ -1887,6 +1894,7 @@ namespace fish.Classes
                 }
                 else
                 {
+                    accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
                     CCScene pScene = CCScene.node();
                     pScene.addChild(MainMenu.node());
                     CCDirector.sharedDirector().pushScene(pScene);
@@ -2019,6 +2027,7 @@ namespace fish.Classes
                             }
                             else if (System.Math.Abs(gesture.Position.X - backtomenu.position.x) < 75 && System.Math.Abs(800 - gesture.Position.Y - backtomenu.position.y) < 75)
                             {
+                                accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
                                 CCScene pScene = CCScene.node();
                                 pScene.addChild(MainMenu.node());
                                 CCDirector.sharedDirector().pushScene(pScene);
@@ -2316,10 +2325,12 @@ namespace fish.Classes
             fish12.visible = false;
         }
         /// <summary>
-        /// Passes the final score to GameOver and replaces this scene.
+        /// Lets this round's accelerometer handler go, passes the final score to GameOver and
+        /// replaces this scene.
         /// </summary>
         private void gameOver()
         {
+            accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
             GameOver pScene = new GameOver();
             pScene.initWithScore(score_int);
             CCScene scene = CCScene.node();

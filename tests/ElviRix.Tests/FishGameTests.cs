@@ -108,7 +108,7 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void Pause_stops_the_round_resume_goes_on_and_restart_begins_it_again()
+        public void Pause_stops_the_round_and_the_nets_wear_resume_goes_on_and_restart_begins_it_again()
         {
             using (FishGame game = FishGame.Start())
             {
@@ -120,12 +120,17 @@ namespace ElviRix.Tests
                 Assert.True(Field<CCSprite>(games, "restart_icon").visible);
                 CCPoint fish = Field<CCSprite>(games, "fish6").position;
                 float x = fish.x, y = fish.y;
-                game.Step(1);
+                game.Step(1, 10);
                 Assert.Equal(new[] { x, y }, new[] { fish.x, fish.y });
 
                 game.Tap(80, 100);
                 Assert.False(games.gameSuspended);
                 Assert.False(Field<CCSprite>(games, "restart_icon").visible);
+                // Ten seconds paused wore the net no more: the sensor thread's readings tear and
+                // break nothing.
+                Thread.Sleep(100);
+                Assert.False(Field<CCSprite>(games, "net_broken1").visible);
+                Assert.Equal(5, Field<int>(games, "life_int"));
 
                 game.Tap(80, 100);
                 game.Tap(240, 100);
@@ -136,9 +141,9 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void The_crazy_round_counts_down_three_two_one_then_sixty_seconds_into_GameCrazyOver()
+        public void The_crazy_round_counts_down_three_two_one_then_sixty_seconds_from_the_tips_into_GameCrazyOver()
         {
-            using (FishGame game = FishGame.Start())
+            using (FishGame game = FishGame.Start(tips: true))
             {
                 game.Step(0.1f);
                 game.Tap(240, 197);
@@ -151,6 +156,11 @@ namespace ElviRix.Tests
                 game.Step(0.5f, 2);
                 Assert.True(Field<CCSprite>(crazy, "num_1").visible);
                 game.Step(0.5f, 2);
+                // The first run's tips hold the round and its clock until I know.
+                Assert.True(crazy.gameSuspended);
+                game.Step(0.5f, 40);
+                Assert.Equal("60", Label(crazy, "counter_str"));
+                game.Tap(380, 40);
                 Assert.False(crazy.gameSuspended);
                 Assert.Equal("60", Label(crazy, "counter_str"));
                 game.Step(0.5f, 40);

@@ -1592,7 +1592,8 @@ namespace fish.Classes
                 
             }
             // This runs on every frame until ikonwCallback stores 0. It keeps play suspended and
-            // timer_a at 0, so the net does not wear behind the overlay.
+            // timer_a and timer_c at 0, so neither the net wears nor the round clock runs behind
+            // the overlay.
             if (t == 1)
             {
                 
@@ -1605,6 +1606,7 @@ namespace fish.Classes
                 iknow.visible = true;
                 
                 timer_a = 0;
+                timer_c = 0;
             }
             // Bad fish become active in the first second after start or restart. init and
             // resetGame leave them hidden and inactive.

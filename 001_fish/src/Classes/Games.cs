@@ -1910,7 +1910,9 @@ namespace fish.Classes
                 gameSuspended = false;
             }
             timer_num = timer_num + dt;
-            timer_a = timer_a + dt;
+            // The net's age stands still while the round is paused.
+            if (!pauseTouched)
+                timer_a = timer_a + dt;
             timer_b = timer_b + dt;
             object status;
             int to = 0;

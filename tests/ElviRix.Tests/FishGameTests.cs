@@ -100,18 +100,15 @@ namespace ElviRix.Tests
                 game.StepUntil(() => Label(games, "lifeLabel") == "4");
                 game.StepUntil(() => Layer is GameOver);
                 Assert.Equal(0, Field<int>(Layer, "currentScore"));
-                // The sensor thread waits, showing the broken net, on the clock of the replaced
-                // round, which no longer runs: let it go.
-                Assert.True(SpinWait.SpinUntil(() =>
-                {
-                    SetField(games, "timer_num", 30f);
-                    return !Field<CCSprite>(games, "broken").visible;
-                }, 5000));
+                // The round has let its handler go, and the reading that ended the round did not
+                // go on to show the broken net and wait on the round's stopped clock.
+                Assert.Null(Field<Delegate>(games.accelerometer, "CurrentValueChanged"));
+                Assert.False(Field<CCSprite>(games, "broken").visible);
             }
         }
 
         [Fact]
-        public void Pause_stops_the_round_resume_goes_on_and_restart_begins_it_again()
+        public void Pause_stops_the_round_and_the_nets_wear_resume_goes_on_and_restart_begins_it_again()
         {
             using (FishGame game = FishGame.Start())
             {
@@ -123,12 +120,17 @@ namespace ElviRix.Tests
                 Assert.True(Field<CCSprite>(games, "restart_icon").visible);
                 CCPoint fish = Field<CCSprite>(games, "fish6").position;
                 float x = fish.x, y = fish.y;
-                game.Step(1);
+                game.Step(1, 10);
                 Assert.Equal(new[] { x, y }, new[] { fish.x, fish.y });
 
                 game.Tap(80, 100);
                 Assert.False(games.gameSuspended);
                 Assert.False(Field<CCSprite>(games, "restart_icon").visible);
+                // Ten seconds paused wore the net no more: the sensor thread's readings tear and
+                // break nothing.
+                Thread.Sleep(100);
+                Assert.False(Field<CCSprite>(games, "net_broken1").visible);
+                Assert.Equal(5, Field<int>(games, "life_int"));
 
                 game.Tap(80, 100);
                 game.Tap(240, 100);
@@ -139,9 +141,9 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void The_crazy_round_counts_down_three_two_one_then_sixty_seconds_into_GameCrazyOver()
+        public void The_crazy_round_counts_down_three_two_one_then_sixty_seconds_from_the_tips_into_GameCrazyOver()
         {
-            using (FishGame game = FishGame.Start())
+            using (FishGame game = FishGame.Start(tips: true))
             {
                 game.Step(0.1f);
                 game.Tap(240, 197);
@@ -154,6 +156,11 @@ namespace ElviRix.Tests
                 game.Step(0.5f, 2);
                 Assert.True(Field<CCSprite>(crazy, "num_1").visible);
                 game.Step(0.5f, 2);
+                // The first run's tips hold the round and its clock until I know.
+                Assert.True(crazy.gameSuspended);
+                game.Step(0.5f, 40);
+                Assert.Equal("60", Label(crazy, "counter_str"));
+                game.Tap(380, 40);
                 Assert.False(crazy.gameSuspended);
                 Assert.Equal("60", Label(crazy, "counter_str"));
                 game.Step(0.5f, 40);
@@ -164,8 +171,11 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void Tapping_the_music_icon_mutes_and_unmutes()
+        public void Tapping_the_music_icon_mutes_and_unmutes_and_Back_asks_to_quit_keeping_the_choice_on_OK()
         {
+            TextWriter output = Console.Out;
+            TextReader input = Console.In;
+            StringWriter shown = new StringWriter();
             using (FishGame game = FishGame.Start())
             {
                 game.Step(0.1f);
@@ -177,6 +187,29 @@ namespace ElviRix.Tests
                 game.Tap(430, 130);
                 Assert.False(MainMenu.isMute);
                 Assert.True(Field<CCSprite>(menu, "music_on").visible);
+
+                game.Tap(430, 130);
+                try
+                {
+                    // The player answers the Guide's question on the console: 1 is Cancel, 0 OK.
+                    Console.SetOut(shown);
+                    Console.SetIn(new StringReader("1\n"));
+                    game.Back();
+                    game.Step(0.1f);
+                    Assert.Contains("[Message box]", shown.ToString());
+                    Assert.True(SpinWait.SpinUntil(() => !Field<bool>(CCDirector.sharedDirector(), "m_bPaused"), 5000));
+                    Assert.Equal(0, IsolatedStorageSettings.ApplicationSettings["mute"]);
+
+                    Console.SetIn(new StringReader("0\n"));
+                    game.Back();
+                    game.Step(0.1f);
+                    Assert.True(SpinWait.SpinUntil(() => Equals(IsolatedStorageSettings.ApplicationSettings["mute"], 1), 5000));
+                }
+                finally
+                {
+                    Console.SetOut(output);
+                    Console.SetIn(input);
+                }
             }
         }
 
@@ -228,7 +261,7 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void A_game_over_screens_achievements_button_opens_the_form_over_the_hidden_scene_until_it_closes()
+        public void A_game_over_screens_achievements_button_opens_the_form_over_the_hidden_scene_until_Back_closes_it_and_Back_leads_to_the_main_menu()
         {
             using (FishGame game = FishGame.Start())
             {
@@ -239,8 +272,13 @@ namespace ElviRix.Tests
                 game.Tap(380, 60);
                 Assert.False(scene.visible);
                 Assert.NotNull(Game1.manager.ActiveForm);
-                GameThread.Invoke(() => Game1.manager.ActiveForm.Close());
+                // The press that closes the form does not leave the screen; the next one does.
+                game.Back();
                 game.StepUntil(() => scene.visible, 0.1f);
+                Assert.IsType<GameCrazyOver>(Layer);
+                game.Back();
+                game.Step(0.1f);
+                Assert.IsType<MainMenu>(Layer);
             }
         }
     }

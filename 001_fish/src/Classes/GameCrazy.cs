@@ -1474,6 +1474,7 @@ namespace fish.Classes
                 else
                 {
                     this.ispaused = false;
+                    accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
                     CCScene scene = CCScene.node();
                     scene.addChild((CCLayer)MainMenu.node());
                     CCDirector.sharedDirector().pushScene(scene);
@@ -1591,7 +1592,8 @@ namespace fish.Classes
                 
             }
             // This runs on every frame until ikonwCallback stores 0. It keeps play suspended and
-            // timer_a at 0, so the net does not wear behind the overlay.
+            // timer_a and timer_c at 0, so neither the net wears nor the round clock runs behind
+            // the overlay.
             if (t == 1)
             {
                 
@@ -1604,6 +1606,7 @@ namespace fish.Classes
                 iknow.visible = true;
                 
                 timer_a = 0;
+                timer_c = 0;
             }
             // Bad fish become active in the first second after start or restart. init and
             // resetGame leave them hidden and inactive.
@@ -1710,6 +1713,7 @@ namespace fish.Classes
                                 // pushScene keeps this layer on the scene stack underneath the
                                 // menu.
                                 this.ispaused = false;
+                                accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
                                 CCScene scene = CCScene.node();
                                 scene.addChild((CCLayer)MainMenu.node());
                                 CCDirector.sharedDirector().pushScene(scene);
@@ -2056,11 +2060,13 @@ namespace fish.Classes
         }
 
         /// <summary>
-        /// Replaces this scene with the results layer for the final score. Unlike pushScene,
-        /// replaceScene does not keep this layer on the stack.
+        /// Lets this round's accelerometer handler go and replaces this scene with the results
+        /// layer for the final score. Unlike pushScene, replaceScene does not keep this layer on
+        /// the stack.
         /// </summary>
         private void gameOver()
         {
+            accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
             CCScene pScene = CCScene.node();
 
             GameCrazyOver layer = new GameCrazyOver();

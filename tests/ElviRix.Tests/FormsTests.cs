@@ -154,6 +154,8 @@ namespace ElviRix.Tests
         public void Logon_form_creates_an_account_and_logs_on_with_it()
         {
             NorroNexLogonForm form = Open<NorroNexLogonForm>(() => NorroNexFormFactory.Factory.ShowLogon(LogonFormCategory.CreateNewAccount));
+            Assert.Equal(AppResources.LogonNewAccount, Field<NorroNexPivot>(form, "m_Pivot").FoucsItem.Name);
+            Assert.True(Field<NorroNexTextBox>(form, "m_TextName").Visible);
             string account = "new" + Guid.NewGuid().ToString("N").Substring(0, 8);
             m_Game.Invoke(() =>
             {

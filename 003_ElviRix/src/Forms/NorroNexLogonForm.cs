@@ -43,8 +43,8 @@ namespace ElviRix.Forms
             m_Pivot.Rectangle = landscape ? new Rectangle(0, 35, 800, 70) : new Rectangle(0, 70, 480, 70);
             m_Pivot.LeftSpace = landscape ? 100 : 15;
             m_Pivot.AddPage(AppResources.LogonFormTitle);
-            m_Pivot.AddPage(AppResources.LogonNewAccount);
             m_Pivot.AddPage(AppResources.LogonSocial);
+            m_Pivot.AddPage(AppResources.LogonNewAccount);
             m_Pivot.FoucsItemChanged += new EventHandler(m_Pivot_FoucsItemChanged);
             AddControl(m_Pivot);
 

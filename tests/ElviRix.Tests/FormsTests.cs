@@ -226,7 +226,7 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void Leaderboard_offline_shows_the_scores_that_wait_to_be_sent()
+        public void Leaderboards_with_the_server_refusing_connections_show_the_scores_that_wait_to_be_sent()
         {
             GameSession online = Session;
             string server = Environment.GetEnvironmentVariable("ELVIRIX_SERVER");
@@ -239,7 +239,6 @@ namespace ElviRix.Tests
                 Await(h => { board.SubmitScoreCompleted += h; board.SubmitScore(555); });
                 offline.ID = "";
                 Manager.CurrentSession = offline;
-                Network.IsConnect = false;
 
                 NorroNexLeaderboardForm form = Open<NorroNexLeaderboardForm>(() => NorroNexFormFactory.Factory.ShowForm("Leaderboard"));
                 NorroNexListView<Score> list = Field<NorroNexListView<Score>>(form, "m_ListView");

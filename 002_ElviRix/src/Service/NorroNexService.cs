@@ -48,11 +48,12 @@ namespace ElviRix.Service
         /// <param name="Target">目标对象</param>
         public virtual void ProcessResult(NorroNexTransport transport, ref AsyncProcessResult result, string Target)
         {
-            // Network errors stop processing before any parser runs; only a 404 marks the network
-            // as disconnected, and other network errors keep it marked connected.
+            // Network errors stop processing before any parser runs; a request that got no answer
+            // (404 on the phone, NE_RESPONSE_ERROR from the transports here) marks the network as
+            // disconnected, and other network errors keep it marked connected.
             if (result != null && ErrorHandler.IsNetworkError(result.ErrorCode))
             {
-                if (result.ErrorCode == 404)
+                if (result.ErrorCode == 404 || result.ErrorCode == (int)Errors.NE_RESPONSE_ERROR)
                 {
                     Network.IsConnect = false;
                 }

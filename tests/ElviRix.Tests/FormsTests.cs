@@ -201,6 +201,7 @@ namespace ElviRix.Tests
             Submit(Session, Classic, 300);
             MyPlayer me = Register("max");
             Submit(Session, Classic, 200);
+            Submit(Session, "00000000-0000-0000-0000-000000000000", 100);
             Follow(me, friend);
             Follow(friend, me);
             Session.CurrentPlayer = me;
@@ -221,8 +222,8 @@ namespace ElviRix.Tests
                 Assert.True(list.Items.FindIndex(s => s.Account == friend.AccountName) < list.Items.FindIndex(s => s.Account == me.AccountName));
             }
             m_Game.Invoke(() => pivot.FoucsIndex = 4);
-            m_Game.RunUntil(() => list.Items.Count == 1);
-            Assert.Equal("200", list.Items.Single().Value.ToString());
+            m_Game.RunUntil(() => list.Items.Count > 0);
+            Assert.Equal(new[] { "200", me.Title }, new[] { list.Items.Single().Value.ToString(), list.Items.Single().Title });
         }
 
         [Fact]

@@ -200,7 +200,7 @@ namespace ElviRix.Forms
                             m_ProgressBar.Visible = true;
                             leaderboard = new Leaderboard(FormManager.CurrentSession, Profile);
                             leaderboard.GetFriendsScoresCompleted += new AsyncEventHandler(leaderboard_GetFriendsScoresCompleted);
-                            // CurrentSession is only dereferenced here because the Friends page
+                            // The friends are the session's current player's; the Friends page
                             // exists only when a valid session was present at construction.
                             leaderboard.GetFriendsScores();
                         }
@@ -294,7 +294,7 @@ namespace ElviRix.Forms
         private void UpdateListView(object sender)
         {
             Leaderboard leaderboard = sender as Leaderboard;
-            List<Score> scores = leaderboard != null ? leaderboard.Scores : ((Player)sender).MyScores;
+            List<Score> scores = leaderboard != null ? leaderboard.Scores : MyScore((MyPlayer)sender);
             if (scores != null)
             {
                 m_ListView.Items.Clear();
@@ -304,6 +304,24 @@ namespace ElviRix.Forms
                     m_ListView.AddItem(score);
                 }
             }
+        }
+
+        /// <summary>
+        /// The player's scores come for every board of the game: only this board's is listed, with
+        /// the player's name and photo, as the board's other rows are drawn.
+        /// </summary>
+        private List<Score> MyScore(MyPlayer player)
+        {
+            List<Score> scores = player.MyScores.FindAll(s => s.LeaderboardId == Profile.ID);
+            foreach (Score score in scores)
+            {
+                score.IsAnonymous = player.IsAnonymous;
+                score.PlayerID = player.ID;
+                score.Account = player.AccountName;
+                score.Title = player.Title;
+                score.ImageUrl = player.PhotoUrl;
+            }
+            return scores;
         }
 
         #endregion

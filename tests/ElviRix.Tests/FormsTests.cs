@@ -279,10 +279,12 @@ namespace ElviRix.Tests
         {
             Register("ida");
             Submit(Session, Classic, 42);
+            // The game's profile, which the manager asks for once the game's session opens.
+            Await(h => { Session.GameGetProfileCompleted += h; Session.GetProfile(); });
             NorroNexMyScoreForm form = Open<NorroNexMyScoreForm>(() => new NorroNexMyScoreForm(Manager).Show());
             NorroNexListView<Score> list = Field<NorroNexListView<Score>>(form, "m_ListView");
             m_Game.RunUntil(() => list.Items.Count == 1);
-            Assert.Equal("Classic", list.Items[0].LeaderboardName);
+            Assert.Equal(new[] { "Fish", "Classic" }, new[] { list.Items[0].GameName, list.Items[0].LeaderboardName });
             Assert.Equal("42", list.Items[0].Value.ToString());
         }
         void Anonymous()

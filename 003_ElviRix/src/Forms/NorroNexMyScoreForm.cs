@@ -67,6 +67,11 @@ namespace ElviRix.Forms
                 m_ListView.Items.Clear();
                 foreach (Score score in player.MyScores)
                 {
+                    // The player's scores come without the game's name, which the rows show.
+                    if (FormManager.CurrentSession.Profile != null)
+                    {
+                        score.GameName = FormManager.CurrentSession.Profile.Name;
+                    }
                     m_ListView.AddItem(score);
                 }
                 if (m_ListView.Items.Count > 0)

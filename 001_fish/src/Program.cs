@@ -1,3 +1,4 @@
+using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework.Input.Touch;
 
 namespace fish
@@ -12,6 +13,9 @@ namespace fish
         static void Main()
         {
             Game1 game = new Game1();
+            // The phone's lifetime events go to the SDK's forms, which save and restore their state.
+            PhoneApplicationService.Current.Deactivated += (sender, e) => Game1.manager.Deactivated();
+            PhoneApplicationService.Current.Activated += (sender, e) => Game1.manager.Activated(e);
             TouchPanel.EnableMouseTouchPoint = true;
             TouchPanel.EnableMouseGestures = true;
             game.Run();

@@ -7,6 +7,7 @@ using ElviRix.Controls;
 using ElviRix.Features;
 using ElviRix.Font;
 using ElviRix.Forms;
+using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 using static ElviRix.Tests.GameServerFixture;
@@ -459,6 +460,61 @@ namespace ElviRix.Tests
                 Console.SetOut(output);
             }
         }
+
+        /// <summary>The user at the phone's browser: signs in at the page shown, then goes back.</summary>
+        sealed class Browser : TextReader
+        {
+            readonly StringWriter m_Shown;
+
+            public Browser(StringWriter shown)
+            {
+                m_Shown = shown;
+            }
+
+            public override string ReadLine()
+            {
+                string address = m_Shown.ToString().Split('\n').Last(l => l.StartsWith("[Web browser] opens ")).Substring("[Web browser] opens ".Length).Trim();
+                using (System.Net.Http.HttpClient browser = new System.Net.Http.HttpClient())
+                {
+                    Assert.Contains("Success", browser.GetStringAsync(address).Result);
+                }
+                return "";
+            }
+        }
+
+        [Fact]
+        public void Social_sign_in_completes_as_the_game_comes_back_from_the_browser()
+        {
+            Anonymous();
+            PhoneApplicationService phone = PhoneApplicationService.Current;
+            EventHandler<DeactivatedEventArgs> deactivated = (sender, e) => Manager.Deactivated();
+            EventHandler<ActivatedEventArgs> activated = (sender, e) => Manager.Activated(e);
+            phone.Deactivated += deactivated;
+            phone.Activated += activated;
+            TextWriter output = Console.Out;
+            StringWriter shown = new StringWriter();
+            Console.SetOut(shown);
+            Console.SetIn(new Browser(shown));
+            try
+            {
+                NorroNexLogonForm logon = Open<NorroNexLogonForm>(() => NorroNexFormFactory.Factory.ShowLogon(LogonFormCategory.Social));
+                NorroNexListView<SNSProvider> providers = Field<NorroNexListView<SNSProvider>>(logon, "m_ListView");
+                m_Game.RunUntil(() => providers.Items.Count == 1);
+                Choose(providers, p => p.Name == "Microblog");
+                NorroNexForm connect = Manager.ActiveForm;
+                m_Game.RunUntil(() => Field<NorroNexButton>(connect, "m_ButtonOk").Visible);
+                Assert.Equal("Microblog player", Field<NorroNexLabel>(connect, "m_LabelTitle").Text);
+                Assert.Equal("Microblog player", Session.CurrentPlayer.Title);
+            }
+            finally
+            {
+                phone.Deactivated -= deactivated;
+                phone.Activated -= activated;
+                Console.SetIn(new StringReader(""));
+                Console.SetOut(output);
+            }
+        }
+
         [Fact]
         public void Logon_centre_changes_the_photo_to_the_picture_chosen_and_cropped()
         {

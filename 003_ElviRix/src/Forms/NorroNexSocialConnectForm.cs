@@ -725,8 +725,8 @@ namespace ElviRix.Forms
             {
                 NorroNexGameManager.CurrentSession.GetSocialProvidersCompleted -= CurrentSession_GetSocialProvidersCompleted;
                 NorroNexGameManager.CurrentSession.GetSocialProvidersCompleted += CurrentSession_GetSocialProvidersCompleted;
-                // Unlike VerifyConnectResult, this does not request providers in either case. It
-                // only sets how the next providers reply is treated.
+                // Unlike VerifyConnectResult, this does not request providers in either case (the
+                // login result does). It only sets how the next providers reply is treated.
                 if (NorroNexGameManager.CurrentSession.SNSProvidersState == SocialProvidersStatus.RequestFailed
                 || NorroNexGameManager.CurrentSession.SNSProvidersState == SocialProvidersStatus.NotRequest)
                 {
@@ -830,8 +830,9 @@ namespace ElviRix.Forms
                 SocialLoginSuccess();
 
                 // Only the token is cleared. _IsSocialLogining stays set until the providers
-                // callback ends the flow.
+                // callback, whose request goes out here, ends the flow.
                 _socialLoginToken = null;
+                NorroNexGameManager.CurrentSession.GetSocialProviders();
             }
             else
             {

@@ -1,6 +1,8 @@
 // Stand-in for the phone platform's Microsoft.Phone.Shell.PhoneApplicationService: the application's
 // lifetime service. State lives as long as the process, as the phone keeps it while the app is
 // suspended; Closing is raised when the process exits, as the phone raises it when the app closes.
+// Deactivated and Activated come from the tasks' stand-ins that show the phone's own screens in the
+// application's place (WebBrowserTask).
 using System;
 using System.Collections.Generic;
 
@@ -47,5 +49,21 @@ namespace Microsoft.Phone.Shell
         public event EventHandler<ActivatedEventArgs> Activated;
         public event EventHandler<DeactivatedEventArgs> Deactivated;
         public event EventHandler<ClosingEventArgs> Closing;
+
+        internal void OnDeactivated()
+        {
+            if (Deactivated != null)
+            {
+                Deactivated(this, new DeactivatedEventArgs());
+            }
+        }
+
+        internal void OnActivated(bool isApplicationInstancePreserved)
+        {
+            if (Activated != null)
+            {
+                Activated(this, new ActivatedEventArgs(isApplicationInstancePreserved));
+            }
+        }
     }
 }

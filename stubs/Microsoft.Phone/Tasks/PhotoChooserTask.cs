@@ -5,8 +5,6 @@
 // the file's bytes, or no photo when the user gives none or no such file.
 using System;
 using System.IO;
-using System.Reflection;
-using Microsoft.Xna.Framework;
 
 namespace Microsoft.Phone.Tasks
 {
@@ -41,16 +39,7 @@ namespace Microsoft.Phone.Tasks
             {
                 photo = new MemoryStream(File.ReadAllBytes(path));
             }
-            // MonoGame keeps the running game to itself; without one, Completed comes at once.
-            Game game = (Game)typeof(Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            if (game == null)
-            {
-                OnCompleted(photo);
-            }
-            else
-            {
-                game.Components.Add(new Resume(game, () => OnCompleted(photo)));
-            }
+            Resume.InNextUpdate(() => OnCompleted(photo));
         }
 
         void OnCompleted(Stream photo)
@@ -58,24 +47,6 @@ namespace Microsoft.Phone.Tasks
             if (Completed != null)
             {
                 Completed(this, new PhotoResult(photo));
-            }
-        }
-
-        /// <summary>Runs an action in the game's next update, once.</summary>
-        class Resume : GameComponent
-        {
-            readonly Action m_Action;
-
-            public Resume(Game game, Action action)
-                : base(game)
-            {
-                m_Action = action;
-            }
-
-            public override void Update(GameTime gameTime)
-            {
-                Game.Components.Remove(this);
-                m_Action();
             }
         }
     }

@@ -1,3 +1,4 @@
+using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework.Input.Touch;
 
 namespace fish
@@ -13,6 +14,9 @@ namespace fish
         {
             Game1 game = new Game1();
             game.Components.Add(new Microsoft.Devices.BackKey(game));
+            // The phone's lifetime events go to the SDK's forms, which save and restore their state.
+            PhoneApplicationService.Current.Deactivated += (sender, e) => Game1.manager.Deactivated();
+            PhoneApplicationService.Current.Activated += (sender, e) => Game1.manager.Activated(e);
             TouchPanel.EnableMouseTouchPoint = true;
             TouchPanel.EnableMouseGestures = true;
             game.Run();

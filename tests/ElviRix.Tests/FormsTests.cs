@@ -7,6 +7,7 @@ using ElviRix.Controls;
 using ElviRix.Features;
 using ElviRix.Font;
 using ElviRix.Forms;
+using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 using static ElviRix.Tests.GameServerFixture;
@@ -154,6 +155,8 @@ namespace ElviRix.Tests
         public void Logon_form_creates_an_account_and_logs_on_with_it()
         {
             NorroNexLogonForm form = Open<NorroNexLogonForm>(() => NorroNexFormFactory.Factory.ShowLogon(LogonFormCategory.CreateNewAccount));
+            Assert.Equal(AppResources.LogonNewAccount, Field<NorroNexPivot>(form, "m_Pivot").FoucsItem.Name);
+            Assert.True(Field<NorroNexTextBox>(form, "m_TextName").Visible);
             string account = "new" + Guid.NewGuid().ToString("N").Substring(0, 8);
             m_Game.Invoke(() =>
             {
@@ -199,6 +202,7 @@ namespace ElviRix.Tests
             Submit(Session, Classic, 300);
             MyPlayer me = Register("max");
             Submit(Session, Classic, 200);
+            Submit(Session, "00000000-0000-0000-0000-000000000000", 100);
             Follow(me, friend);
             Follow(friend, me);
             Session.CurrentPlayer = me;
@@ -219,12 +223,12 @@ namespace ElviRix.Tests
                 Assert.True(list.Items.FindIndex(s => s.Account == friend.AccountName) < list.Items.FindIndex(s => s.Account == me.AccountName));
             }
             m_Game.Invoke(() => pivot.FoucsIndex = 4);
-            m_Game.RunUntil(() => list.Items.Count == 1);
-            Assert.Equal("200", list.Items.Single().Value.ToString());
+            m_Game.RunUntil(() => list.Items.Count > 0);
+            Assert.Equal(new[] { "200", me.Title }, new[] { list.Items.Single().Value.ToString(), list.Items.Single().Title });
         }
 
         [Fact]
-        public void Leaderboard_offline_shows_the_scores_that_wait_to_be_sent()
+        public void Leaderboards_with_the_server_refusing_connections_show_the_scores_that_wait_to_be_sent()
         {
             GameSession online = Session;
             string server = Environment.GetEnvironmentVariable("ELVIRIX_SERVER");
@@ -237,7 +241,6 @@ namespace ElviRix.Tests
                 Await(h => { board.SubmitScoreCompleted += h; board.SubmitScore(555); });
                 offline.ID = "";
                 Manager.CurrentSession = offline;
-                Network.IsConnect = false;
 
                 NorroNexLeaderboardForm form = Open<NorroNexLeaderboardForm>(() => NorroNexFormFactory.Factory.ShowForm("Leaderboard"));
                 NorroNexListView<Score> list = Field<NorroNexListView<Score>>(form, "m_ListView");
@@ -277,10 +280,12 @@ namespace ElviRix.Tests
         {
             Register("ida");
             Submit(Session, Classic, 42);
+            // The game's profile, which the manager asks for once the game's session opens.
+            Await(h => { Session.GameGetProfileCompleted += h; Session.GetProfile(); });
             NorroNexMyScoreForm form = Open<NorroNexMyScoreForm>(() => new NorroNexMyScoreForm(Manager).Show());
             NorroNexListView<Score> list = Field<NorroNexListView<Score>>(form, "m_ListView");
             m_Game.RunUntil(() => list.Items.Count == 1);
-            Assert.Equal("Classic", list.Items[0].LeaderboardName);
+            Assert.Equal(new[] { "Fish", "Classic" }, new[] { list.Items[0].GameName, list.Items[0].LeaderboardName });
             Assert.Equal("42", list.Items[0].Value.ToString());
         }
         void Anonymous()
@@ -455,6 +460,61 @@ namespace ElviRix.Tests
                 Console.SetOut(output);
             }
         }
+
+        /// <summary>The user at the phone's browser: signs in at the page shown, then goes back.</summary>
+        sealed class Browser : TextReader
+        {
+            readonly StringWriter m_Shown;
+
+            public Browser(StringWriter shown)
+            {
+                m_Shown = shown;
+            }
+
+            public override string ReadLine()
+            {
+                string address = m_Shown.ToString().Split('\n').Last(l => l.StartsWith("[Web browser] opens ")).Substring("[Web browser] opens ".Length).Trim();
+                using (System.Net.Http.HttpClient browser = new System.Net.Http.HttpClient())
+                {
+                    Assert.Contains("Success", browser.GetStringAsync(address).Result);
+                }
+                return "";
+            }
+        }
+
+        [Fact]
+        public void Social_sign_in_completes_as_the_game_comes_back_from_the_browser()
+        {
+            Anonymous();
+            PhoneApplicationService phone = PhoneApplicationService.Current;
+            EventHandler<DeactivatedEventArgs> deactivated = (sender, e) => Manager.Deactivated();
+            EventHandler<ActivatedEventArgs> activated = (sender, e) => Manager.Activated(e);
+            phone.Deactivated += deactivated;
+            phone.Activated += activated;
+            TextWriter output = Console.Out;
+            StringWriter shown = new StringWriter();
+            Console.SetOut(shown);
+            Console.SetIn(new Browser(shown));
+            try
+            {
+                NorroNexLogonForm logon = Open<NorroNexLogonForm>(() => NorroNexFormFactory.Factory.ShowLogon(LogonFormCategory.Social));
+                NorroNexListView<SNSProvider> providers = Field<NorroNexListView<SNSProvider>>(logon, "m_ListView");
+                m_Game.RunUntil(() => providers.Items.Count == 1);
+                Choose(providers, p => p.Name == "Microblog");
+                NorroNexForm connect = Manager.ActiveForm;
+                m_Game.RunUntil(() => Field<NorroNexButton>(connect, "m_ButtonOk").Visible);
+                Assert.Equal("Microblog player", Field<NorroNexLabel>(connect, "m_LabelTitle").Text);
+                Assert.Equal("Microblog player", Session.CurrentPlayer.Title);
+            }
+            finally
+            {
+                phone.Deactivated -= deactivated;
+                phone.Activated -= activated;
+                Console.SetIn(new StringReader(""));
+                Console.SetOut(output);
+            }
+        }
+
         [Fact]
         public void Logon_centre_changes_the_photo_to_the_picture_chosen_and_cropped()
         {

@@ -230,7 +230,9 @@ namespace ElviRix.Controls
                 return;
             }
             int iIndex = 0;
-            foreach (T item in Items)
+            // The forms fill their lists from the requests' completions, on other threads: a copy
+            // is drawn, so a list changed meanwhile does not end the frame.
+            foreach (T item in Items.ToArray())
             {
                 currenty = iHeight + Rectangle.Top - BeginHeight + AnimationValue;
                 // Only rows whose top lies within the visible window are drawn. The -1 keeps a row

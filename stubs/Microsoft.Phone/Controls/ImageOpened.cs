@@ -20,12 +20,14 @@ namespace Microsoft.Phone.Controls
 
         /// <summary>
         /// WPF wires an ImageOpened set in XAML with AddHandler(ImageOpenedEvent, ...), past
-        /// AddImageOpenedHandler, so every Image is watched from when it is loaded, by a class
-        /// handler registered once, when ImageOpenedEvent is first used.
+        /// AddImageOpenedHandler, and tells of Loaded only elements with a Loaded handler of their
+        /// own, so every Image is watched from the first layout that gives it a size (a picture
+        /// that has loaded gives it one), by a class handler registered once, when ImageOpenedEvent
+        /// is first used.
         /// </summary>
         static Images()
         {
-            EventManager.RegisterClassHandler(typeof(Image), FrameworkElement.LoadedEvent, new RoutedEventHandler((s, e) => Follow((Image)s)));
+            EventManager.RegisterClassHandler(typeof(Image), FrameworkElement.SizeChangedEvent, new SizeChangedEventHandler((s, e) => Follow((Image)s)));
         }
 
         public static void AddImageOpenedHandler(DependencyObject element, EventHandler<RoutedEventArgs> handler)
@@ -34,10 +36,11 @@ namespace Microsoft.Phone.Controls
             Follow((Image)element);
         }
 
-        /// <summary>Binding again to the same Source changes nothing, so an Image is watched once.</summary>
+        /// <summary>An Image is watched once; the binding follows its Source from then on.</summary>
         static void Follow(Image image)
         {
-            BindingOperations.SetBinding(image, WatchedSourceProperty, new Binding { Source = image, Path = new PropertyPath(Image.SourceProperty) });
+            if (!BindingOperations.IsDataBound(image, WatchedSourceProperty))
+                BindingOperations.SetBinding(image, WatchedSourceProperty, new Binding { Source = image, Path = new PropertyPath(Image.SourceProperty) });
         }
 
         static void Watch(Image image)

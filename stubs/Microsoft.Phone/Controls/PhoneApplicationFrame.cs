@@ -3,14 +3,17 @@
 // is handed to the page as its NavigationContext, the page address alone to WPF. The frame tells
 // each PhoneApplicationPage when it is navigated to and from, and raises BackKeyPress on itself
 // and on the page before a back navigation, which either may cancel. It adds the phone theme's
-// resources to the application, as the phone gives them to every app.
+// resources to the application, as the phone gives them to every app. A link meant for a new window
+// ("_blank") opens in the browser, through WebBrowserTask, as on the phone.
 #if WINDOWS
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Navigation;
+using Microsoft.Phone.Tasks;
 
 namespace Microsoft.Phone.Controls
 {
@@ -20,6 +23,21 @@ namespace Microsoft.Phone.Controls
         PhoneApplicationPage m_CurrentPage;
 
         internal static readonly List<PhoneApplicationFrame> Frames = new List<PhoneApplicationFrame>();
+
+        /// <summary>Before WPF's own handler, which finds no navigator named "_blank" and throws.</summary>
+        static PhoneApplicationFrame()
+        {
+            EventManager.RegisterClassHandler(typeof(PhoneApplicationFrame), Hyperlink.RequestNavigateEvent, new RequestNavigateEventHandler(OpenInBrowser));
+        }
+
+        static void OpenInBrowser(object sender, RequestNavigateEventArgs e)
+        {
+            if (e.Target == "_blank")
+            {
+                new WebBrowserTask { Uri = e.Uri }.Show();
+                e.Handled = true;
+            }
+        }
 
         public PhoneApplicationFrame()
         {

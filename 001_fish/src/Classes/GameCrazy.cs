@@ -46,7 +46,7 @@ namespace fish.Classes
 
 
         //全局变量
-        float timer_num; //计时
+        volatile float timer_num; //计时
         /// <summary>
         /// timer_a is the age of the current net, used for wear and the bad-fish grace. timer_b is
         /// the time since start or restart, used for the countdown, waves and speed-ups. timer_c is
@@ -651,6 +651,7 @@ namespace fish.Classes
                         // fish are never caught by a flick outside bang mode. hiteffect reaches 0
                         // only when nothing was hit.
                         int hiteffect = 10;
+                        bool moveNetAfter = false;
                         for (int i = 1; i < 2; ++i)
                         {
                             CCSprite temp = (CCSprite)redspriteManager.getChildByTag(i);
@@ -704,7 +705,7 @@ namespace fish.Classes
                                         do { } while (timer_num < 0.5);
 
 
-                                        this.replaceNet();
+                                        moveNetAfter = true;
                                         white.visible = false;
                                         isNetEn = false;
                                         isBigNet = false;
@@ -789,7 +790,7 @@ namespace fish.Classes
                                         do { } while (timer_num < 0.5);
 
 
-                                        this.replaceNet();
+                                        moveNetAfter = true;
                                         isBigNet = false;
 
 
@@ -864,7 +865,7 @@ namespace fish.Classes
 
                                         timer_num = 0f;
                                         do { } while (timer_num < 0.5);
-                                        this.replaceNet();
+                                        moveNetAfter = true;
                                         isBigNet = false;
 
 
@@ -940,6 +941,10 @@ namespace fish.Classes
                         net_broken2.visible = false;
                         net_broken1.visible = false;
                         bignet_flip.visible = false;
+                        if (moveNetAfter)
+                        {
+                            this.replaceNet();
+                        }
                         // The plain net comes back only if no special net or bang mode survived
                         // the flick.
                         if (isNetEn == false && isBigNet == false && isBang == false)
@@ -1086,6 +1091,7 @@ namespace fish.Classes
                         // Same count as the big-net branch: 1 red + 5 gray + 3 blue + 1 turtle =
                         // 10. It reaches 0 only on an empty flick.
                         int hiteffect = 10;
+                        bool moveNetAfter = false;
                         for (int i = 1; i < 2; ++i)
                         {
                             CCSprite temp = (CCSprite)redspriteManager.getChildByTag(i);
@@ -1133,7 +1139,7 @@ namespace fish.Classes
                                         do { } while (timer_num < 0.5);
 
 
-                                        this.replaceNet();
+                                        moveNetAfter = true;
                                         white.visible = false;
                                         isNetEn = false;
                                         net_enhanced.visible = false;
@@ -1211,7 +1217,7 @@ namespace fish.Classes
                                         do { } while (timer_num < 0.5);
 
 
-                                        this.replaceNet();
+                                        moveNetAfter = true;
 
 
                                         if (isNetEn == true)
@@ -1282,7 +1288,7 @@ namespace fish.Classes
 
                                         timer_num = 0f;
                                         do { } while (timer_num < 0.5);
-                                        this.replaceNet();
+                                        moveNetAfter = true;
 
                                         netEn_icon.visible = true;
 
@@ -1353,6 +1359,10 @@ namespace fish.Classes
                         net_broken2.visible = false;
                         net_broken1.visible = false;
                         net_flip.visible = false;
+                        if (moveNetAfter)
+                        {
+                            this.replaceNet();
+                        }
                         // While enhanced or in bang mode another sprite stands in for the net, so
                         // the plain net stays hidden.
                         if (isNetEn == false && isBang == false)
@@ -1475,6 +1485,7 @@ namespace fish.Classes
                 {
                     this.ispaused = false;
                     accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
+                    accelerometer.Stop();
                     CCScene scene = CCScene.node();
                     scene.addChild((CCLayer)MainMenu.node());
                     CCDirector.sharedDirector().pushScene(scene);
@@ -1714,6 +1725,7 @@ namespace fish.Classes
                                 // menu.
                                 this.ispaused = false;
                                 accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
+                                accelerometer.Stop();
                                 CCScene scene = CCScene.node();
                                 scene.addChild((CCLayer)MainMenu.node());
                                 CCDirector.sharedDirector().pushScene(scene);
@@ -2067,6 +2079,7 @@ namespace fish.Classes
         private void gameOver()
         {
             accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
+            accelerometer.Stop();
             CCScene pScene = CCScene.node();
 
             GameCrazyOver layer = new GameCrazyOver();

@@ -1,8 +1,8 @@
 // Stand-in for the phone's accelerometer (Microsoft.Devices.Sensors). As on the phone, once
-// started it raises a reading every 20 ms on a thread of its own, and keeps the last one as
-// CurrentValue. The phone's tilt comes from the keyboard: the arrow keys tilt it along X (left,
-// right) and Y (down, up), and holding Space flicks it, its Z falling a little more on each
-// reading from lying flat (-1 g).
+// started it raises a reading every 20 ms on a thread of its own until it is stopped, and keeps
+// the last one as CurrentValue. The phone's tilt comes from the keyboard: the arrow keys tilt it
+// along X (left, right) and Y (down, up), and holding Space flicks it, its Z falling a little
+// more on each reading from lying flat (-1 g).
 using System;
 using System.Threading;
 using Microsoft.Xna.Framework;
@@ -32,6 +32,7 @@ namespace Microsoft.Devices.Sensors
         public static Func<Vector3> Source;
 
         Func<Vector3> m_source;
+        volatile bool m_started;
 
         public event EventHandler<SensorReadingEventArgs<AccelerometerReading>> CurrentValueChanged;
 
@@ -41,15 +42,21 @@ namespace Microsoft.Devices.Sensors
         {
             m_source = Source ?? new KeyboardTilt().Read;
             Read();
+            m_started = true;
             Thread thread = new Thread(Run);
             thread.IsBackground = true;
             thread.Name = "Accelerometer";
             thread.Start();
         }
 
+        public void Stop()
+        {
+            m_started = false;
+        }
+
         void Run()
         {
-            while (true)
+            while (m_started)
             {
                 Thread.Sleep(20);
                 Read();

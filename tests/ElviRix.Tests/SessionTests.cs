@@ -66,6 +66,8 @@ namespace ElviRix.Tests
             Assert.True(Logon(player, "ann", "secret").Result.ReturnValue);
             Assert.Equal(id, player.ID);
             Assert.Equal("ANN", player.Title);
+            // Logging on again with the stored credentials sends the same password.
+            Assert.True(Await(h => { player.LogonCompleted += h; player.Logon(); }).Result.ReturnValue);
 
             MyPlayer next = NextSession().CurrentPlayer;
             Assert.Equal(PlayerType.Normal, next.Type);

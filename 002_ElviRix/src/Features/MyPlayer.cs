@@ -206,7 +206,10 @@ namespace ElviRix.Features {
                 throw new NullReferenceException("Account Name and Password can not be null");
             }
             this.AccountName = Account;
-            this.Password = Password;
+            // The stored password is already encrypted, so it is not encrypted again.
+            if (Password != this.Password) {
+                this.Password = Password;
+            }
             // The state is reset to Start before the request, so an earlier Active state can't
             // make this player current on a stale result.
             this.FeatureStates = FeatureStates.Start;

@@ -393,6 +393,16 @@ namespace ElviRix
                     // Stored as the enum name so Activated can parse it with Enum.Parse.
                     PhoneApplicationService.Current.State["Type"] = player.Type.ToString();
                 }
+                else
+                {
+                    PhoneApplicationService.Current.State.Remove("PlayerID");
+                    PhoneApplicationService.Current.State.Remove("AccountName");
+                    PhoneApplicationService.Current.State.Remove("PlayerTicket");
+                    PhoneApplicationService.Current.State.Remove("Password");
+                    PhoneApplicationService.Current.State.Remove("PhotoUrl");
+                    PhoneApplicationService.Current.State.Remove("Title");
+                    PhoneApplicationService.Current.State.Remove("Type");
+                }
 
                 if(session.Profile!=null)
                 {

@@ -170,9 +170,13 @@ namespace ElviRix
         {
             try
             {
-                // This uses System.IO.File on the plain relative path rather than the isolated
-                // store that Read and Write use, and any exception it throws is swallowed.
-                System.IO.File.Delete(FilePath);
+                // This deletes the file from the isolated store that Read and Write use, and any
+                // exception it throws is swallowed.
+                IsolatedStorageFile storeForApplication = IsolatedStorageFile.GetUserStoreForApplication();
+                if (storeForApplication.FileExists(FilePath))
+                {
+                    storeForApplication.DeleteFile(FilePath);
+                }
                 Read();
             }
             catch (Exception)
@@ -221,9 +225,12 @@ namespace ElviRix
                             xmlTextWriter.WriteStartElement("add");
                             // Write our app settings.
                             xmlTextWriter.WriteAttributeString("key", idc.Key.ToString());
-                            // A null value throws here, and the catch below drops it, so the file
-                            // ends up truncated.
-                            xmlTextWriter.WriteAttributeString("value", idc.Value.ToString());
+                            // A null value is written without a value attribute, which Read
+                            // turns back into null.
+                            if (idc.Value != null)
+                            {
+                                xmlTextWriter.WriteAttributeString("value", idc.Value.ToString());
+                            }
                             xmlTextWriter.WriteEndElement();
                         }
                     }

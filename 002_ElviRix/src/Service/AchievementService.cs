@@ -127,7 +127,7 @@ namespace ElviRix.Service
             Transport.Parameters.Add("Achievement_ID", achievement.AchievementKey);
             // Only a signed-in player has a ticket; the anonymous ID is sent in every case so the
             // server can still tie the award to a device.
-            if (!session.CurrentPlayer.IsAnonymous)
+            if (session.CurrentPlayer != null && !session.CurrentPlayer.IsAnonymous)
             {
                 Transport.Parameters.Add("Player_Ticket", session.CurrentPlayer.PlayerTicket);
             }
@@ -396,12 +396,12 @@ namespace ElviRix.Service
         }
 
         /// <summary>
-        /// While local scores are discarded nothing is removed, because nothing was added in that
-        /// mode either.
+        /// While local scores are discarded only an entry already in the list, such as one loaded
+        /// from the cache file, is removed.
         /// </summary>
         public void RemoveCache(Achievement item)
         {
-            if (!NorroNexGameManager.IsDiscardLocalScore)
+            if (!NorroNexGameManager.IsDiscardLocalScore || m_LocalAchievement.Contains(item))
             {
                 lock (m_LocalAchievement)
                 {

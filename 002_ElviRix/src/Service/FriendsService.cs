@@ -1370,6 +1370,8 @@ namespace ElviRix.Service
 
                         bool isDelete = Convert.ToBoolean(resultNode.Value);
 
+                        if (!isDelete)
+                            result = ErrorHandler.MakeErrorResult(5638);
                     }
 
 
@@ -1509,10 +1511,10 @@ namespace ElviRix.Service
                         if (statusElement != null)
                         {
                             XElement commentNode = statusElement.Element("Comments");
-                            result.Tag = Convert.ToBoolean(commentNode.Attribute("IsHaveData").Value);
 
                             if (commentNode != null)
                             {
+                                result.Tag = Convert.ToBoolean(commentNode.Attribute("IsHaveData").Value);
                                 List<NorroNexStatus> list = new List<NorroNexStatus>();
                                 foreach (XElement element in commentNode.Elements("Comment"))
                                 {

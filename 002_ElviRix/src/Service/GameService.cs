@@ -772,6 +772,7 @@ namespace ElviRix.Service
                         LeaderboardProfile profile = LeaderboardProfile.Create(LeaderboardID, LeaderboardName, Type, ImageUrl);
                         leaderboards.Add(profile);
                     }
+                    result.Tag = leaderboards;
                     lock (session.LeaderboardProfiles)
                     {
                         session.LeaderboardProfiles.Clear();

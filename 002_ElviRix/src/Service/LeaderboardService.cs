@@ -182,6 +182,10 @@ namespace ElviRix.Service
             // This overload identifies the friend by account, so it does not require a current
             // player. It sends the profile id instead of Key, so Profile must be set.
             ValidateProfile(leaderboard);
+            if (leaderboard.Profile == null)
+            {
+                throw new ArgumentException("leaderboard is invalid, Profile is null");
+            }
             var transport = NorroNexTransport.Create(this);
             transport.Sender = leaderboard;
             transport.Command = "Leaderboard.GetFriendsScores";

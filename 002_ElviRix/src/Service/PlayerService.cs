@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using System.Xml.Linq;
@@ -996,7 +997,7 @@ namespace ElviRix.Service
                         place.Rank = Convert.ToInt32(item.Attribute("Rank").Value);
                         XElement rankArray = item.Element("Rank");
                         place.Beaten = Convert.ToInt32(rankArray.Attribute("Beaten").Value);
-                        place.BeatenRate = Convert.ToDouble(rankArray.Attribute("BeatenRate").Value);
+                        place.BeatenRate = Convert.ToDouble(rankArray.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
                         ScoreList.Add(place);
                     }
                     // Scores are swapped in under a lock before achievements are parsed. A failure

@@ -47,9 +47,9 @@ namespace ElviRix.Service
                 return Result;
             }
 
-            // Sender is set to the promoted XGame in Promote, so this cast yields null unless that
-            // game is also a MyGame, and the reply then ends as error 4107.
-            MyGame player = Transport.Sender as MyGame;
+            // Sender is set to the promoted XGame in Promote; if it is missing, the reply ends as
+            // error 4107.
+            XGame player = Transport.Sender as XGame;
             if (player == null)
             {
                 Result = ErrorHandler.MakeErrorResult(4107);

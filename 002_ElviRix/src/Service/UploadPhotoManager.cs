@@ -84,6 +84,13 @@ namespace ElviRix.Service
                     UploadPhotoCompleted.Invoke(this, new AsyncEventArgs(result));
                 }
             }
+            catch (Exception)
+            {
+                if (UploadPhotoCompleted != null)
+                {
+                    UploadPhotoCompleted.Invoke(this, new AsyncEventArgs(ErrorHandler.MakeErrorResult(ErrorCode.UnknownError)));
+                }
+            }
             
         }
 

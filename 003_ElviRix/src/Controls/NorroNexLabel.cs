@@ -205,9 +205,8 @@ namespace ElviRix.Controls
                 m_MultiText.Clear();
                 var vSize = this.MainFont.MeasureString(Text);
 
-                // Every row uses the scaled height of the whole Text. With several lines, that is
-                // the full multi-line height rather than one line's height.
-                RowHight = vSize.Y *FontScale;
+                // Every row uses the scaled height of one line of the font.
+                RowHight = this.MainFont.LineSpacing * FontScale;
 
 
 

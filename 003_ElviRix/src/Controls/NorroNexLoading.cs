@@ -60,8 +60,8 @@ namespace ElviRix.Controls
 				elapsedTime += gameTime.ElapsedGameTime;
 
 			}
-            // Once the pause exceeds Interval, angle and timer both restart from zero.
-            if (elapsedTime > Interval)
+            // Once the pause reaches Interval, angle and timer both restart from zero.
+            if (elapsedTime >= Interval)
             {
                 lastRotation = 0;
                 elapsedTime = TimeSpan.Zero;

@@ -109,14 +109,14 @@ namespace ElviRix.Forms
                     else if (length <= RowLength * 2)
                     {
                         Line1 = _Achievement.Description.Substring(0, RowLength);
-                        Line2 = _Achievement.Description.Substring(RowLength + 1);
+                        Line2 = _Achievement.Description.Substring(RowLength);
                     }
                     else
                     {
                         Line1 = _Achievement.Description.Substring(0, RowLength);
-                        // Text longer than 60 characters shows indices 31-60 of line 2 and then
-                        // "..."; this needs length at least 61, which that branch ensures.
-                        Line2 = _Achievement.Description.Substring(RowLength + 1, RowLength) + "...";
+                        // Text longer than 60 characters shows indices 30-59 of line 2 and then
+                        // "..."; this needs length at least 60, which that branch ensures.
+                        Line2 = _Achievement.Description.Substring(RowLength, RowLength) + "...";
                     }
                     //绘制第一行
                     SpriteBatch.DrawString(Font, Line1, new Vector2(TextLeft + Rectangle.Left, CurrentItemTop + 30), Color.White, 0f, Vector2.Zero, 0.6f, SpriteEffects.None, 0);

@@ -306,6 +306,7 @@ namespace ElviRix.Forms
                 bytePicture = new byte[outStream.Length];
                 outStream.Read(bytePicture, 0, (int)outStream.Length);
                 outStream.Flush();
+                outStream.Seek(0, SeekOrigin.Begin);
 
                 Texture2D tempTexture = Texture2D.FromStream(FormManager.GraphicsDevice, e.ChosenPhoto);
 
@@ -330,6 +331,7 @@ namespace ElviRix.Forms
                 FormManager.GraphicsDevice.SetRenderTarget(null);
                 
                 tempRTG.SaveAsJpeg(outStream, width, height);
+                outStream.Seek(0, SeekOrigin.Begin);
                 
                 OriginalTexture = Texture2D.FromStream(FormManager.GraphicsDevice, outStream);
             }
@@ -361,6 +363,7 @@ namespace ElviRix.Forms
 
             FormManager.GraphicsDevice.SetRenderTarget(null);
             tempRTG.SaveAsJpeg(stream, 100, 100);
+            stream.Seek(0, SeekOrigin.Begin);
             SelectionTexture = Texture2D.FromStream(FormManager.GraphicsDevice, stream);
 
             // FromStream has moved the position, so the stream is rewound before the bytes are
@@ -456,9 +459,10 @@ namespace ElviRix.Forms
                         scale *= this.ComputeScale(oldPoint1, oldPoint2, newPoint2, xMajor);
                         scale *= this.ComputeScale(newPoint2, oldPoint1, newPoint1, xMajor);
 
-                        // Growth is capped at a width of 480, the scaled picture's height. Height
+                        // Growth is capped at a width of 480, the scaled picture's height, or at the
+                        // picture's width if that is smaller. Height
                         // is always set to match width.
-                        if (SelectRect.Width * scale <= 480)
+                        if (SelectRect.Width * scale <= Math.Min(480, OriginalTexture.Width))
                         {
                             SelectRect.Width = (int)(SelectRect.Width * scale);
                             SelectRect.Height = (int)(SelectRect.Height * scale);

@@ -211,10 +211,10 @@ namespace ElviRix.Forms
             if (e.Result.ReturnValue)
             {
                 GameSearch _Search = sender as GameSearch;
-                if (_Search != null)
+                if (_Search != null && _GameList.Count == 0)
                 {
-                    // AddRange appends, so two requests finishing for the same tab before either
-                    // fills the cache would list its entries twice.
+                    // AddRange appends, so only a request finishing while the cache is still empty
+                    // fills it; a later one for the same tab is ignored.
                     _GameList.AddRange(_Search.GameList);
                     if (m_Pivot.FoucsIndex == 1)
                     {
@@ -231,7 +231,7 @@ namespace ElviRix.Forms
             if (e.Result.ReturnValue)
             {
                 GameSearch _Search = sender as GameSearch;
-                if (_Search != null)
+                if (_Search != null && _FeatureList.Count == 0)
                 {
                     _FeatureList.AddRange(_Search.GameList);
                     if (m_Pivot.FoucsIndex == 0)
@@ -249,7 +249,7 @@ namespace ElviRix.Forms
             if (e.Result.ReturnValue)
             {
                 GameSearch _Search = sender as GameSearch;
-                if (_Search != null)
+                if (_Search != null && _AppList.Count == 0)
                 {
                     _AppList.AddRange(_Search.GameList);
                     if (m_Pivot.FoucsIndex == 2)

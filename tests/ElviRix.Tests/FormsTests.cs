@@ -448,6 +448,8 @@ namespace ElviRix.Tests
                 {
                     Assert.Contains("Success", browser.GetStringAsync(address).Result);
                 }
+                // Back from the browser, the app runs on from an activation, not a launch.
+                m_Game.RunUntil(() => Microsoft.Phone.Shell.PhoneApplicationService.Current.StartupMode == Microsoft.Phone.Shell.StartupMode.Activate);
                 // The phone ends the process; it comes back with no form.
                 m_Game.CloseForms();
 

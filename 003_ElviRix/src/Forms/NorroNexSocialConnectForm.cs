@@ -361,7 +361,7 @@ namespace ElviRix.Forms
 
         /// <summary>
         /// A preserved instance still has its fields in memory, so it verifies directly. Otherwise
-        /// fields come back from the state store, but only when StartupMode is Launch.
+        /// fields come back from the state store, but only when StartupMode is Activate.
         /// </summary>
         public override void Activated(ActivatedEventArgs e)
         {
@@ -387,7 +387,7 @@ namespace ElviRix.Forms
             }
             else
             {
-                if (PhoneApplicationService.Current.StartupMode == StartupMode.Launch)
+                if (PhoneApplicationService.Current.StartupMode == StartupMode.Activate)
                 {
                     // Each key is read only if present, so a missing key leaves the field at its
                     // default (null or false).
@@ -446,7 +446,7 @@ namespace ElviRix.Forms
         }
 
         /// <summary>
-        /// Runs the same checks as the restored-launch path once the session has been created.
+        /// Runs the same checks as the restored-activation path once the session has been created.
         /// </summary>
         private void CurrentSession_CreateSessionCompleted(object sender, AsyncEventArgs e)
         {
@@ -626,7 +626,7 @@ namespace ElviRix.Forms
             var result = e.Result;
             if (result.ReturnValue)
             {
-                _Contract = NorroNexGameManager.CurrentSession.CurrentPlayer.SNSContracts.FirstOrDefault(s => s.Provider != null && s.Provider.ID == _ProviderId);
+                _Contract = NorroNexGameManager.CurrentSession.CurrentPlayer == null ? null : NorroNexGameManager.CurrentSession.CurrentPlayer.SNSContracts.FirstOrDefault(s => s.Provider != null && s.Provider.ID == _ProviderId);
                 if (_Contract != null)
                 {
                     var provider = _Contract.Provider;

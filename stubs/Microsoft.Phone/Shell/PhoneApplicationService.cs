@@ -60,6 +60,8 @@ namespace Microsoft.Phone.Shell
 
         internal void OnActivated(bool isApplicationInstancePreserved)
         {
+            // The app now runs again from an activation, not a launch.
+            StartupMode = StartupMode.Activate;
             if (Activated != null)
             {
                 Activated(this, new ActivatedEventArgs(isApplicationInstancePreserved));

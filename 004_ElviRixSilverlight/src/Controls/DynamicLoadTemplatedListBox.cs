@@ -19,7 +19,7 @@ namespace ElviRix.Silverlight.Controls
                       typeof(DynamicLoadTemplatedListBox), new PropertyMetadata(false, IsTiltEnabledPropertyChanged));
 
         public static readonly DependencyProperty LoadingTemplateProperty =
-                  DependencyProperty.Register("LoadingItemTemplate", typeof(DataTemplate),
+                  DependencyProperty.Register("LoadingTemplate", typeof(DataTemplate),
                       typeof(DynamicLoadTemplatedListBox), new PropertyMetadata((PropertyChangedCallback)null));
 
         #endregion
@@ -64,7 +64,8 @@ namespace ElviRix.Silverlight.Controls
                     foreach (var item in list.Items)
                     {
                         var container = list.ItemContainerGenerator.ContainerFromItem(item);
-                        TiltEffect.SetIsTiltEnabled(container, true);
+                        if (container != null)
+                            TiltEffect.SetIsTiltEnabled(container, true);
                     }
                 }
                 else
@@ -72,7 +73,8 @@ namespace ElviRix.Silverlight.Controls
                     foreach (var item in list.Items)
                     {
                         var container = list.ItemContainerGenerator.ContainerFromItem(item);
-                        TiltEffect.SetIsTiltEnabled(container, false);
+                        if (container != null)
+                            TiltEffect.SetIsTiltEnabled(container, false);
                     }
                 }
             }

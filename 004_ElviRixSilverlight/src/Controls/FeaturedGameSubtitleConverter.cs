@@ -17,7 +17,7 @@ namespace ElviRix.Silverlight.Controls
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             MyGame game = value as MyGame;
-            if (game.Profile != null)
+            if (game != null && game.Profile != null)
             {
                 // An empty summary counts as missing, just like a null one.
                 if (!string.IsNullOrEmpty(game.Profile.Summary))

@@ -88,9 +88,10 @@ namespace ElviRix.Silverlight.Controls
             if (myBitmap != null)
             {
                 // Builds the grey copy from the decoded pixels, which exist only once ImageOpened
-                // fires, and then shows it.
+                // fires, and then shows it unless the box is checked.
                 _GrayImage = new WriteableBitmap(myBitmap).ConvertToGrayscale();
-                SetValue(ImageSourceProperty, _GrayImage);
+                if (IsChecked != true)
+                    SetValue(ImageSourceProperty, _GrayImage);
             }
         }
 

@@ -274,8 +274,10 @@ namespace ElviRix.Silverlight.Controls
         {
             base.OnApplyTemplate();
             _PinnedItem = GetTemplateChild("PART_PinnedItem") as ContentControl;
-
-            SetPinnedItemContent();
+            if (_PinnedItem != null)
+            {
+                _PinnedItem.Loaded += _PinnedItem_Loaded;
+            }
             
             _LeaderboardTemplatedListBox = TemplateListBox as LeaderboardTemplatedListBox;
             if (_LeaderboardTemplatedListBox!=null)
@@ -283,6 +285,8 @@ namespace ElviRix.Silverlight.Controls
                 _LeaderboardTemplatedListBox.ScrollValueChanged += 
                     new EventHandler<RoutedPropertyChangedEventArgs<double>>(_LeaderboardTemplatedListBox_ScrollValueChanged);
             }
+
+            SetPinnedItemContent();
         }
 
         private void _PinnedItem_Loaded(object sender, RoutedEventArgs e)

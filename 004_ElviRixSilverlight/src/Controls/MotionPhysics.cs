@@ -75,7 +75,7 @@ namespace ElviRix.Silverlight.Controls
             return new ExponentialEase
             {
                 Exponent = stopTime * Math.Log(MotionParameters.Friction),
-                EasingMode = EasingMode.EaseOut
+                EasingMode = EasingMode.EaseIn
             };
         }
     }

@@ -45,7 +45,10 @@ namespace ElviRix.Silverlight.Controls
                 // 0 on the fourth tick, when it returns to the enabled pool.
                 if (_WaitingPool[i]._WaittingCounter-- == 0)
                 {
-                    AddToEnabledPool(_WaitingPool[i]);
+                    if (!_WaitingPool[i].IsFrozen)
+                    {
+                        AddToEnabledPool(_WaitingPool[i]);
+                    }
                     RemoveFromWaitingPool(_WaitingPool[i]);
                     // Removing shifts later items down one, so the index steps back to avoid
                     // skipping the next tile.

@@ -14,7 +14,7 @@ namespace ElviRix.Silverlight.Controls
     public class SaturationImage : Control
     {
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(ImageSource), typeof(SaturationImage), new PropertyMetadata(null, OnSourceChanged));
-        public static readonly DependencyProperty IsValidProperty = DependencyProperty.Register("IsValid", typeof(bool), typeof(SaturationImage), new PropertyMetadata(true));
+        public static readonly DependencyProperty IsValidProperty = DependencyProperty.Register("IsValid", typeof(bool), typeof(SaturationImage), new PropertyMetadata(true, OnIsValidChanged));
 
         private Image _Image;
         private bool _LoadedImage;
@@ -65,7 +65,13 @@ namespace ElviRix.Silverlight.Controls
 
         private void RegisterEvent()
         {
+            if (this._BitmapImage != null)
+            {
+                this._BitmapImage.DownloadCompleted -= new EventHandler(_BitmapImage_ImageOpened);
+            }
+
             this._BitmapImage = _OriginalSource as BitmapImage;
+            this._LoadedImage = false;
 
             this.BeginLoadImage();
         }
@@ -74,6 +80,16 @@ namespace ElviRix.Silverlight.Controls
         {
             get { return (bool)this.GetValue(IsValidProperty); }
             set { this.SetValue(IsValidProperty, value); }
+        }
+
+        private static void OnIsValidChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        {
+            SaturationImage si = o as SaturationImage;
+
+            if (si != null && si._Image != null && si._GraySource != null)
+            {
+                si._Image.Source = si.IsValid ? si._OriginalSource : si._GraySource;
+            }
         }
 
         /// <summary>
@@ -107,8 +123,8 @@ namespace ElviRix.Silverlight.Controls
         }
 
         /// <summary>
-        /// Runs from both Loaded and a Source change, and does its work only once, after the
-        /// template and a BitmapImage are both there.
+        /// Runs from both Loaded and a Source change, and does its work once for each Source, after
+        /// the template and a BitmapImage are both there.
         /// </summary>
         private void BeginLoadImage()
         {

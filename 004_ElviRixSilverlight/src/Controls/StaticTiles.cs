@@ -117,7 +117,7 @@ namespace ElviRix.Silverlight.Controls
         }
 
         public static readonly DependencyProperty SecondSourceProperty =
-            DependencyProperty.Register("secondSource", typeof(ImageSource), typeof(DoubleSourceStaticTile), new PropertyMetadata(null));
+            DependencyProperty.Register("SecondSource", typeof(ImageSource), typeof(DoubleSourceStaticTile), new PropertyMetadata(null));
 
         private Storyboard _Animation1;
         private Storyboard _Animation2;

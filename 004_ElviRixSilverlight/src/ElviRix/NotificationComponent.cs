@@ -67,6 +67,7 @@ namespace ElviRix
                         _IsRequesting = true;
                         // The handler is attached per request and detached in the completion
                         // callback, so it fires once per GetList call.
+                        _Notification.GetListCompleted -= _Notification_GetListCompleted;
                         _Notification.GetListCompleted += _Notification_GetListCompleted;
                         _Notification.GetList();
                     }
@@ -120,6 +121,7 @@ namespace ElviRix
                         // Activated tasks are fetched only after a successful notification list,
                         // and _IsRequesting stays true until that chain ends.
                         _TaskTemp.Clear();
+                        _Task.GetActivatedTaskCompleted -= _Task_GetActivatedTaskCompleted;
                         _Task.GetActivatedTaskCompleted += _Task_GetActivatedTaskCompleted;
                         _Task.GetActivatedTask();
                     }
@@ -154,6 +156,7 @@ namespace ElviRix
                         if (_Task.CanNext)
                         {
                             _Task.GetActivatedTask(_TaskTemp.Count, 30);
+                            return;
                         }
                         else
                         {
@@ -172,7 +175,7 @@ namespace ElviRix
                     _TaskTemp.Clear();
                 }
 
-                // This also runs after requesting the next page, so a further tick may start a new
+                // This is skipped after requesting the next page, so no further tick starts a new
                 // chain while paging is still under way.
                 _IsRequesting = false;
             }, null);
@@ -370,8 +373,8 @@ namespace ElviRix
             _Notification.GetListCompleted -= _Notification_GetListCompleted;
             _Task = new Task();
             _Notification = new Notification();
-            // Both handlers are attached permanently here, while GetList attaches GetListCompleted
-            // again on each request.
+            // Both handlers are attached here; GetList removes GetListCompleted before attaching
+            // it again on each request.
             _Task.GetActivatedTaskCompleted += _Task_GetActivatedTaskCompleted;
             _Notification.GetListCompleted += _Notification_GetListCompleted;
             _IsRequesting = false;

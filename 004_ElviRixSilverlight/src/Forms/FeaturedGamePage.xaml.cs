@@ -396,6 +396,7 @@ namespace ElviRix.Silverlight.Forms
                 // Unlike the game tabs, the size here is clipped with MAXSIZE - _RecentOffset,
                 // without taking PAGE_SIZE off.
                 this._CurrentPlayer.GetMyGames(this._RecentOffset + PAGE_SIZE, Math.Min(MAXSIZE - this._RecentOffset, PAGE_SIZE));
+                this._RecentOffset += PAGE_SIZE;
             }
             else
             {

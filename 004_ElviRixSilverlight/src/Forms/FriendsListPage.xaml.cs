@@ -170,6 +170,7 @@ namespace ElviRix.Silverlight.Forms
                 return;
             _FriendsResult.Visibility = Visibility.Collapsed;
             _FriendsListBox.IsLoadVisible = true;
+            _IsSearchingFriends = true;
             var player = NorroNexGameManager.CurrentSession.CurrentPlayer;
             // The handler is attached per request and detached in the completion handler, so each
             // request fires it once.
@@ -288,6 +289,7 @@ namespace ElviRix.Silverlight.Forms
                 return;
             _FollowingsResult.Visibility = Visibility.Collapsed;
             _FollowingsListBox.IsLoadVisible = true;
+            _IsSearchingFollowings = true;
             var player = NorroNexGameManager.CurrentSession.CurrentPlayer;
             player.GetMyFollowingsCompleted += player_GetMyFollowingsCompleted;
             if (_SearchFollowingsSuccess)
@@ -396,6 +398,7 @@ namespace ElviRix.Silverlight.Forms
             _FollowersResult.Visibility = Visibility.Collapsed;
             _FollowersNoResult.Visibility = Visibility.Collapsed;
             _FollowersListBox.IsLoadVisible = true;
+            _IsSearchingFollowers = true;
             var player = NorroNexGameManager.CurrentSession.CurrentPlayer;
             player.GetMyFollowersCompleted += player_GetMyFollowersCompleted;
             if (_SearchFollowersSuccess)

@@ -466,7 +466,7 @@ namespace ElviRix.Silverlight.Forms
                                 // A friends list may have no rank 3. Ranks 1 and 2 would then
                                 // never be added, so the shared item is added before the first
                                 // rank above 3 replaces it.
-                                if (lbItem.FirstRank != null || lbItem.SecondRank != null || lbItem.ThirdRank != null)
+                                if ((lbItem.FirstRank != null || lbItem.SecondRank != null) && lbItem.ThirdRank == null)
                                     _FriendsScores.Add(lbItem);
                                 lbItem = new LeaderboardItem();
                                 lbItem.NormalRank = lb.Scores[i];

@@ -49,8 +49,9 @@ namespace ElviRix.Silverlight.Forms
                 if (_IsFromSendMessagesPage && this.NavigationService.BackStack.Count() > 0)
                 {
                     // The send-message page is removed from the back stack so Back skips it; the
-                    // static flag is not cleared here.
+                    // static flag is cleared so this happens only once.
                     this.NavigationService.RemoveBackEntry();
+                    _IsFromSendMessagesPage = false;
                 }
 
                 #endregion
@@ -93,6 +94,7 @@ namespace ElviRix.Silverlight.Forms
         {
             base.OnNavigatedFrom(e);
             UnregisterGetMessagesEvent();
+            _IsSearchingMessage = false;
 
             #region 保存当前对话
 
@@ -143,7 +145,8 @@ namespace ElviRix.Silverlight.Forms
         /// </summary>
         private void UnregisterGetMessagesEvent()
         {
-            _CurrentThread.GetMessagesCompleted -= new AsyncEventHandler(_CurrentThread_GetMessagesCompleted);
+            if (_CurrentThread != null)
+                _CurrentThread.GetMessagesCompleted -= new AsyncEventHandler(_CurrentThread_GetMessagesCompleted);
         }
 
         /// <summary>

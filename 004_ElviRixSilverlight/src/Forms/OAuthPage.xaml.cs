@@ -121,6 +121,7 @@ namespace ElviRix.Silverlight.Forms
                 }
                 if (this.NavigationService.CanGoBack)
                 {
+                    e.Cancel = true;
                     this.NavigationService.GoBack();
                 }
             }

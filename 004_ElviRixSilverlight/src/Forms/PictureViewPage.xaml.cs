@@ -75,9 +75,9 @@ namespace ElviRix.Silverlight.Forms
             {
                 WriteableBitmap snapshot = ScreenShot.Render(_Image);
                 MemoryStream stream = new MemoryStream();
-                // The snapshot is encoded at the image's layout size, at quality 0. The file name
+                // The snapshot is encoded at the image's layout size, at quality 100. The file name
                 // is the local time as text.
-                snapshot.SaveJpeg(stream, (int)_Image.ActualWidth, (int)_Image.ActualHeight, 0, 0);
+                snapshot.SaveJpeg(stream, (int)_Image.ActualWidth, (int)_Image.ActualHeight, 0, 100);
                 MediaLibrary lib = new MediaLibrary();
                 // GetBuffer returns the whole internal buffer, which can be longer than the bytes
                 // written.

@@ -130,9 +130,12 @@ namespace ElviRix.Silverlight.Forms
                 {
                     textBlockName.Text = player.Title;
 
-                    BitmapImage b = new BitmapImage(new Uri(player.Photo.Url));
+                    if (player.Photo != null)
+                    {
+                        BitmapImage b = new BitmapImage(new Uri(player.Photo.Url));
 
-                    imagePhoto.Source = b;
+                        imagePhoto.Source = b;
+                    }
                 }
             }
         }

@@ -33,7 +33,10 @@ namespace ElviRix.Silverlight.Forms
             this.LayoutRoot.DataContext = _Player;
             if (_Player != null)
             {
-                this._PlayerPhoto.Source = new BitmapImage(new Uri(_Player.PhotoUrl, UriKind.Absolute));
+                if (!string.IsNullOrEmpty(_Player.PhotoUrl))
+                {
+                    this._PlayerPhoto.Source = new BitmapImage(new Uri(_Player.PhotoUrl, UriKind.Absolute));
+                }
                 this.ApplicationTitle.Text = _Player.Title;
                 // Medals are shown highest level in each group first; the same ordering is applied
                 // again after a restored profile loads, so both paths list them alike.
@@ -93,7 +96,7 @@ namespace ElviRix.Silverlight.Forms
         {
             // State is written only while a session is active, so Activated can find nothing saved
             // and falls back to empty strings.
-            if (NorroNexGuide.CheckSession())
+            if (NorroNexGuide.CheckSession() && _Player != null)
             {
                 State["PlayerId"] = _Player.ID;
                 State["PlayerAccount"] = _Player.AccountName;
@@ -141,7 +144,10 @@ namespace ElviRix.Silverlight.Forms
 
                 // The photo and title come from State at once rather than waiting for the profile,
                 // so the header fills in while medals load.
-                this._PlayerPhoto.Source = new BitmapImage(new Uri(playerPhoto, UriKind.Absolute));
+                if (!string.IsNullOrEmpty(playerPhoto))
+                {
+                    this._PlayerPhoto.Source = new BitmapImage(new Uri(playerPhoto, UriKind.Absolute));
+                }
                 this.ApplicationTitle.Text = playerTitle;
             }
         }

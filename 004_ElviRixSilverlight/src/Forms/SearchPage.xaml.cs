@@ -175,8 +175,11 @@ namespace ElviRix.Silverlight.Forms
             _PlayerSearch = new PlayerSearch(session);
             _PlayerSearch.SearchCompleted += new AsyncEventHandler(_PlayerSearch_SearchCompleted);
 
-            _RecommededPlayerSearch = new PlayerSearch(session);
-            _RecommededPlayerSearch.SearchCompleted += new AsyncEventHandler(_PromotionPlayerSearch_SearchCompleted);
+            if (null == _RecommededPlayerSearch)
+            {
+                _RecommededPlayerSearch = new PlayerSearch(session);
+                _RecommededPlayerSearch.SearchCompleted += new AsyncEventHandler(_PromotionPlayerSearch_SearchCompleted);
+            }
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace ElviRix.Silverlight.Forms
             base.OnNavigatedFrom(e);
             // Clearing the static receiver on leave means a later visit starts with no receiver
             // unless one is set again before navigating here; it is also cleared before the
-            // one-second timer reads it, so leaving early hands a null receiver to the new thread.
+            // one-second timer reads it, so leaving early skips opening the new thread.
             _SendToPlayer = null;
         }
 
@@ -137,7 +137,7 @@ namespace ElviRix.Silverlight.Forms
         {
             this.Dispatcher.BeginInvoke(() =>
             {
-                if (NorroNexGuide.CheckLogin())
+                if (_SendToPlayer != null && NorroNexGuide.CheckLogin())
                 {
                     MessagesPage._CurrentThread = new ElviRix.Features.MessageThread(NorroNexGameManager.CurrentSession.CurrentPlayer, _SendToPlayer);
                     MessagesPage._IsFromSendMessagesPage = true;

@@ -364,6 +364,7 @@ namespace ElviRix.Silverlight.Forms
             }
             if (_Status != null)
             {
+                LayoutRoot.DataContext = _Status;
                 InitializeStatusContent();
 
                 //check publisher
@@ -862,6 +863,8 @@ namespace ElviRix.Silverlight.Forms
 
         void _Status_DeleteCompleted(object sender, AsyncEventArgs e)
         {
+            _Status.DeleteCompleted -= new AsyncEventHandler(_Status_DeleteCompleted);
+
             Dispatcher.BeginInvoke(() =>
             {
                 ProgressIndicator.IsIndeterminate = false;
@@ -1252,6 +1255,7 @@ namespace ElviRix.Silverlight.Forms
                 // sender is the repost whose delete finished. It is removed from both the home
                 // timeline cache, by ID, and the visible list.
                 var repost = sender as NorroNexStatus;
+                repost.DeleteCompleted -= new AsyncEventHandler(repost_DeleteCompleted);
                 if (e.Result.ReturnValue)
                 {
                     var status = NorroNexCache.HomeTimeline.FirstOrDefault(s => s.ID == repost.ID);

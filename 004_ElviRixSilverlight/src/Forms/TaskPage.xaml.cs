@@ -87,16 +87,25 @@ namespace ElviRix.Silverlight.Forms
             GetFinishedTask();
         }
 
+        protected override void OnNavigatedFrom(System.Windows.Navigation.NavigationEventArgs e)
+        {
+            base.OnNavigatedFrom(e);
+            if (e.NavigationMode == System.Windows.Navigation.NavigationMode.Back)
+                NorroNexTaskParser.FollowDeveloperCompleted -= new EventHandler<PopUpEventArgs<string, PopUpResult>>(NorroNexTaskParser_FollowDeveloperCompleted);
+        }
+
         #region 重置任务
 
         private void ResetTask()
         {
             //正在进行中任务
+            _ActivatedTask.GetActivatedTaskCompleted -= new AsyncEventHandler(_ActivatedTask_GetActivatedTaskCompleted);
             _ActivatedTask = new Task();
             _IsSearchingActivatedTask = false;
             _SearchActivatedTaskSuccess = true;
             _ActivatedTemp.Clear();
             //完成任务
+            _FinishedTask.GetFinishedTaskCompleted -= new AsyncEventHandler(_FinishedTask_GetFinishedTaskCompleted);
             _FinishedTask = new Task();
             _IsSearchingFinishedTask = false;
             _SearchFinishedTaskSuccess = true;
@@ -111,8 +120,7 @@ namespace ElviRix.Silverlight.Forms
         #region 点击列表中的条目
 
         /// <summary>
-        /// The parser's handler is attached on every tap, so after several taps one follow result
-        /// runs the refresh once per tap.
+        /// The parser's handler is attached once, so one follow result runs the refresh once.
         /// </summary>
         private void _TaskListBox_TapItem(object sender, EventArgs e)
         {
@@ -122,6 +130,7 @@ namespace ElviRix.Silverlight.Forms
             if (item != null)
             {
                 NorroNexTaskParser.Parse(item);
+                NorroNexTaskParser.FollowDeveloperCompleted -= new EventHandler<PopUpEventArgs<string, PopUpResult>>(NorroNexTaskParser_FollowDeveloperCompleted);
                 NorroNexTaskParser.FollowDeveloperCompleted += new EventHandler<PopUpEventArgs<string, PopUpResult>>(NorroNexTaskParser_FollowDeveloperCompleted);
             }
         }
@@ -180,11 +189,12 @@ namespace ElviRix.Silverlight.Forms
         /// </summary>
         void _ActivatedTask_GetActivatedTaskCompleted(object sender, AsyncEventArgs e)
         {
+            Task task = _ActivatedTask;
             Dispatcher.BeginInvoke(() =>
             {
-                // This removes the handler before the next page is requested, so in the shown code
-                // the chain continues from the first page only while the handler is still
-                // attached.
+                if (task != _ActivatedTask) return;
+                // This removes the handler; it is attached again before the next page is
+                // requested.
                 _ActivatedTask.GetActivatedTaskCompleted -= new AsyncEventHandler(_ActivatedTask_GetActivatedTaskCompleted);
 
                 if (e.Result.ReturnValue)
@@ -200,6 +210,7 @@ namespace ElviRix.Silverlight.Forms
                     {
                         _IsSearchingActivatedTask = false;
                         _SearchActivatedTaskSuccess = true;
+                        _ActivatedTask.GetActivatedTaskCompleted += new AsyncEventHandler(_ActivatedTask_GetActivatedTaskCompleted);
                         GetAcitvatedTask();
                     }
                     else
@@ -265,8 +276,10 @@ namespace ElviRix.Silverlight.Forms
         /// </summary>
         void _FinishedTask_GetFinishedTaskCompleted(object sender, AsyncEventArgs e)
         {
+            Task task = _FinishedTask;
             Dispatcher.BeginInvoke(() =>
             {
+                if (task != _FinishedTask) return;
                 _FinishedTask.GetFinishedTaskCompleted -= new AsyncEventHandler(_FinishedTask_GetFinishedTaskCompleted);
 
                 if (e.Result.ReturnValue)
@@ -280,6 +293,7 @@ namespace ElviRix.Silverlight.Forms
                     {
                         _IsSearchingFinishedTask = false;
                         _SearchFinishedTaskSuccess = true;
+                        _FinishedTask.GetFinishedTaskCompleted += new AsyncEventHandler(_FinishedTask_GetFinishedTaskCompleted);
                         GetFinishedTask();
                     }
                     else

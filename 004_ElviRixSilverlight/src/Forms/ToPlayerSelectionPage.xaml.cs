@@ -36,6 +36,8 @@ namespace ElviRix.Silverlight.Forms
             // Bound to the shared cache, so friends loaded earlier still show when the page is
             // opened again.
             this._FriendsListBox.ItemsSource = NorroNexCache.Friends;
+            // Continue paging after the friends already held in the shared cache.
+            this._FriendsOffset = NorroNexCache.Friends.Count;
         }
         #endregion
 

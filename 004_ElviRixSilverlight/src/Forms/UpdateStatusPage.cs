@@ -103,10 +103,10 @@ namespace ElviRix.Silverlight.Forms
                 RepostWithCommentStrategy();
             }
 
-            // This runs after every branch above, so it overwrites the text set from the "content"
-            // query value for a new post. For a new post GetContent returns an empty string, which
-            // means the query text never survives.
-            Content.Text = GetContent(_OriginStatus);
+            // This runs for every branch except a new post, so the text set from the "content"
+            // query value for a new post is kept.
+            if (_Type != UpdateStatusType.New)
+                Content.Text = GetContent(_OriginStatus);
             screenShot.Source = _ScreenShot;
         }
 
@@ -534,8 +534,7 @@ namespace ElviRix.Silverlight.Forms
             if (_CommentWithRepost.IsChecked.Value)
             {
                 // For a reply or comment with "also repost" checked, the typed text is passed with
-                // append set to true. For a Reply this appends "reply@name: " again, because
-                // GetContent follows _Type rather than the repost.
+                // append set to true, so the origin trail of the status is added to the repost.
                 RepostStatus(Content.Text, true);
             }
         }
@@ -690,11 +689,11 @@ namespace ElviRix.Silverlight.Forms
             ProgressIndicator.IsIndeterminate = true;
 
             String contentWithOriginalContent = content;
-            // With append set, the comment text is followed directly by the trail from GetContent,
-            // with no separator.
-            if (IsAppendOriginalContent)
+            // With append set, the comment text is followed directly by the repost trail of the
+            // status, with no separator.
+            if (IsAppendOriginalContent && _OriginStatus.Origin != null && !_OriginStatus.Origin.IsDeleted)
             {
-                contentWithOriginalContent += GetContent(_OriginStatus);
+                contentWithOriginalContent += string.Format("//@{0}: {1}", GetPublisherTitle(_OriginStatus), _OriginStatus.Content);
             }
 
             _OriginStatus.RepostCompleted += new AsyncEventHandler(_OriginStatus_RepostCompleted);

@@ -44,6 +44,7 @@ namespace ElviRix.Silverlight
             // be fetched again after a restore.
             if (Profile != null)
             {
+                Profile.GameGetProfileCompleted -= new AsyncEventHandler(Profile_GameGetProfileCompleted);
                 State["GameID"] = Profile.GameID;
                 State["Name"] = Profile.Name;
                 if (Profile.Image != null) State["PhotoUrl"] = Profile.Image.Url;
@@ -92,7 +93,8 @@ namespace ElviRix.Silverlight
                     imagePhoto.Source = new BitmapImage(new Uri(Profile.Image.Url));
                 }
                 // The handler is added on every Loaded, and Loaded can fire again when the page is
-                // returned to, so the same profile may gain more than one subscription.
+                // returned to, so any earlier subscription is removed first.
+                Profile.GameGetProfileCompleted -= new AsyncEventHandler(Profile_GameGetProfileCompleted);
                 Profile.GameGetProfileCompleted += new AsyncEventHandler(Profile_GameGetProfileCompleted);
                 Profile.GetProfile();
             }

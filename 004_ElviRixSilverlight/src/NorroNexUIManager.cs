@@ -63,8 +63,8 @@ namespace ElviRix.Silverlight
                 SetTimer();
 
                 // Captured here so session_CreateSessionCompleted can post back to this thread; if
-                // Initialize runs with no current context this stays null.
-                _CurrrentContext = SynchronizationContext.Current;
+                // Initialize runs with no current context a default context is used instead.
+                _CurrrentContext = SynchronizationContext.Current ?? new SynchronizationContext();
                 
                 // Only the first session passed in gets its name copied into the parameters.
                 session.CreateSessionCompleted += session_CreateSessionCompleted;
@@ -465,12 +465,10 @@ namespace ElviRix.Silverlight
             if (pFrame != null && NorroNexGuide.CheckSession())
             {
                 string tmpString = "/ElviRix.Silverlight;component/Forms/GameProfilePage.xaml";
-                // Values are appended without escaping, so a name containing '&' or '=' changes
-                // the query the page receives.
                 tmpString += "?ID=" + profile.ID;
-                tmpString += "&Name=" + profile.Name;
-                tmpString += "&Developer=" + profile.Developer;
-                tmpString += "&url=" + profile.ImageUrl;
+                tmpString += "&Name=" + Uri.EscapeDataString(profile.Name ?? string.Empty);
+                tmpString += "&Developer=" + Uri.EscapeDataString(profile.Developer ?? string.Empty);
+                tmpString += "&url=" + Uri.EscapeDataString(profile.ImageUrl ?? string.Empty);
                 // The description goes through a static field rather than the query string.
                 GameProfilePage.GameDescription = profile.Description;
                 pFrame.Navigate(new Uri(tmpString, UriKind.Relative));
@@ -485,9 +483,9 @@ namespace ElviRix.Silverlight
             {
                 string tmpString = "/ElviRix.Silverlight;component/Forms/GameProfilePage.xaml";
                 tmpString += "?ID=" + ID;
-                tmpString += "&Name=" + Name;
-                tmpString += "&Developer=" + Developer;
-                tmpString += "&url=" + Url;
+                tmpString += "&Name=" + Uri.EscapeDataString(Name ?? string.Empty);
+                tmpString += "&Developer=" + Uri.EscapeDataString(Developer ?? string.Empty);
+                tmpString += "&url=" + Uri.EscapeDataString(Url ?? string.Empty);
                 pFrame.Navigate(new Uri(tmpString, UriKind.Relative));
             }
         }
@@ -600,7 +598,7 @@ namespace ElviRix.Silverlight
                 string tmpString = "/ElviRix.Silverlight;component/Forms/UpdateStatusPage.xaml";
                 if (!string.IsNullOrEmpty(content))
                 {
-                    tmpString += "?content=" + content;
+                    tmpString += "?content=" + Uri.EscapeDataString(content);
                 }
                 pFrame.Navigate(new Uri(tmpString, UriKind.Relative));
             }
@@ -617,7 +615,7 @@ namespace ElviRix.Silverlight
                 UpdateStatusPage._Type = UpdateStatusType.Reply;
 
                 string tmpString = "/ElviRix.Silverlight;component/Forms/UpdateStatusPage.xaml";
-                tmpString += "?commentTo=" + comment.Publisher.Title;
+                tmpString += "?commentTo=" + Uri.EscapeDataString(comment.Publisher.Title ?? string.Empty);
 
                 pFrame.Navigate(new Uri(tmpString, UriKind.Relative));
             }

@@ -214,7 +214,7 @@ namespace ElviRix.Silverlight
             {
                 if (Items[i].IsActivated() == isActivated)
                 {
-                    index = i;
+                    index = i + 1;
                 }
                 else if (index != -1)
                 {

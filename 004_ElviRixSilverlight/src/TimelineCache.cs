@@ -123,15 +123,15 @@ namespace ElviRix.Silverlight
                 }
             }
             // When the cached item at compareOldIndex appears nowhere in the rest of the incoming
-            // list, the whole incoming list is inserted at the top.
+            // list, the rest of the incoming list is inserted in front of that cached item.
             if (equalIndex == -1)
             {
-                for (int i = 0; i < statuses.Count; i++)
+                for (int i = compareNewIndex; i < statuses.Count; i++)
                 {
-                    this.Insert(i, statuses[i]);
+                    this.Insert(compareOldIndex + i - compareNewIndex, statuses[i]);
                 }
 
-                rt = statuses.Count;
+                rt = statuses.Count - compareNewIndex;
             }
             else
             {
@@ -169,7 +169,7 @@ namespace ElviRix.Silverlight
                     insertedCount++;
                 }
 
-                rt = equalIndex - compareNewIndex + AppendToTop(statuses, compareNewIndex1, compareOldIndex1);
+                rt = equalIndex - compareNewIndex + AppendToTop(statuses, compareNewIndex1, compareOldIndex1 + insertedCount);
             }
 
             return rt;

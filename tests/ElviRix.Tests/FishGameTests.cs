@@ -40,16 +40,19 @@ namespace ElviRix.Tests
             return scene;
         }
 
-        /// <summary>Moves every fish but one away and that one into the net, casts, and runs the
-        /// round until the cast is over.</summary>
-        static void Catch(FishGame game, Games games, string fish)
+        /// <summary>Moves every fish but the given ones away and those into the net, casts, and runs
+        /// the round until the cast is over.</summary>
+        static void Catch(FishGame game, Games games, params string[] fish)
         {
             foreach (string name in Enumerable.Range(1, 12).Select(i => "fish" + i).Append("wugui"))
             {
                 Field<CCSprite>(games, name).position = new CCPoint(-500, -500);
             }
             CCPoint net = Field<CCSprite>(games, "net").position;
-            Field<CCSprite>(games, fish).position = new CCPoint(net.x, net.y);
+            foreach (string name in fish)
+            {
+                Field<CCSprite>(games, name).position = new CCPoint(net.x, net.y);
+            }
             game.Flick(games);
             game.StepUntil(() => !games.gameSuspended);
         }
@@ -86,6 +89,10 @@ namespace ElviRix.Tests
                 Assert.Equal("450", Label(games, "scoreLabel"));
                 Assert.Equal("5", Label(games, "lifeLabel"));
                 Assert.True(games.isNetEn);
+
+                // One cast catches both fish under the net.
+                Catch(game, games, "fish5", "fish2");
+                Assert.Equal("1100", Label(games, "scoreLabel"));
             }
         }
 

@@ -426,6 +426,7 @@ namespace fish.Classes
                         // 10 is one per target tested below: red 1, gray 5, blue 3 and turtle 1.
                         // Each miss subtracts one, so 0 means the cast caught nothing.
                         missCount = 10;
+                        bool moveNetAfter = false;
                         for (int m = 1; m < 2; m++)
                         {
                             CCSprite fish_f = (CCSprite)redspriteManager.getChildByTag(m);
@@ -473,10 +474,7 @@ namespace fish.Classes
                                         // before play resumes.
                                         timer_num = 0;
                                         while (timer_num < 2.8f) ;
-                                        // replaceNet moves the net to a random spot, so any fish
-                                        // checked later in this same cast is tested against the
-                                        // new position.
-                                        replaceNet();
+                                        moveNetAfter = true;
                                         white.visible = false;
                                         isNetEn = false;
                                         isBigNet = false;
@@ -565,7 +563,7 @@ namespace fish.Classes
                                         gray_caught.visible = true;
                                         timer_num = 0;
                                         while (timer_num < 8) ;
-                                        replaceNet();
+                                        moveNetAfter = true;
                                         isBigNet = false;
                                         if (isNetEn)
                                         {
@@ -636,7 +634,7 @@ namespace fish.Classes
                                         { addbadfishvel(); }
                                         timer_num = 0;
                                         while (timer_num < 8) ;
-                                        replaceNet();
+                                        moveNetAfter = true;
                                         isBigNet = false;
                                         netEn_icon.visible = true;
                                         white.visible = false;
@@ -722,6 +720,8 @@ namespace fish.Classes
                         net_broken2.visible = false;
                         net_broken1.visible = false;
                         bignet_flip.visible = false;
+                        if (moveNetAfter)
+                        { replaceNet(); }
                         if (!isNetEn && !isBigNet && !isBang)
                         {
                             net.visible = true;
@@ -870,6 +870,7 @@ namespace fish.Classes
                         int missCount;
                         // 10 targets again: red 1, gray 5, blue 3 and turtle 1.
                         missCount = 10;
+                        bool moveNetAfter = false;
                         for (int m = 1; m < 2; m++)
                         {
                             CCSprite fish_f = (CCSprite)redspriteManager.getChildByTag(m);
@@ -911,7 +912,7 @@ namespace fish.Classes
                                         { addbadfishvel(); }
                                         timer_num = 0;
                                         while (timer_num < 2.8f) ;
-                                        replaceNet();
+                                        moveNetAfter = true;
                                         white.visible = false;
                                         isNetEn = false;
                                         net_enhanced.visible = false;
@@ -995,7 +996,7 @@ namespace fish.Classes
                                         gray_caught.visible = true;
                                         timer_num = 0;
                                         while (timer_num < 8) ;
-                                        replaceNet();
+                                        moveNetAfter = true;
                                         if (isNetEn)
                                         {
                                             isNetEn = false;
@@ -1059,7 +1060,7 @@ namespace fish.Classes
                                         { addbadfishvel(); }
                                         timer_num = 0;
                                         while (timer_num < 8) ;
-                                        replaceNet();
+                                        moveNetAfter = true;
                                         netEn_icon.visible = true;
                                         white.visible = false;
                                         blue_caught.visible = false;
@@ -1143,6 +1144,8 @@ namespace fish.Classes
                         net_broken2.visible = false;
                         net_broken1.visible = false;
                         net_flip.visible = false;
+                        if (moveNetAfter)
+                        { replaceNet(); }
                         if (!isNetEn && !isBang)
                         {
                             net.visible = true;
@@ -1274,7 +1277,7 @@ namespace fish.Classes
         /// the time since the net was last reset, and timer_b is the total play time since start or
         /// restart. step advances all three.
         /// </summary>
-        float timer_num;
+        volatile float timer_num;
         float timer_a;
         float timer_b;
         int combo_num;
@@ -1895,6 +1898,7 @@ namespace fish.Classes
                 else
                 {
                     accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
+                    accelerometer.Stop();
                     CCScene pScene = CCScene.node();
                     pScene.addChild(MainMenu.node());
                     CCDirector.sharedDirector().pushScene(pScene);
@@ -2030,6 +2034,7 @@ namespace fish.Classes
                             else if (System.Math.Abs(gesture.Position.X - backtomenu.position.x) < 75 && System.Math.Abs(800 - gesture.Position.Y - backtomenu.position.y) < 75)
                             {
                                 accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
+                                accelerometer.Stop();
                                 CCScene pScene = CCScene.node();
                                 pScene.addChild(MainMenu.node());
                                 CCDirector.sharedDirector().pushScene(pScene);
@@ -2333,6 +2338,7 @@ namespace fish.Classes
         private void gameOver()
         {
             accelerometer.CurrentValueChanged -= accelerometer_ReadingChanged;
+            accelerometer.Stop();
             GameOver pScene = new GameOver();
             pScene.initWithScore(score_int);
             CCScene scene = CCScene.node();

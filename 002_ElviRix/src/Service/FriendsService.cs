@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -1922,9 +1923,7 @@ namespace ElviRix.Service
                 publisher.Level.Value = Convert.ToInt32(levelNode.Attribute("Value").Value);
                 publisher.Level.Exp = Convert.ToInt32(levelNode.Attribute("Exp").Value);
                 publisher.Level.Upgrade = Convert.ToInt32(levelNode.Attribute("Upgrade").Value);
-                // Convert.ToSingle uses the current culture, so the decimal separator in
-                // UpgradeRate must match the device culture.
-                publisher.Level.UpgradeRate = Convert.ToSingle(levelNode.Attribute("UpgradeRate").Value);
+                publisher.Level.UpgradeRate = Convert.ToSingle(levelNode.Attribute("UpgradeRate").Value, CultureInfo.InvariantCulture);
             }
 
             XElement badgesNode = publisherNode.Element("Badges");

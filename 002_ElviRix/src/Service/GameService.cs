@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
@@ -484,7 +485,7 @@ namespace ElviRix.Service
                         gameProfile.MarketplaceId = gameElement.Attribute("MarketplaceId").Value;
                         // Price and the counts use Convert with the current culture; text that
                         // does not fit gives a FormatException and so error 4105.
-                        gameProfile.Price = Convert.ToSingle(gameElement.Attribute("Price").Value);
+                        gameProfile.Price = Convert.ToSingle(gameElement.Attribute("Price").Value, CultureInfo.InvariantCulture);
                         gameProfile.Category = gameElement.Attribute("Category").Value;
                         gameProfile.DownloadNumber = Convert.ToInt32(gameElement.Attribute("DownloadNumber").Value);
                         gameProfile.OnlineDeviceNumber = Convert.ToInt32(gameElement.Attribute("OnlineDeviceCount").Value);
@@ -561,7 +562,7 @@ namespace ElviRix.Service
                                 score.Value = scoreElem3.Attribute("Value").Value;
                                 score.Rank = Convert.ToInt32(scoreElem3.Attribute("Rank").Value);
                                 score.Beaten = Convert.ToInt32(scoreElem3.Attribute("Beaten").Value);
-                                score.BeatenRate = Convert.ToDouble(scoreElem3.Attribute("BeatenRate").Value);
+                                score.BeatenRate = Convert.ToDouble(scoreElem3.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
 
                                 gameProfile.HighestScore = score;
                             }
@@ -674,7 +675,7 @@ namespace ElviRix.Service
                                     gameProfile.DeveloperId = developerAttrs.Value;
                                 }
                                 gameProfile.MarketplaceId = gameElement.Attribute("MarketplaceId").Value;
-                                gameProfile.Price = Convert.ToSingle(gameElement.Attribute("Price").Value);
+                                gameProfile.Price = Convert.ToSingle(gameElement.Attribute("Price").Value, CultureInfo.InvariantCulture);
                                 gameProfile.Category = gameElement.Attribute("Category").Value;
                                 gameProfile.DownloadNumber = Convert.ToInt32(gameElement.Attribute("DownloadNumber").Value);
                                 gameProfile.OnlineDeviceNumber = Convert.ToInt32(gameElement.Attribute("OnlineDeviceCount").Value);
@@ -692,7 +693,7 @@ namespace ElviRix.Service
                                     var scoreElem2 = scoreElem.Element("Rank");
                                     score.Rank = Convert.ToInt32(scoreElem2.Attribute("Rank").Value);
                                     score.Beaten = Convert.ToInt32(scoreElem2.Attribute("Beaten").Value);
-                                    score.BeatenRate = Convert.ToDouble(scoreElem2.Attribute("BeatenRate").Value);
+                                    score.BeatenRate = Convert.ToDouble(scoreElem2.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
 
                                     gameProfile.HighestScore = score;
                                 }
@@ -846,7 +847,7 @@ namespace ElviRix.Service
                     model.Email = developerElement.Attribute("Email").Value;
 
                     var priceElement = root.Element("Price");
-                    model.Price = Convert.ToSingle(priceElement.Value);
+                    model.Price = Convert.ToSingle(priceElement.Value, CultureInfo.InvariantCulture);
                     model.Currency = priceElement.Attribute("Currency").Value;
                     model.ElviRixVersion = root.Element("Version").Value;
                     model.MarketPlaceVersion = root.Element("VersionName").Value;
@@ -891,7 +892,7 @@ namespace ElviRix.Service
                         var rankElem = scoreElem.Element("Rank");
                         score.Rank = Convert.ToInt32(rankElem.Attribute("Rank").Value);
                         score.Beaten = Convert.ToInt32(rankElem.Attribute("Beaten").Value);
-                        score.BeatenRate = Convert.ToDouble(rankElem.Attribute("BeatenRate").Value);
+                        score.BeatenRate = Convert.ToDouble(rankElem.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
 
                         model.HighestScore = score;
                     }
@@ -1147,7 +1148,7 @@ namespace ElviRix.Service
                                     level.Value = Convert.ToInt32(levelElem.Attribute("Value").Value);
                                     level.Exp = Convert.ToInt32(levelElem.Attribute("Exp").Value);
                                     level.Upgrade = Convert.ToInt32(levelElem.Attribute("Upgrade").Value);
-                                    level.UpgradeRate = Convert.ToSingle(levelElem.Attribute("UpgradeRate").Value);
+                                    level.UpgradeRate = Convert.ToSingle(levelElem.Attribute("UpgradeRate").Value, CultureInfo.InvariantCulture);
                                     player.Level = level;
                                 }
 
@@ -1168,7 +1169,7 @@ namespace ElviRix.Service
                                     rank.Value = rankElem.Attribute("Value").Value;
                                     rank.Rank = Convert.ToInt32(rankElem.Attribute("Rank").Value);
                                     rank.Beaten = Convert.ToInt32(rankElem.Attribute("Beaten").Value);
-                                    rank.BeatenRate = Convert.ToDouble(rankElem.Attribute("BeatenRate").Value);
+                                    rank.BeatenRate = Convert.ToDouble(rankElem.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
                                     player.HighestScore = rank;
                                 }
 

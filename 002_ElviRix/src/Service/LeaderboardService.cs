@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Xml;
@@ -350,7 +351,7 @@ namespace ElviRix.Service
                     var scoreRank = my.Element("Rank");
                     score.Rank = Convert.ToInt32(scoreRank.Attribute("Rank").Value);
                     score.Beaten = Convert.ToInt32(scoreRank.Attribute("BeatenNumber").Value);
-                    score.BeatenRate = Convert.ToDouble(scoreRank.Attribute("BeatenRate").Value);
+                    score.BeatenRate = Convert.ToDouble(scoreRank.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
                     var dateTime = scoreRank.Attribute("DateTime");
                     if (dateTime != null)
                     {
@@ -389,7 +390,7 @@ namespace ElviRix.Service
                         }
                         MyScore.Rank = Convert.ToInt32(MyRank.Attribute("Rank").Value);
                         MyScore.Beaten = Convert.ToInt32(MyRank.Attribute("Beaten").Value);
-                        MyScore.BeatenRate = Convert.ToDouble(MyRank.Attribute("BeatenRate").Value);
+                        MyScore.BeatenRate = Convert.ToDouble(MyRank.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
                         leaderboard.MyScore = MyScore;
 					}
 					lock (leaderboard.Scores)
@@ -545,7 +546,7 @@ namespace ElviRix.Service
                     if (scoreRank != null)
                     {
                         score.Beaten = Convert.ToInt32(scoreRank.Attribute("Beaten").Value);
-                        score.BeatenRate = Convert.ToDouble(scoreRank.Attribute("BeatenRate").Value);
+                        score.BeatenRate = Convert.ToDouble(scoreRank.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
                     }
                 }
                 score.Rank = Convert.ToInt32(element.Attribute("Rank").Value);
@@ -645,7 +646,7 @@ namespace ElviRix.Service
                 // catch.
                 var scoreRank = element.Element("Rank");
                 score.Beaten = Convert.ToInt32(scoreRank.Attribute("Beaten").Value);
-                score.BeatenRate = Convert.ToDouble(scoreRank.Attribute("BeatenRate").Value);
+                score.BeatenRate = Convert.ToDouble(scoreRank.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
                 list.Add(score);
             }
 
@@ -717,7 +718,7 @@ namespace ElviRix.Service
             var scoreRank = target.Element("Rank");
             score.Rank = Convert.ToInt32(scoreRank.Attribute("Rank").Value);
             score.Beaten = Convert.ToInt32(scoreRank.Attribute("Beaten").Value);
-            score.BeatenRate = Convert.ToDouble(scoreRank.Attribute("BeatenRate").Value);
+            score.BeatenRate = Convert.ToDouble(scoreRank.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
 	        return score;
 	    }
         public void AddCache(Score score)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using ElviRix.Features;
 using System.IO;
@@ -593,7 +594,7 @@ namespace ElviRix.Service
             gameProfile.DeveloperId = developerElement.Attribute("ID").Value;
             gameProfile.Email = developerElement.Attribute("Email").Value;
             XElement priceElement = gameElement.Element("Price");
-            gameProfile.Price = Convert.ToSingle(priceElement.Value);
+            gameProfile.Price = Convert.ToSingle(priceElement.Value, CultureInfo.InvariantCulture);
             gameProfile.Currency = priceElement.Attribute("Currency").Value;
             gameProfile.ElviRixVersion = gameElement.Element("Version").Value;
             gameProfile.MarketPlaceVersion = gameElement.Element("VersionName").Value;
@@ -635,7 +636,7 @@ namespace ElviRix.Service
                 XElement rankElement = scoreElement.Element("Rank");
                 bestScore.Rank = Convert.ToInt32(rankElement.Attribute("Rank").Value);
                 bestScore.Beaten = Convert.ToInt32(rankElement.Attribute("Beaten").Value);
-                bestScore.BeatenRate = Convert.ToDouble(rankElement.Attribute("BeatenRate").Value);
+                bestScore.BeatenRate = Convert.ToDouble(rankElement.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
                 gameProfile.HighestScore = bestScore;
             }
             XElement achievementsElement = gameElement.Element("Achievements");
@@ -852,7 +853,7 @@ namespace ElviRix.Service
                         level.Value = Convert.ToInt32(levelElement.Attribute("Value").Value);
                         level.Exp = Convert.ToInt32(levelElement.Attribute("Exp").Value);
                         level.Upgrade = Convert.ToInt32(levelElement.Attribute("Upgrade").Value);
-                        level.UpgradeRate = Convert.ToSingle(levelElement.Attribute("UpgradeRate").Value);
+                        level.UpgradeRate = Convert.ToSingle(levelElement.Attribute("UpgradeRate").Value, CultureInfo.InvariantCulture);
                         player.Level = level;
                     }
                     var badgesElement = root.Element("Badges");

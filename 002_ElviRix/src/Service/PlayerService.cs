@@ -556,7 +556,7 @@ namespace ElviRix.Service
                         plevel.Value = Convert.ToInt32(levelYet.Attribute("Value").Value);
                         plevel.Exp = Convert.ToInt32(levelYet.Attribute("Exp").Value);
                         plevel.Upgrade = Convert.ToInt32(levelYet.Attribute("Upgrade").Value);
-                        plevel.UpgradeRate = Convert.ToSingle(levelYet.Attribute("UpgradeRate").Value);
+                        plevel.UpgradeRate = Convert.ToSingle(levelYet.Attribute("UpgradeRate").Value, CultureInfo.InvariantCulture);
                         player.Level = plevel;
                     }
                     // Save player Badges
@@ -660,7 +660,7 @@ namespace ElviRix.Service
                                 rank.Value = rankArray.Attribute("Value").Value;
                                 rank.Rank = Convert.ToInt32(rankArray.Attribute("Rank").Value);
                                 rank.Beaten = Convert.ToInt32(rankArray.Attribute("Beaten").Value);
-                                rank.BeatenRate = Convert.ToDouble(rankArray.Attribute("BeatenRate").Value);
+                                rank.BeatenRate = Convert.ToDouble(rankArray.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
                                 gameProfile.HighestScore = rank;
                             }
                             gameItem.Profile = gameProfile;
@@ -1136,7 +1136,7 @@ namespace ElviRix.Service
                             rank.Value = rankRoot.Attribute("Value").Value;
                             rank.Rank = Convert.ToInt32(rankRoot.Attribute("Rank").Value);
                             rank.Beaten = Convert.ToInt32(rankRoot.Attribute("Beaten").Value);
-                            rank.BeatenRate = Convert.ToDouble(rankRoot.Attribute("BeatenRate").Value);
+                            rank.BeatenRate = Convert.ToDouble(rankRoot.Attribute("BeatenRate").Value, CultureInfo.InvariantCulture);
                             profile.HighestScore = rank;
                         }
 
@@ -1253,7 +1253,7 @@ namespace ElviRix.Service
                 level.Value = Convert.ToInt32(playerLevelNode.Attribute("Value").Value);
                 level.Exp = Convert.ToInt32(playerLevelNode.Attribute("Exp").Value);
                 level.Upgrade = Convert.ToInt32(playerLevelNode.Attribute("Upgrade").Value);
-                level.UpgradeRate = Convert.ToSingle(playerLevelNode.Attribute("UpgradeRate").Value);
+                level.UpgradeRate = Convert.ToSingle(playerLevelNode.Attribute("UpgradeRate").Value, CultureInfo.InvariantCulture);
 
                 targetPlayer.Level = level;
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Linq;
@@ -303,7 +304,7 @@ namespace ElviRix.Service
                     lvl.Value = Convert.ToInt32(level.Attribute("Value").Value);
                     lvl.Exp = Convert.ToInt32(level.Attribute("Exp").Value);
                     lvl.Upgrade = Convert.ToInt32(level.Attribute("Upgrade").Value);
-                    lvl.UpgradeRate = Convert.ToSingle(level.Attribute("UpgradeRate").Value);
+                    lvl.UpgradeRate = Convert.ToSingle(level.Attribute("UpgradeRate").Value, CultureInfo.InvariantCulture);
                     player.Level = lvl;
                 }
 

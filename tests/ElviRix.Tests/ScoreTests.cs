@@ -66,8 +66,18 @@ namespace ElviRix.Tests
             Leaderboard queue = new Leaderboard(next, Crazy);
             Await(h => { queue.GetLocalScoresCompleted += h; queue.GetLocalScores(); });
             Assert.Equal(new object[] { 4f, "Nice" }, new object[] { queue.Scores.Single().UserRating, queue.Scores.Single().Comments });
-            Assert.True(Await(h => { next.CreateSessionCompleted += h; next.Open(); }).Result.ReturnValue);
-            WaitFor(() => HighScores(next, Crazy).Scores.Count > 0);
+            // Discarding local scores from now on still lets the loaded score go once it is sent.
+            NorroNexGameManager.IsDiscardLocalScore = true;
+            try
+            {
+                Assert.True(Await(h => { next.CreateSessionCompleted += h; next.Open(); }).Result.ReturnValue);
+                WaitFor(() => HighScores(next, Crazy).Scores.Count > 0);
+                WaitFor(() => { Await(h => { queue.GetLocalScoresCompleted += h; queue.GetLocalScores(); }); return queue.Scores.Count == 0; });
+            }
+            finally
+            {
+                NorroNexGameManager.IsDiscardLocalScore = false;
+            }
             Leaderboard board = HighScores(next, Crazy);
             Assert.Equal(777, board.Scores.Single().Value);
             Assert.True(board.Scores.Single().IsAnonymous);

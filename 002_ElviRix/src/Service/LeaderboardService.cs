@@ -210,7 +210,7 @@ namespace ElviRix.Service
 		public void SubmitScore(Leaderboard sender, GameSession session, Score scores, AsyncEventHandler EventHandler)
 		{
 			// Null arguments are reported as NullReferenceException rather than
-			// ArgumentNullException, and the session's CurrentPlayer is not checked here.
+			// ArgumentNullException; a session without a CurrentPlayer sends no ticket.
 			if (sender == null || session == null || scores == null)
 			{
 				throw new NullReferenceException();
@@ -224,7 +224,7 @@ namespace ElviRix.Service
 			transport.Parameters.Add("Game_Session", session.ID);
             // Anonymous players send no ticket. The session's anonymous id is sent in every case,
             // so the server can still attribute the score.
-            if (!session.CurrentPlayer.IsAnonymous)
+            if (session.CurrentPlayer != null && !session.CurrentPlayer.IsAnonymous)
             {
                 transport.Parameters.Add("Player_Ticket", session.CurrentPlayer.PlayerTicket);
             }
@@ -723,8 +723,8 @@ namespace ElviRix.Service
 	    }
         public void AddCache(Score score)
         {
-            // When the manager is set to discard local scores, both adding to and removing from
-            // the queue do nothing, so failed submits are simply lost.
+            // When the manager is set to discard local scores, nothing is added to the queue, so
+            // failed submits are simply lost, and only a score already in it is removed.
             if (!NorroNexGameManager.IsDiscardLocalScore)
             {
                 lock (m_LocalLeaderboard)
@@ -742,7 +742,7 @@ namespace ElviRix.Service
 
         public void RemoveCache(Score score)
         {
-            if (!NorroNexGameManager.IsDiscardLocalScore)
+            if (!NorroNexGameManager.IsDiscardLocalScore || m_LocalLeaderboard.Contains(score))
             {
                 lock (m_LocalLeaderboard)
                 {

@@ -36,13 +36,9 @@ namespace ElviRix.Silverlight.Controls
             typeof(WrappedImage),
             new PropertyMetadata(null, OnDefaultSourceChanged));
 
-        /// <summary>
-        /// Registered under "Strech", which differs from the CLR property name Stretch; bindings
-        /// and styles must use the registered name.
-        /// </summary>
         public static readonly DependencyProperty StretchProperty =
             DependencyProperty.Register(
-            "Strech", typeof(Stretch),
+            "Stretch", typeof(Stretch),
             typeof(WrappedImage),
             new PropertyMetadata((PropertyChangedCallback)null));
 

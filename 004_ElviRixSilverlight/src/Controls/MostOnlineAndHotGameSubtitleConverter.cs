@@ -18,7 +18,7 @@ namespace ElviRix.Silverlight.Controls
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             MyGame game = value as MyGame;
-            if (game.Profile != null)
+            if (game != null && game.Profile != null)
             {
                 if (game.Profile.HighestScore == null)
                 {

@@ -49,7 +49,7 @@ namespace ElviRix.Silverlight.Controls
         }
 
         public static readonly DependencyProperty LoadingTemplateProperty =
-            DependencyProperty.Register("LoadingItemTemplate", typeof(DataTemplate), typeof(DynamicLoadListBox), new PropertyMetadata(null));
+            DependencyProperty.Register("LoadingTemplate", typeof(DataTemplate), typeof(DynamicLoadListBox), new PropertyMetadata(null));
 
         public virtual bool IsLoadVisible
         {

@@ -20,7 +20,7 @@ namespace ElviRix.Silverlight.Controls
     {
 
         public static readonly DependencyProperty LoadingTemplateProperty =
-          DependencyProperty.Register("LoadingItemTemplate", typeof(DataTemplate), typeof(MessagesListBox), null);
+          DependencyProperty.Register("LoadingTemplate", typeof(DataTemplate), typeof(MessagesListBox), null);
         public DataTemplate LoadingTemplate
         {
             get { return (DataTemplate)GetValue(LoadingTemplateProperty); }

@@ -499,7 +499,8 @@ namespace ElviRix.Silverlight
                 {
                     this.textBlockDescription.Text = player.Profile.Motto;
                     this.textBlockURL.Text = player.Profile.HomePage;
-                    this.imagePhoto.Source = new BitmapImage(new Uri(player.Photo.Url));
+                    if (player.Photo != null)
+                        this.imagePhoto.Source = new BitmapImage(new Uri(player.Photo.Url));
                 }
             );
         }

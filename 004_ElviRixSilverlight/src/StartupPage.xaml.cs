@@ -271,7 +271,7 @@ namespace ElviRix.Silverlight
                         }
                         else
                         {
-                            string url = NorroNexGameManager.CurrentSession.CurrentPlayer.Photo.Url;
+                            string url = NorroNexGameManager.CurrentSession.CurrentPlayer.Photo == null ? null : NorroNexGameManager.CurrentSession.CurrentPlayer.Photo.Url;
 
                             // A player with no photo URL gets the default avatar; a relative Uri
                             // with an empty string would not load.

@@ -101,6 +101,7 @@ namespace ElviRix.Silverlight
 
         void CurrentSession_GameGetProfileCompleted(object sender, AsyncEventArgs e)
         {
+            NorroNexGameManager.CurrentSession.GameGetProfileCompleted -= new AsyncEventHandler(CurrentSession_GameGetProfileCompleted);
             if (e.Result.ReturnValue)
             {
                 // Async completions may arrive off the UI thread, so the title is set through the

@@ -170,8 +170,7 @@ namespace ElviRix.Forms
             // CurrentSession is assumed non-null and to be an XGame; otherwise this cast throws.
             if (((XGame)FormManager.CurrentSession).Profile == null)
             {
-                // The handler is never removed, so each Initialize without a cached profile adds
-                // another subscription.
+                // The handler removes itself when the profile arrives.
                 FormManager.CurrentSession.GameGetProfileCompleted += new AsyncEventHandler(CurrentSession_GetOnlinePlayersCompleted);
                 ((XGame)FormManager.CurrentSession).GetProfile();
             }
@@ -183,6 +182,7 @@ namespace ElviRix.Forms
 
         void CurrentSession_GetOnlinePlayersCompleted(object sender, AsyncEventArgs e)
         {
+            FormManager.CurrentSession.GameGetProfileCompleted -= new AsyncEventHandler(CurrentSession_GetOnlinePlayersCompleted);
             // Failed requests leave the placeholder labels in place.
             if (e.Result.ReturnValue)
             {

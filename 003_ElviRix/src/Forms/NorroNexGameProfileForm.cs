@@ -211,8 +211,8 @@ namespace ElviRix.Forms
             }
             if (Game.Profile == null)
             {
-                // The handler is added on each call made while Profile is still null, so repeated
-                // Initialize calls add it more than once.
+                // The handler is added on each call made while Profile is still null and removes
+                // itself when the profile arrives.
                 Game.GameGetProfileCompleted += new AsyncEventHandler(Game_GameGetProfileCompleted);
                 Game.GetProfile();
             }
@@ -243,6 +243,7 @@ namespace ElviRix.Forms
         /// </summary>
         void Game_GameGetProfileCompleted(object sender, AsyncEventArgs e)
         {
+            Game.GameGetProfileCompleted -= new AsyncEventHandler(Game_GameGetProfileCompleted);
             if (!e.Result.ReturnValue)
             {
                 return;

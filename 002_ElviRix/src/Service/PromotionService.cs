@@ -49,8 +49,8 @@ namespace ElviRix.Service
 
             // Sender is set to the promoted XGame in Promote; if it is missing, the reply ends as
             // error 4107.
-            XGame player = Transport.Sender as XGame;
-            if (player == null)
+            XGame game = Transport.Sender as XGame;
+            if (game == null)
             {
                 Result = ErrorHandler.MakeErrorResult(4107);
                 return Result;

@@ -689,7 +689,7 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 MessageThread target = Transport.Sender as MessageThread;
@@ -704,7 +704,7 @@ namespace ElviRix.Service
                     }
                     catch (XmlException)
                     {
-                        result = ErrorHandler.MakeErrorResult(4096);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                         return result;
                     }
                     // Server errors come back as an "Error" root holding ErrorCode, ErrorMessage
@@ -726,10 +726,10 @@ namespace ElviRix.Service
                             if (resultNode.Value != null && resultNode.Value.ToLower() == "true")
                                 result.ErrorCode = 0;
                             else
-                                result = ErrorHandler.MakeErrorResult(5638);
+                                result = ErrorHandler.MakeErrorResult((int)Errors.X_LIKE_SERVERRESPONSE_FALSE);
                         }
                         else
-                            result = ErrorHandler.MakeErrorResult(16777215);
+                            result = ErrorHandler.MakeErrorResult((int)Errors.E_UNKNOW_ERROR_TYPE);
                     }
                 }
 
@@ -747,7 +747,7 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 // The requesting player was stored in Transport.Sender by GetMessageThread.
@@ -756,7 +756,7 @@ namespace ElviRix.Service
 
                 if (player == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(5632);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.F_TOPROFILE_EXCEPTION);
                     return result;
 
                 }
@@ -833,19 +833,19 @@ namespace ElviRix.Service
                 }
                 catch (XmlException xmlExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4096);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                     result.ErrorMessage = xmlExc.Message;
                     result.InnerException = xmlExc;
                 }
                 catch (FormatException FmtExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4105);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                     result.ErrorMessage = FmtExc.Message;
                     result.InnerException = FmtExc;
                 }
                 catch (Exception exc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4104);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                     result.ErrorMessage = exc.Message;
                     result.InnerException = exc;
                 }
@@ -878,7 +878,7 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 MessageThread msgThread = Transport.Sender as MessageThread;
@@ -928,19 +928,19 @@ namespace ElviRix.Service
                     }
                     catch (XmlException xmlExc)
                     {
-                        result = ErrorHandler.MakeErrorResult(4096);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                         result.ErrorMessage = xmlExc.Message;
                         result.InnerException = xmlExc;
                     }
                     catch (FormatException FmtExc)
                     {
-                        result = ErrorHandler.MakeErrorResult(4105);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                         result.ErrorMessage = FmtExc.Message;
                         result.InnerException = FmtExc;
                     }
                     catch (Exception exc)
                     {
-                        result = ErrorHandler.MakeErrorResult(4104);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                         result.ErrorMessage = exc.Message;
                         result.InnerException = exc;
                     }
@@ -961,7 +961,7 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 MyPlayer player = Transport.Sender as MyPlayer;
@@ -975,7 +975,7 @@ namespace ElviRix.Service
                         root = XElement.Parse(Xml);
                     }catch(XmlException exc)
                     {
-                        result = ErrorHandler.MakeErrorResult(5637);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.X_PARSE_LIST_EXCEPTION);
                         result.InnerException = exc;
                         return result;
                     }
@@ -995,10 +995,10 @@ namespace ElviRix.Service
                             if (resultNode.Value != null && resultNode.Value.ToLower() == "true")
                                 result.ErrorCode = 0;
                             else
-                                result = ErrorHandler.MakeErrorResult(5638);
+                                result = ErrorHandler.MakeErrorResult((int)Errors.X_LIKE_SERVERRESPONSE_FALSE);
                         }
                         else
-                            result = ErrorHandler.MakeErrorResult(16777215);
+                            result = ErrorHandler.MakeErrorResult((int)Errors.E_UNKNOW_ERROR_TYPE);
                     }
                 }
 
@@ -1017,14 +1017,14 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 MyPlayer player = Transport.Sender as MyPlayer;
 
                 if (player == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(5632);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.F_TOPROFILE_EXCEPTION);
                     return result;
                 }
 
@@ -1071,7 +1071,7 @@ namespace ElviRix.Service
                                 // player.
                                 if (val < 0 || val > 3)
                                 {
-                                    result = ErrorHandler.MakeErrorResult(5633);
+                                    result = ErrorHandler.MakeErrorResult((int)Errors.F_TOPROFILE_INVALIDSTATE);
                                     return result;
                                 }
 
@@ -1088,19 +1088,19 @@ namespace ElviRix.Service
                 }
                 catch (XmlException xmlExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4096);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                     result.ErrorMessage = xmlExc.Message;
                     result.InnerException = xmlExc;
                 }
                 catch (FormatException FmtExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4105);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                     result.ErrorMessage = FmtExc.Message;
                     result.InnerException = FmtExc;
                 }
                 catch (Exception exc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4104);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                     result.ErrorMessage = exc.Message;
                     result.InnerException = exc;
                 }
@@ -1129,14 +1129,14 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 Timeline timeline = Transport.Sender as Timeline;
 
                 if (timeline == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(4864);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.SS_LEADERBOARD_INSTANCE_NULL);
                     return result;
                 }
 
@@ -1218,19 +1218,19 @@ namespace ElviRix.Service
                 }
                 catch (XmlException xmlExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4096);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                     result.ErrorMessage = xmlExc.Message;
                     result.InnerException = xmlExc;
                 }
                 catch (FormatException FmtExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4105);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                     result.ErrorMessage = FmtExc.Message;
                     result.InnerException = FmtExc;
                 }
                 catch (Exception exc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4104);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                     result.ErrorMessage = exc.Message;
                     result.InnerException = exc;
                 }
@@ -1250,14 +1250,14 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 MyStatus status = Transport.Sender as MyStatus;
 
                 if (status == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(6405);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.mP_Update_STATUS_NULL);
                     return result;
                 }
 
@@ -1319,19 +1319,19 @@ namespace ElviRix.Service
                 }
                 catch (XmlException xmlExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4096);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                     result.ErrorMessage = xmlExc.Message;
                     result.InnerException = xmlExc;
                 }
                 catch (FormatException FmtExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4105);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                     result.ErrorMessage = FmtExc.Message;
                     result.InnerException = FmtExc;
                 }
                 catch (Exception exc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4104);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                     result.ErrorMessage = exc.Message;
                     result.InnerException = exc;
                 }
@@ -1346,14 +1346,14 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 NorroNexStatus status = Transport.Sender as NorroNexStatus;
 
                 if (status == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(4107);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_SENDER_EXCEPTION_ERROR);
                     return result;
                 }
 
@@ -1372,26 +1372,26 @@ namespace ElviRix.Service
                         bool isDelete = Convert.ToBoolean(resultNode.Value);
 
                         if (!isDelete)
-                            result = ErrorHandler.MakeErrorResult(5638);
+                            result = ErrorHandler.MakeErrorResult((int)Errors.X_LIKE_SERVERRESPONSE_FALSE);
                     }
 
 
                 }
                 catch (XmlException xmlExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4096);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                     result.ErrorMessage = xmlExc.Message;
                     result.InnerException = xmlExc;
                 }
                 catch (FormatException FmtExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4105);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                     result.ErrorMessage = FmtExc.Message;
                     result.InnerException = FmtExc;
                 }
                 catch (Exception exc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4104);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                     result.ErrorMessage = exc.Message;
                     result.InnerException = exc;
                 }
@@ -1410,7 +1410,7 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 NorroNexStatus owner = Transport.Tag as NorroNexStatus;
@@ -1418,7 +1418,7 @@ namespace ElviRix.Service
 
                 if (comment == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(4107);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_SENDER_EXCEPTION_ERROR);
                     return result;
                 }
 
@@ -1455,19 +1455,19 @@ namespace ElviRix.Service
                 }
                 catch (XmlException xmlExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4096);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                     result.ErrorMessage = xmlExc.Message;
                     result.InnerException = xmlExc;
                 }
                 catch (FormatException FmtExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4105);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                     result.ErrorMessage = FmtExc.Message;
                     result.InnerException = FmtExc;
                 }
                 catch (Exception exc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4104);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                     result.ErrorMessage = exc.Message;
                     result.InnerException = exc;
                 }
@@ -1486,14 +1486,14 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 NorroNexStatus target = Transport.Sender as NorroNexStatus;
 
                 if (target == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(6405);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.mP_Update_STATUS_NULL);
                     return result;
                 }
 
@@ -1548,19 +1548,19 @@ namespace ElviRix.Service
                 }
                 catch (XmlException xmlExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4096);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                     result.ErrorMessage = xmlExc.Message;
                     result.InnerException = xmlExc;
                 }
                 catch (FormatException FmtExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4105);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                     result.ErrorMessage = FmtExc.Message;
                     result.InnerException = FmtExc;
                 }
                 catch (Exception exc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4104);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                     result.ErrorMessage = exc.Message;
                     result.InnerException = exc;
                 }
@@ -1578,14 +1578,14 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 NorroNexStatus target = Transport.Sender as NorroNexStatus;
 
                 if (target == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(4864);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.SS_LEADERBOARD_INSTANCE_NULL);
                     return result;
                 }
 
@@ -1632,19 +1632,19 @@ namespace ElviRix.Service
                 }
                 catch (XmlException xmlExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4096);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                     result.ErrorMessage = xmlExc.Message;
                     result.InnerException = xmlExc;
                 }
                 catch (FormatException FmtExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4105);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                     result.ErrorMessage = FmtExc.Message;
                     result.InnerException = FmtExc;
                 }
                 catch (Exception exc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4104);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                     result.ErrorMessage = exc.Message;
                     result.InnerException = exc;
                 }
@@ -1662,14 +1662,14 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 NorroNexStatus target = Transport.Sender as NorroNexStatus;
 
                 if (target == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(6405);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.mP_Update_STATUS_NULL);
                     return result;
                 }
 
@@ -1722,19 +1722,19 @@ namespace ElviRix.Service
                 }
                 catch (XmlException xmlExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4096);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                     result.ErrorMessage = xmlExc.Message;
                     result.InnerException = xmlExc;
                 }
                 catch (FormatException FmtExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4105);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                     result.ErrorMessage = FmtExc.Message;
                     result.InnerException = FmtExc;
                 }
                 catch (Exception exc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4104);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                     result.ErrorMessage = exc.Message;
                     result.InnerException = exc;
                 }
@@ -1753,14 +1753,14 @@ namespace ElviRix.Service
             string Xml = Target as string;
 
             if (Xml == null)
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             else
             {
                 NorroNexStatus target = Transport.Sender as NorroNexStatus;
 
                 if (target == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(6405);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.mP_Update_STATUS_NULL);
                     return result;
                 }
 
@@ -1784,7 +1784,7 @@ namespace ElviRix.Service
                             // the local comment list and 5639 is returned.
                             if (target.ID.Trim() != statusElement.Element("ID").Value.Trim())
                             {
-                                result = ErrorHandler.MakeErrorResult(5639);
+                                result = ErrorHandler.MakeErrorResult((int)Errors.X_LIKESTATUS_RESPONSE_ERROR);
                                 return result;
                             }
                             #endregion
@@ -1822,19 +1822,19 @@ namespace ElviRix.Service
                 }
                 catch (XmlException xmlExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4096);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                     result.ErrorMessage = xmlExc.Message;
                     result.InnerException = xmlExc;
                 }
                 catch (FormatException FmtExc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4105);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                     result.ErrorMessage = FmtExc.Message;
                     result.InnerException = FmtExc;
                 }
                 catch (Exception exc)
                 {
-                    result = ErrorHandler.MakeErrorResult(4104);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                     result.ErrorMessage = exc.Message;
                     result.InnerException = exc;
                 }

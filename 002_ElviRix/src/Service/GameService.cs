@@ -431,14 +431,14 @@ namespace ElviRix.Service
             // before any parsing.
             if (content == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
             //检查发送者
             GameSearch search = Transport.Sender as GameSearch;
             if (search == null)
             {
-                result = ErrorHandler.MakeErrorResult(4098);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_SESSION_EXCEPTION_ERROR);
                 return result;
             }
             try
@@ -603,19 +603,19 @@ namespace ElviRix.Service
             }
             catch (XmlException ex)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 result.ErrorMessage = ex.Message;
                 result.InnerException = ex;
             }
             catch (FormatException ex)
             {
-                result = ErrorHandler.MakeErrorResult(4105);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                 result.ErrorMessage = ex.Message;
                 result.InnerException = ex;
             }
             catch (Exception ex)
             {
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                 result.ErrorMessage = ex.Message;
                 result.InnerException = ex;
             }
@@ -632,7 +632,7 @@ namespace ElviRix.Service
             String content = Target as String;
             if (content == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             }
             else
             {
@@ -640,7 +640,7 @@ namespace ElviRix.Service
                 GameSearch search = Transport.Sender as GameSearch;
                 if (search == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(4098);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_SESSION_EXCEPTION_ERROR);
                 }
                 else
                 {
@@ -712,13 +712,13 @@ namespace ElviRix.Service
                     }
                     catch (XmlException ex)
                     {
-                        result = ErrorHandler.MakeErrorResult(4096);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                         result.ErrorMessage = ex.Message;
                         result.InnerException = ex;
                     }
                     catch (Exception ex)
                     {
-                        result = ErrorHandler.MakeErrorResult(4104);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                         result.ErrorMessage = ex.Message;
                         result.InnerException = ex;
                     }
@@ -737,14 +737,14 @@ namespace ElviRix.Service
             String content = Target as String;
             if (content == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
             //检查发送者
             GameSession session = Transport.Sender as GameSession;
             if (session == null)
             {
-                result = ErrorHandler.MakeErrorResult(4098);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_SESSION_EXCEPTION_ERROR);
                 return result;
             }
             try
@@ -783,13 +783,13 @@ namespace ElviRix.Service
             }
             catch (XmlException ex)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 result.ErrorMessage = ex.Message;
                 result.InnerException = ex;
             }
             catch (Exception ex)
             {
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                 result.ErrorMessage = ex.Message;
                 result.InnerException = ex;
             }
@@ -806,7 +806,7 @@ namespace ElviRix.Service
             String content = Target as String;
             if (content == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
             //检查发送者
@@ -815,7 +815,7 @@ namespace ElviRix.Service
             // reply, not 4098.
             if (game == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
             try
@@ -946,19 +946,19 @@ namespace ElviRix.Service
             }
             catch (XmlException ex)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 result.ErrorMessage = ex.Message;
                 result.InnerException = ex;
             }
             catch (FormatException ex)
             {
-                result = ErrorHandler.MakeErrorResult(4105);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                 result.ErrorMessage = ex.Message;
                 result.InnerException = ex;
             }
             catch (Exception ex)
             {
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                 result.ErrorMessage = ex.Message;
                 result.InnerException = ex;
             }
@@ -975,14 +975,14 @@ namespace ElviRix.Service
             String content = Target as String;
             if (content == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             }
             else
             {
                 GameAchievement achievement = Transport.Sender as GameAchievement;
                 if (achievement == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(4098);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_SESSION_EXCEPTION_ERROR);
                 }
                 else
                 {
@@ -1062,19 +1062,19 @@ namespace ElviRix.Service
                     }
                     catch (XmlException ex)
                     {
-                        result = ErrorHandler.MakeErrorResult(4096);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                         result.ErrorMessage = ex.Message;
                         result.InnerException = ex;
                     }
                     catch (FormatException ex)
                     {
-                        result = ErrorHandler.MakeErrorResult(4105);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                         result.ErrorMessage = ex.Message;
                         result.InnerException = ex;
                     }
                     catch (Exception ex)
                     {
-                        result = ErrorHandler.MakeErrorResult(4104);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                         result.ErrorMessage = ex.Message;
                         result.InnerException = ex;
                     }
@@ -1094,7 +1094,7 @@ namespace ElviRix.Service
             String content = Target as String;
             if (content == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
             }
             else
             {
@@ -1103,7 +1103,7 @@ namespace ElviRix.Service
                 GameSession session = Transport.Sender as GameSession;
                 if (session == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(4098);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.E_SESSION_EXCEPTION_ERROR);
                 }
                 else
                 {
@@ -1189,19 +1189,19 @@ namespace ElviRix.Service
                     }
                     catch (XmlException ex)
                     {
-                        result = ErrorHandler.MakeErrorResult(4096);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                         result.ErrorMessage = ex.Message;
                         result.InnerException = ex;
                     }
                     catch (FormatException ex)
                     {
-                        result = ErrorHandler.MakeErrorResult(4105);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                         result.ErrorMessage = ex.Message;
                         result.InnerException = ex;
                     }
                     catch (Exception ex)
                     {
-                        result = ErrorHandler.MakeErrorResult(4104);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                         result.ErrorMessage = ex.Message;
                         result.InnerException = ex;
                     }
@@ -1217,7 +1217,7 @@ namespace ElviRix.Service
             GameSearch search = Transport.Sender as GameSearch;
             if (search == null)
             {
-                result = ErrorHandler.MakeErrorResult(4098);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_SESSION_EXCEPTION_ERROR);
                 return result;
             }
 
@@ -1226,7 +1226,7 @@ namespace ElviRix.Service
             // handed an empty string.
             if (string.IsNullOrEmpty(content))
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
 
@@ -1239,7 +1239,7 @@ namespace ElviRix.Service
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 return result;
             }
 
@@ -1278,7 +1278,7 @@ namespace ElviRix.Service
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
             }
             return result;
         }
@@ -1291,14 +1291,14 @@ namespace ElviRix.Service
             String content = Target as String;
             if (content == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
             //检查发送者
             GameSearch search = Transport.Sender as GameSearch;
             if (search == null)
             {
-                result = ErrorHandler.MakeErrorResult(4098);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_SESSION_EXCEPTION_ERROR);
                 return result;
             }
 
@@ -1338,19 +1338,19 @@ namespace ElviRix.Service
             }
             catch (XmlException ex)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 result.ErrorMessage = ex.Message;
                 result.InnerException = ex;
             }
             catch (FormatException ex)
             {
-                result = ErrorHandler.MakeErrorResult(4105);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                 result.ErrorMessage = ex.Message;
                 result.InnerException = ex;
             }
             catch (Exception ex)
             {
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                 result.ErrorMessage = ex.Message;
                 result.InnerException = ex;
             }

@@ -271,14 +271,14 @@ namespace ElviRix.Service
 			string xml = Target as string;
 			if (xml == null)
 			{
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
 				return result;
 			}
             // The reply can only be applied to the Leaderboard that sent the request.
             Leaderboard leaderboard = Transport.Sender as Leaderboard;
 			if (leaderboard == null)
 			{
-                result = ErrorHandler.MakeErrorResult(4864);
+                result = ErrorHandler.MakeErrorResult((int)Errors.SS_LEADERBOARD_INSTANCE_NULL);
 				return result;
 			}
 			try
@@ -403,24 +403,24 @@ namespace ElviRix.Service
 				}
                 else
                 {
-                    result = ErrorHandler.MakeErrorResult(4866);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.SS_LEADERBOARD_ID_INVALID);
                 }
 			}
 			catch (System.Xml.XmlException e)
 			{
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 result.ErrorMessage = e.Message;
                 result.InnerException = e;
 			}
 			catch (System.FormatException e)
 			{
-                result = ErrorHandler.MakeErrorResult(4105);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                 result.ErrorMessage = e.Message;
                 result.InnerException = e;
 			}
 			catch (Exception e)
 			{
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                 result.ErrorMessage = e.Message;
                 result.InnerException = e;
             }
@@ -438,13 +438,13 @@ namespace ElviRix.Service
             string xml = Target as string;
             if (xml == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
             Leaderboard leaderboard = Transport.Sender as Leaderboard;
             if (leaderboard == null)
             {
-                result = ErrorHandler.MakeErrorResult(4864);
+                result = ErrorHandler.MakeErrorResult((int)Errors.SS_LEADERBOARD_INSTANCE_NULL);
                 return result;
             }
             try
@@ -476,24 +476,24 @@ namespace ElviRix.Service
                 }
                 else
                 {
-                    result = ErrorHandler.MakeErrorResult(4866);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.SS_LEADERBOARD_ID_INVALID);
                 }
             }
             catch (System.Xml.XmlException e)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 result.ErrorMessage = e.Message;
                 result.InnerException = e;
             }
             catch (System.FormatException e)
             {
-                result = ErrorHandler.MakeErrorResult(4105);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                 result.ErrorMessage = e.Message;
                 result.InnerException = e;
             }
             catch (Exception e)
             {
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                 result.ErrorMessage = e.Message;
                 result.InnerException = e;
             }

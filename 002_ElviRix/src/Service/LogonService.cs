@@ -398,19 +398,19 @@ namespace ElviRix.Service
             string Text = Target as string;
             if (Text == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
             MyPlayer player = Transport.Sender as MyPlayer;
             if (player == null)
             {
-                result = ErrorHandler.MakeErrorResult(4099);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_PLAYER_EXCEPTION_ERROR);
                 return result;
             }
             GameSession session = player.CurrentSession;
             if (session == null)
             {
-                result = ErrorHandler.MakeErrorResult(4098);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_SESSION_EXCEPTION_ERROR);
                 return result;
             }
             StringReader stread = new StringReader(Text);
@@ -442,7 +442,7 @@ namespace ElviRix.Service
             }
             catch (XmlException e)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 result.ErrorMessage = e.Message;
                 result.InnerException = e;
             }
@@ -460,20 +460,20 @@ namespace ElviRix.Service
             string Text = Target as string;
             if (Text == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
             MyPlayer player = Transport.Sender as MyPlayer;
             string Command = Transport.Command;
             if (player == null)
             {
-                result = ErrorHandler.MakeErrorResult(4099);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_PLAYER_EXCEPTION_ERROR);
                 return result;
             }
             GameSession session = player.CurrentSession;
             if (session == null)
             {
-                result = ErrorHandler.MakeErrorResult(4098);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_SESSION_EXCEPTION_ERROR);
                 return result;
             }
             // Commands without a case return the empty default result unchanged.
@@ -501,14 +501,14 @@ namespace ElviRix.Service
             string Text = Target as string;
             if (Text == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
             GameSession session = Transport.Sender as GameSession;
             string Command = Transport.Command;
             if (session == null)
             {
-                result = ErrorHandler.MakeErrorResult(4098);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_SESSION_EXCEPTION_ERROR);
                 return result;
             }
             switch (Command)
@@ -714,11 +714,11 @@ namespace ElviRix.Service
             }
             catch (XmlException)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
             }
             return result;
         }
@@ -750,16 +750,16 @@ namespace ElviRix.Service
                 }
                 else
                 {
-                    result = ErrorHandler.MakeErrorResult(4360);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_MG_INVALID);
                 }
             }
             catch (XmlException)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
             }
             return result;
         }
@@ -795,16 +795,16 @@ namespace ElviRix.Service
                 }
                 else
                 {
-                    result = ErrorHandler.MakeErrorResult(4360);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_MG_INVALID);
                 }
             }
             catch (XmlException)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
             }
             return result;
         }
@@ -907,16 +907,16 @@ namespace ElviRix.Service
                 }
                 else
                 {
-                    result = ErrorHandler.MakeErrorResult(4360);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_MG_INVALID);
                 }
             }
             catch (XmlException)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
             }
             return result;
         }
@@ -962,16 +962,16 @@ namespace ElviRix.Service
                 }
                 else
                 {
-                    result = ErrorHandler.MakeErrorResult(4360);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_MG_INVALID);
                 }
             }
             catch (XmlException)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
             }
             return result;
         }
@@ -1001,7 +1001,7 @@ namespace ElviRix.Service
                             string gameId = reader.GetAttribute("GameID");
                             if (gameId == null || gameId.Trim() == "")
                             {
-                                result = ErrorHandler.MakeErrorResult(4352);
+                                result = ErrorHandler.MakeErrorResult((int)Errors.XG_GAMEID_NULL);
                                 return result;
                             }
                             // CreateSession adopts the GameID from the reply; every other command
@@ -1014,7 +1014,7 @@ namespace ElviRix.Service
                             {
                                 if (session.GameID != gameId)
                                 {
-                                    result = ErrorHandler.MakeErrorResult(4358);
+                                    result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_GAMEID_INVALID);
                                     return result;
                                 }
                             }
@@ -1031,14 +1031,14 @@ namespace ElviRix.Service
                             }
                             else
                             {
-                                result = ErrorHandler.MakeErrorResult(4353);
+                                result = ErrorHandler.MakeErrorResult((int)Errors.XG_GAME_STATE_INVALID);
                                 return result;
                             }
                             if (Command == "Logon.CloseSession")
                             {
                                 if (states <= 1)
                                 {
-                                    result = ErrorHandler.MakeErrorResult(4367);
+                                    result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_STATE_NOT_VAILD_WHENFINISHED);
                                     return result;
                                 }
                             }
@@ -1046,7 +1046,7 @@ namespace ElviRix.Service
                             {
                                 if (states > 1)
                                 {
-                                    result = ErrorHandler.MakeErrorResult(4359);
+                                    result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_STATE_INVALID);
                                     return result;
                                 }
                             }
@@ -1064,7 +1064,7 @@ namespace ElviRix.Service
                                 string id = reader.Value;
                                 if (id == null || id.Trim() == "")
                                 {
-                                    result = ErrorHandler.MakeErrorResult(4354);
+                                    result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_ID);
                                     return result;
                                 }
                                 if (Command == "Logon.CreateSession")
@@ -1075,7 +1075,7 @@ namespace ElviRix.Service
                                 {
                                     if (id.Trim() != session.ID)
                                     {
-                                        result = ErrorHandler.MakeErrorResult(4360);
+                                        result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_MG_INVALID);
                                         return result;
                                     }
                                 }
@@ -1119,7 +1119,7 @@ namespace ElviRix.Service
                                         playerTicket = reader.GetAttribute("PlayerTicket");
                                         if (playerTicket == null || playerTicket.Trim() == "")
                                         {
-                                            result = ErrorHandler.MakeErrorResult(4362);
+                                            result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_OWNER_TICKET_NOT_EXIST);
                                             return result;
                                         }
                                         player.PlayerTicket = playerTicket;
@@ -1141,7 +1141,7 @@ namespace ElviRix.Service
                                     }
                                     else
                                     {
-                                        result = ErrorHandler.MakeErrorResult(4355);
+                                        result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_OWNERACCOUNTNAME_INVALID);
                                         return result;
                                     }
                                 }
@@ -1167,18 +1167,18 @@ namespace ElviRix.Service
                                     {
                                         if (session.Owner == null)
                                         {
-                                            result = ErrorHandler.MakeErrorResult(4363);
+                                            result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_OWNER_SOURCE_NULL);
                                             return result;
                                         }
                                         {
                                             if (session.Owner.ID != ownerid)
                                             {
-                                                result = ErrorHandler.MakeErrorResult(4364);
+                                                result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_OWNER_IDENTIFY_FAIL);
                                                 return result;
                                             }
                                             if (session.Owner.AccountName != ownerAccount)
                                             {
-                                                result = ErrorHandler.MakeErrorResult(4365);
+                                                result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_OWNER_ACCOUNTNAME_FAIL);
                                                 return result;
                                             }
                                         }
@@ -1191,7 +1191,7 @@ namespace ElviRix.Service
                                 // account was signed in, so it is treated as error 4361.
                                 if (Command == "Logon.Logon" || Command == "Logon.CreateAccount")
                                 {
-                                    result = ErrorHandler.MakeErrorResult(4361);
+                                    result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_OWNER_INVALID);
                                     return result;
                                 }
                                 // An anonymous owner is accepted only if its ID equals this
@@ -1205,13 +1205,13 @@ namespace ElviRix.Service
                                 }
                                 else
                                 {
-                                    result = ErrorHandler.MakeErrorResult(4356);
+                                    result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_ANONYMOUSID_INVALID);
                                     return result;
                                 }
                             }
                             else
                             {
-                                result = ErrorHandler.MakeErrorResult(4357);
+                                result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_PLAYERTYPE_INVALID);
                                 return result;
                             }
                         }
@@ -1222,7 +1222,7 @@ namespace ElviRix.Service
                                 string tiket = reader.GetAttribute("PlayerTicket");
                                 if (tiket == null || tiket.Trim() == "")
                                 {
-                                    result = ErrorHandler.MakeErrorResult(4366);
+                                    result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_OWNER_TICKET_CURRENTPLAYER_NOT_EXIST);
                                     return result;
                                 }
                                 // This comparison is exact and case-sensitive, unlike the Owner
@@ -1238,7 +1238,7 @@ namespace ElviRix.Service
                                 }
                                 else
                                 {
-                                    result = ErrorHandler.MakeErrorResult(4355);
+                                    result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_OWNERACCOUNTNAME_INVALID);
                                     return result;
                                 }
                             }
@@ -1250,19 +1250,19 @@ namespace ElviRix.Service
             {
                 // XmlException gives 4096, FormatException 4105 and any other exception 4104. Each
                 // case keeps the message and the exception.
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 result.ErrorMessage = e.Message;
                 result.InnerException = e;
             }
             catch (FormatException e)
             {
-                result = ErrorHandler.MakeErrorResult(4105);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                 result.ErrorMessage = e.Message;
                 result.InnerException = e;
             }
             catch (Exception e)
             {
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                 result.ErrorMessage = e.Message;
                 result.InnerException = e;
             }
@@ -1280,25 +1280,25 @@ namespace ElviRix.Service
             string Text = Target as string;
             if (Text == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
 
             GameSession session = Transport.Sender as GameSession;
             if (session == null)
             {
-                result = ErrorHandler.MakeErrorResult(4352);
+                result = ErrorHandler.MakeErrorResult((int)Errors.XG_GAMEID_NULL);
                 return result;
             }
             XElement root = null;
             try { 
                 root = XElement.Parse(Text);
             }catch (XmlException e){
-                result = ErrorHandler.MakeErrorResult(4370);
+                result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_UNREGISTER_PUSH_NOTIFICATION_XML_PARSE_INVALID);
                 result.InnerException = e;
                 return result;
             }catch (Exception e){
-                result = ErrorHandler.MakeErrorResult(4369);
+                result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_UNREGISTER_PUSH_NOTIFICATION_INVALID);
                 result.InnerException = e;
                 return result;
             }
@@ -1320,7 +1320,7 @@ namespace ElviRix.Service
                     // case-sensitive, so "true" or "1" is reported as error 4369.
                     if (resultElement.Value==null||resultElement.Value!="True")
                     {
-                        result = ErrorHandler.MakeErrorResult(4369);
+                        result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_UNREGISTER_PUSH_NOTIFICATION_INVALID);
                     }
                     else
                     {
@@ -1329,7 +1329,7 @@ namespace ElviRix.Service
                 }
                 else
                 {
-                     result = ErrorHandler.MakeErrorResult(4369);
+                     result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_UNREGISTER_PUSH_NOTIFICATION_INVALID);
                 }
                 
             }

@@ -137,7 +137,7 @@ namespace ElviRix.Service
             }
             catch (Exception)
             {
-                AsyncProcessResult error = ErrorHandler.MakeErrorResult(4096);
+                AsyncProcessResult error = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 if (result != null && error != null)
                 {
                     result.ErrorCode = error.ErrorCode;

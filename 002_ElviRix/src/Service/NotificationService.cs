@@ -68,7 +68,7 @@ namespace ElviRix.Service
             string data = Target as string;
             if (data == null)
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
 			Notification notification = Transport.Sender as Notification;
@@ -77,7 +77,7 @@ namespace ElviRix.Service
             result.Tag = Transport.Tag;
 			if (notification == null)
 			{
-				result = ErrorHandler.MakeErrorResult(4107);
+				result = ErrorHandler.MakeErrorResult((int)Errors.E_SENDER_EXCEPTION_ERROR);
 				return result;
 			}
 
@@ -141,19 +141,19 @@ namespace ElviRix.Service
             }
             catch (XmlException xex)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 result.ErrorMessage = xex.Message;
                 result.InnerException = xex;
             }
             catch (FormatException fex)
             {
-                result = ErrorHandler.MakeErrorResult(4105);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
                 result.ErrorMessage = fex.Message;
                 result.InnerException = fex;
             }
             catch (Exception ex)
             {
-                result = ErrorHandler.MakeErrorResult(4104);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                 result.ErrorMessage = ex.Message;
                 result.InnerException = ex;
             }
@@ -167,13 +167,13 @@ namespace ElviRix.Service
 			string data = Target as string;
 			if (data == null)
 			{
-				result = ErrorHandler.MakeErrorResult(4097);
+				result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
 				return result;
 			}
 			NotificationItem item = Transport.Sender as NotificationItem;
 			if (item == null)
 			{
-				result = ErrorHandler.MakeErrorResult(4107);
+				result = ErrorHandler.MakeErrorResult((int)Errors.E_SENDER_EXCEPTION_ERROR);
 				return result;
 			}
 
@@ -193,19 +193,19 @@ namespace ElviRix.Service
 			}
 			catch (XmlException xex)
 			{
-				result = ErrorHandler.MakeErrorResult(4096);
+				result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
 				result.ErrorMessage = xex.Message;
 				result.InnerException = xex;
 			}
 			catch (FormatException fex)
 			{
-				result = ErrorHandler.MakeErrorResult(4105);
+				result = ErrorHandler.MakeErrorResult((int)Errors.E_FORMAT_EXCEPTION_ERROR);
 				result.ErrorMessage = fex.Message;
 				result.InnerException = fex;
 			}
 			catch (Exception ex)
 			{
-				result = ErrorHandler.MakeErrorResult(4104);
+				result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
 				result.ErrorMessage = ex.Message;
 				result.InnerException = ex;
 			}

@@ -43,7 +43,7 @@ namespace ElviRix.Service
             string xmlText = Target as string;
             if (xmlText == null)
             {
-                Result = ErrorHandler.MakeErrorResult(4097);
+                Result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return Result;
             }
 
@@ -52,7 +52,7 @@ namespace ElviRix.Service
             XGame game = Transport.Sender as XGame;
             if (game == null)
             {
-                Result = ErrorHandler.MakeErrorResult(4107);
+                Result = ErrorHandler.MakeErrorResult((int)Errors.E_SENDER_EXCEPTION_ERROR);
                 return Result;
             }
 
@@ -69,13 +69,13 @@ namespace ElviRix.Service
             {
                 // Malformed XML is reported as 4096; any other failure, such as in ErrorHandle, is
                 // reported as 4104.
-                Result = ErrorHandler.MakeErrorResult(4096);
+                Result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 Result.ErrorMessage = exc.Message;
                 Result.InnerException = exc;
             }
             catch (System.Exception exc)
             {
-                Result = ErrorHandler.MakeErrorResult(4104);
+                Result = ErrorHandler.MakeErrorResult((int)Errors.E_EXCEPTION_ERROR);
                 Result.ErrorMessage = exc.Message;
                 Result.InnerException = exc;
             }

@@ -103,19 +103,19 @@ namespace ElviRix.Service
             GameSession session = Transport.Sender as GameSession;
             if (session == null)
             {
-                result = ErrorHandler.MakeErrorResult(4098);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_SESSION_EXCEPTION_ERROR);
                 return result;
             }
             if (session.CurrentPlayer == null)
             {
-                result = ErrorHandler.MakeErrorResult(4363);
+                result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_OWNER_SOURCE_NULL);
                 return result;
             }
 
             string xml = Target as string;
             if (string.IsNullOrEmpty(xml))
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
 
@@ -127,7 +127,7 @@ namespace ElviRix.Service
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 return result;
             }
             // Server errors are copied into the result as-is. A missing ErrorCode, ErrorMessage or
@@ -149,7 +149,7 @@ namespace ElviRix.Service
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(6401);
+                result = ErrorHandler.MakeErrorResult((int)Errors.sr_GETPROVIDERS_SOCIALLIST_NULL);
             }
             return result;
         }
@@ -235,7 +235,7 @@ namespace ElviRix.Service
             string xml = Target as string;
             if (string.IsNullOrEmpty(xml))
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
 
@@ -246,7 +246,7 @@ namespace ElviRix.Service
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 return result;
             }
 
@@ -263,7 +263,7 @@ namespace ElviRix.Service
             MyPlayer player = Transport.Sender as MyPlayer;
             if (player == null)
             {
-                result = ErrorHandler.MakeErrorResult(6404);
+                result = ErrorHandler.MakeErrorResult((int)Errors.sr_SOCIALLOGINRESULT_GETPLAYER_SENDER_IVALID);
                 return result;
             }
             try
@@ -334,7 +334,7 @@ namespace ElviRix.Service
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(4371);
+                result = ErrorHandler.MakeErrorResult((int)Errors.GS_GAMESESSION_MAX_ERROR);
             }
             return result;
         }
@@ -406,14 +406,14 @@ namespace ElviRix.Service
             MyStatus status = Transport.Sender as MyStatus;
             if (status == null)
             {
-                result = ErrorHandler.MakeErrorResult(4098);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_SESSION_EXCEPTION_ERROR);
                 return result;
             }
 
             string sTarget = Target as string;
             if (string.IsNullOrEmpty(sTarget))
             {
-                result = ErrorHandler.MakeErrorResult(4097);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_EXCEPTION_ERROR);
                 return result;
             }
             sTarget = sTarget.Trim();
@@ -425,7 +425,7 @@ namespace ElviRix.Service
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
                 return result;
             }
 
@@ -468,7 +468,7 @@ namespace ElviRix.Service
                 // changed or unlinked since the request was sent.
                 if (status.Contract == null || status.Contract.Player == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(6402);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.sr_ADDSTATUS_MYSTATUS_INVALID);
                     return result;
                 }
 
@@ -484,7 +484,7 @@ namespace ElviRix.Service
                 SNSContract contract = status.Contract.Player.SNSContracts.FirstOrDefault(s => s.Provider.ID == providerId);
                 if (status.Contract.Player.ID != memberId || contract == null)
                 {
-                    result = ErrorHandler.MakeErrorResult(6403);
+                    result = ErrorHandler.MakeErrorResult((int)Errors.sr_ADDSTATUS_PLAYERID_INVALID);
                     return result;
                 }
 
@@ -529,7 +529,7 @@ namespace ElviRix.Service
             }
             catch (Exception)
             {
-                result = ErrorHandler.MakeErrorResult(4096);
+                result = ErrorHandler.MakeErrorResult((int)Errors.E_XML_FORMAT_ERROR);
             }
             return result;
         }

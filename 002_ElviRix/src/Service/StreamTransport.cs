@@ -113,7 +113,7 @@ namespace ElviRix.Service
             {
                 // Any failure while writing the body ends the request with error result 1 and an
                 // empty response.
-                AsyncProcessResult result = ErrorHandler.MakeErrorResult(1);
+                AsyncProcessResult result = ErrorHandler.MakeErrorResult((int)Errors.NE_RESPONSE_ERROR);
                 EndRequest(result, "");
             }
         }

@@ -171,7 +171,7 @@ namespace ElviRix.Forms
             if (((XGame)FormManager.CurrentSession).Profile == null)
             {
                 // The handler removes itself when the profile arrives.
-                FormManager.CurrentSession.GameGetProfileCompleted += new AsyncEventHandler(CurrentSession_GetOnlinePlayersCompleted);
+                FormManager.CurrentSession.GameGetProfileCompleted += new AsyncEventHandler(CurrentSession_GameGetProfileCompleted);
                 ((XGame)FormManager.CurrentSession).GetProfile();
             }
             else
@@ -180,9 +180,9 @@ namespace ElviRix.Forms
             }
         }
 
-        void CurrentSession_GetOnlinePlayersCompleted(object sender, AsyncEventArgs e)
+        void CurrentSession_GameGetProfileCompleted(object sender, AsyncEventArgs e)
         {
-            FormManager.CurrentSession.GameGetProfileCompleted -= new AsyncEventHandler(CurrentSession_GetOnlinePlayersCompleted);
+            FormManager.CurrentSession.GameGetProfileCompleted -= new AsyncEventHandler(CurrentSession_GameGetProfileCompleted);
             // Failed requests leave the placeholder labels in place.
             if (e.Result.ReturnValue)
             {

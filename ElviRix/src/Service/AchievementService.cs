@@ -396,17 +396,14 @@ namespace ElviRix.Service
         }
 
         /// <summary>
-        /// While local scores are discarded only an entry already in the list, such as one loaded
-        /// from the cache file, is removed.
+        /// Removes the entry also while local scores are discarded, as one loaded from the cache
+        /// file can be in the list then.
         /// </summary>
         public void RemoveCache(Achievement item)
         {
-            if (!NorroNexGameManager.IsDiscardLocalScore || m_LocalAchievement.Contains(item))
+            lock (m_LocalAchievement)
             {
-                lock (m_LocalAchievement)
-                {
-                    m_LocalAchievement.Remove(item);
-                }
+                m_LocalAchievement.Remove(item);
             }
         }
 

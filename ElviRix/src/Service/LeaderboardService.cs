@@ -724,7 +724,7 @@ namespace ElviRix.Service
         public void AddCache(Score score)
         {
             // When the manager is set to discard local scores, nothing is added to the queue, so
-            // failed submits are simply lost, and only a score already in it is removed.
+            // failed submits are simply lost; RemoveCache still removes a score loaded into it.
             if (!NorroNexGameManager.IsDiscardLocalScore)
             {
                 lock (m_LocalLeaderboard)
@@ -742,12 +742,9 @@ namespace ElviRix.Service
 
         public void RemoveCache(Score score)
         {
-            if (!NorroNexGameManager.IsDiscardLocalScore || m_LocalLeaderboard.Contains(score))
+            lock (m_LocalLeaderboard)
             {
-                lock (m_LocalLeaderboard)
-                {
-                    m_LocalLeaderboard.Remove(score);
-                }
+                m_LocalLeaderboard.Remove(score);
             }
         }
 

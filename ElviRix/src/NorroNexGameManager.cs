@@ -395,13 +395,10 @@ namespace ElviRix
                 }
                 else
                 {
-                    PhoneApplicationService.Current.State.Remove("PlayerID");
-                    PhoneApplicationService.Current.State.Remove("AccountName");
-                    PhoneApplicationService.Current.State.Remove("PlayerTicket");
-                    PhoneApplicationService.Current.State.Remove("Password");
-                    PhoneApplicationService.Current.State.Remove("PhotoUrl");
-                    PhoneApplicationService.Current.State.Remove("Title");
-                    PhoneApplicationService.Current.State.Remove("Type");
+                    foreach (string key in new[] { "PlayerID", "AccountName", "PlayerTicket", "Password", "PhotoUrl", "Title", "Type" })
+                    {
+                        PhoneApplicationService.Current.State.Remove(key);
+                    }
                 }
 
                 if(session.Profile!=null)

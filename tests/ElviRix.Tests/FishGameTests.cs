@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using cocos2d;
 using ElviRix.Features;
@@ -75,8 +76,10 @@ namespace ElviRix.Tests
         }
 
         [Fact]
-        public void Catching_a_gray_then_a_blue_fish_scores_with_the_combo_and_gives_back_the_casts_life()
+        public void Catching_a_gray_then_a_blue_fish_scores_with_the_combo_and_gives_back_the_casts_life_and_past_2000_points_the_rating_prompt_is_declined_with_No()
         {
+            IsolatedStorageSettings.ApplicationSettings["rateapp"] = 1;
+            Games.isRated = false;
             using (FishGame game = FishGame.Start())
             {
                 Games games = Play(game);
@@ -93,7 +96,15 @@ namespace ElviRix.Tests
                 // One cast catches both fish under the net.
                 Catch(game, games, "fish5", "fish2");
                 Assert.Equal("1100", Label(games, "scoreLabel"));
+
+                typeof(Games).GetField("score_int", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(games, 2001);
+                game.Step(0.1f);
+                Assert.True(Field<CCMenu>(games, "ratemenu").visible);
+                game.Tap(350, 435);
+                Assert.False(Field<CCMenu>(games, "ratemenu").visible);
+                Assert.False(games.gameSuspended);
             }
+            IsolatedStorageSettings.ApplicationSettings["rateapp"] = 0;
         }
 
         [Fact]
@@ -121,6 +132,14 @@ namespace ElviRix.Tests
             {
                 Games games = Play(game);
                 Catch(game, games, "fish5");
+                // The turtle's bang takes the fish it hits off the screen until the round restarts.
+                typeof(Games).GetField("isBang", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(games, true);
+                CCSprite banged = Field<CCSprite>(games, "fish6");
+                CCPoint net = Field<CCSprite>(games, "net").position;
+                banged.position = new CCPoint(net.x - 20, net.y);
+                game.Flick(games);
+                game.StepUntil(() => !games.gameSuspended);
+                Assert.False(banged.visible);
 
                 game.Tap(80, 100);
                 Assert.True(games.gameSuspended);
@@ -144,6 +163,7 @@ namespace ElviRix.Tests
                 Assert.False(games.gameSuspended);
                 Assert.Equal("0", Label(games, "scoreLabel"));
                 Assert.Equal("5", Label(games, "lifeLabel"));
+                Assert.True(banged.visible);
             }
         }
 

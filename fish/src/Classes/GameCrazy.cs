@@ -2067,6 +2067,7 @@ namespace fish.Classes
             fish11.visible = false;
             fish10.visible = false;
             fish12.visible = false;
+            fish1.visible = fish2.visible = fish3.visible = fish4.visible = fish5.visible = fish6.visible = fish7.visible = fish8.visible = fish9.visible = wugui.visible = true;
             counter_str.visible = false;
 
         }

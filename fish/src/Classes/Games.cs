@@ -1288,9 +1288,9 @@ namespace fish.Classes
         private void loadgame()
         {
             CCMenuItem sound_musicItem = CCMenuItemImage.itemFromNormalImage("Images\\ok", "Images\\ok_hover", this, okCallback);
-            CCMenuItemImage.itemFromNormalImage("Images\\No", "Images\\No_hover", this, noCallback);
+            CCMenuItem noItem = CCMenuItemImage.itemFromNormalImage("Images\\No", "Images\\No_hover", this, noCallback);
             CCMenuItem iknowItem = CCMenuItemImage.itemFromNormalImage("Images\\iknow", "Images\\iknow_hover", this, ikonwCallback);
-            ratemenu = CCMenu.menuWithItems(sound_musicItem);
+            ratemenu = CCMenu.menuWithItems(sound_musicItem, noItem);
             iknow = CCMenu.menuWithItems(iknowItem);
             ratemenu.alignItemsHorizontallyWithPadding(100);
             ratemenu.position = new CCPoint(240, 435);
@@ -2330,6 +2330,7 @@ namespace fish.Classes
             fish11.visible = false;
             fish10.visible = false;
             fish12.visible = false;
+            fish1.visible = fish2.visible = fish3.visible = fish4.visible = fish5.visible = fish6.visible = fish7.visible = fish8.visible = fish9.visible = wugui.visible = true;
         }
         /// <summary>
         /// Lets this round's accelerometer handler go, passes the final score to GameOver and

@@ -49,6 +49,29 @@ namespace ElviRix.Tests
         }
 
         [Fact]
+        public void A_pivot_draws_its_bar_under_each_of_ten_pages()
+        {
+            NorroNexForm form = null;
+            NorroNexPivot pivot = null;
+            m_Game.Invoke(() =>
+            {
+                form = new PlainForm(m_Game.Manager);
+                pivot = new NorroNexPivot(form) { Rectangle = new Rectangle(0, 0, 800, 70) };
+                for (int i = 0; i < 10; i++)
+                {
+                    pivot.AddPage("Page " + i);
+                }
+                form.AddControl(pivot);
+                form.Show();
+            });
+            m_Game.RunUntil(() => m_Game.Manager.ActiveForm == form);
+            m_Game.Invoke(() => pivot.FoucsIndex = 9);
+            m_Game.RunUntil(() => pivot.FoucsItem.Name == "Page 9");
+            m_Game.Invoke(() => form.Close());
+            m_Game.RunUntil(() => m_Game.Manager.ActiveForm == null);
+        }
+
+        [Fact]
         public void MessageBox_hands_back_the_button_chosen_in_the_Guide_and_nothing_when_dismissed()
         {
             TextReader input = Console.In;

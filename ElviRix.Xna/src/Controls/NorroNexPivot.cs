@@ -213,10 +213,10 @@ namespace ElviRix.Controls
             // spans pixels 266..532 for index 1.
             float middleSeqpoint = Rectangle.Width / Items.Count;
             Color FoucsColor = Color.Orange;
-            // Yellow's red is 255, lowered 30 per page: index 2 gives 195. From index 9 the value
-            // is negative and Convert.ToByte throws.
+            // Yellow's red is 255, lowered 30 per page: index 2 gives 195. From index 9 it stays
+            // at 0.
             int tempR = Color.Yellow.R - 30 * FoucsIndex;
-            FoucsColor.R = Convert.ToByte(tempR);
+            FoucsColor.R = Convert.ToByte(Math.Max(tempR, 0));
             if (m_Animation.State == AnimationState.Running)
             {
                 // While animating, the bar is offset by the animation's remaining distance so it

@@ -17,6 +17,7 @@ namespace ElviRix.Forms
         private NorroNexPivot m_Pivot;
         private NorroNexListView<Score> m_ListView;
         private NorroNexProgressBar m_ProgressBar;
+        private Leaderboard m_Leaderboard;
 
         /// <summary>
         /// Leaderboard profile
@@ -166,8 +167,9 @@ namespace ElviRix.Forms
                             m_ProgressBar.Visible = true;
                             // A new Leaderboard is built for every load, so a reply to an earlier
                             // request can still arrive after the user has moved on. The completion
-                            // handlers guard against this by checking which page is focused.
-                            leaderboard = new Leaderboard(FormManager.CurrentSession, Profile);
+                            // handlers guard against this by checking which page is focused, and the
+                            // high scores' handler also that the reply is the latest load's.
+                            m_Leaderboard = leaderboard = new Leaderboard(FormManager.CurrentSession, Profile);
                             leaderboard.GetHighScoresCompleted += new AsyncEventHandler(leaderboard_GetHighScoresCompleted);
                             leaderboard.GetHighScores();
                         }
@@ -178,7 +180,7 @@ namespace ElviRix.Forms
                         {
                             m_ListView.Text = AppResources.Loading;
                             m_ProgressBar.Visible = true;
-                            leaderboard = new Leaderboard(FormManager.CurrentSession, Profile);
+                            m_Leaderboard = leaderboard = new Leaderboard(FormManager.CurrentSession, Profile);
                             leaderboard.GetHighScoresCompleted += new AsyncEventHandler(leaderboard_GetHighScoresCompleted);
                             leaderboard.GetHighScores(ScoreTimeRange.Daily, 0, 30);
                         }
@@ -188,7 +190,7 @@ namespace ElviRix.Forms
                         {
                             m_ListView.Text = AppResources.Loading;
                             m_ProgressBar.Visible = true;
-                            leaderboard = new Leaderboard(FormManager.CurrentSession, Profile);
+                            m_Leaderboard = leaderboard = new Leaderboard(FormManager.CurrentSession, Profile);
                             leaderboard.GetHighScoresCompleted += new AsyncEventHandler(leaderboard_GetHighScoresCompleted);
                             leaderboard.GetHighScores(ScoreTimeRange.Weekly, 0, 30);
                         }
@@ -280,8 +282,9 @@ namespace ElviRix.Forms
             m_ListView.Text = AppResources.NoItems;
             m_ListView.ScrollToTop();
 
-            // Indexes 0 to 2 are Global, Daily and Weekly, which all share this handler.
-            if (e.Result.ReturnValue && m_Pivot.FoucsIndex >= 0 && m_Pivot.FoucsIndex < 3)
+            // Indexes 0 to 2 are Global, Daily and Weekly, which all share this handler: only the
+            // latest load's reply is listed.
+            if (e.Result.ReturnValue && m_Pivot.FoucsIndex >= 0 && m_Pivot.FoucsIndex < 3 && sender == m_Leaderboard)
             {
                 UpdateListView(sender);
             }

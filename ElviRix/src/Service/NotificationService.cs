@@ -189,6 +189,8 @@ namespace ElviRix.Service
 					// A Result value that is not a boolean throws FormatException and is reported
 					// as such.
 					bool ret = Convert.ToBoolean(xml.Element("Result").Value);
+					if (!ret)
+						result = ErrorHandler.MakeErrorResult((int)Errors.X_LIKE_SERVERRESPONSE_FALSE);
 				}
 			}
 			catch (XmlException xex)

@@ -135,9 +135,9 @@ namespace ElviRix.Silverlight
                 case 2:
                     this.textBlockVersion.Visibility = Visibility.Collapsed;
                     // Friends load every time the friends tab is selected, and only for a
-                    // signed-in, non-anonymous player. Anonymous players get no request, and the
-                    // list stays as it was.
-                    if (NorroNexGameManager.CurrentSession.CurrentPlayer != null && !NorroNexGameManager.CurrentSession.CurrentPlayer.IsAnonymous)
+                    // signed-in, non-anonymous player. Without a session or with an anonymous
+                    // player no request goes out, and the list stays as it was.
+                    if (NorroNexGameManager.CurrentSession != null && NorroNexGameManager.CurrentSession.CurrentPlayer != null && !NorroNexGameManager.CurrentSession.CurrentPlayer.IsAnonymous)
                     {
                         MyPlayer player = NorroNexGameManager.CurrentSession.CurrentPlayer;
                         player.GetMyFriendsCompleted += new AsyncEventHandler(player_GetMyFriendsCompleted);
@@ -474,11 +474,12 @@ namespace ElviRix.Silverlight
         }
 
         /// <summary>
-        /// Unlike the other completion handlers, this one does not detach itself. A failed result
-        /// leaves the profile fields unchanged.
+        /// Like the other completion handlers, this one detaches itself. A failed result leaves the
+        /// profile fields unchanged.
         /// </summary>
         void player_PlayerGetProfileCompleted(object sender, AsyncEventArgs e)
         {
+            (sender as MyPlayer).PlayerGetProfileCompleted -= new AsyncEventHandler(player_PlayerGetProfileCompleted);
             if (e.Result.ReturnValue)
             {
                 MyPlayer player = sender as MyPlayer;
@@ -527,9 +528,9 @@ namespace ElviRix.Silverlight
         {
             if (NorroNexGameManager.CurrentSession != null && NorroNexGameManager.CurrentSession.IsValid)
             {
-                // Tapping the name routes anonymous players to sign in and signed-in players to
-                // their player center. Nothing happens without a valid session.
-                if (NorroNexGameManager.CurrentSession.CurrentPlayer.IsAnonymous)
+                // Tapping the name routes anonymous players, or no player, to sign in and signed-in
+                // players to their player center. Nothing happens without a valid session.
+                if (NorroNexGameManager.CurrentSession.CurrentPlayer == null || NorroNexGameManager.CurrentSession.CurrentPlayer.IsAnonymous)
                 {
                     this.NavigationService.Navigate(new Uri("/ElviRix.Silverlight;component/Forms/LoginAndRegisterPage.xaml", UriKind.Relative));
                 }
@@ -545,6 +546,7 @@ namespace ElviRix.Silverlight
         #region Friends
         private void player_GetMyFriendsCompleted(object sender, AsyncEventArgs e)
         {
+            (sender as MyPlayer).GetMyFriendsCompleted -= new AsyncEventHandler(player_GetMyFriendsCompleted);
             if (e.Result.ReturnValue)
             {
                 this.Dispatcher.BeginInvoke(

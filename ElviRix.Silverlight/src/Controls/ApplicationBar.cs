@@ -65,10 +65,13 @@ namespace ElviRix.Silverlight.Controls
 
             // Press back to do something
             var frame = NorroNexUIManager.GetFrame();
-            // This handler is added every time the template is applied.
+            // This handler is added every time the template is applied. The frame lets it go while
+            // the bar's page is left and takes it again when the page is back.
             if (frame != null)
             {
                 frame.BackKeyPress += this.frame_BackKeyPress;
+                this.Unloaded += (s, e) => frame.BackKeyPress -= this.frame_BackKeyPress;
+                this.Loaded += (s, e) => { frame.BackKeyPress -= this.frame_BackKeyPress; frame.BackKeyPress += this.frame_BackKeyPress; };
                 var page = frame.Content as PhoneApplicationPage;
                 if (page != null)
                 {

@@ -40,10 +40,10 @@ namespace ElviRix.Silverlight.Forms
             if (NorroNexGuide.CheckSession())
             {
                 _AchievementSearch = new GameAchievement(NorroNexGameManager.CurrentSession);
+                _AchievementSearch.GetAchievementsCompleted +=new AsyncEventHandler(_AchievementSearch_GetAchievementsCompleted);
                 if (NorroNexGameManager.CurrentSession.CurrentPlayer != null)
                 {
                     _AchievementSearch.Owner = NorroNexGameManager.CurrentSession.CurrentPlayer;
-                    _AchievementSearch.GetAchievementsCompleted +=new AsyncEventHandler(_AchievementSearch_GetAchievementsCompleted);
                 }
             }
         }

@@ -1372,10 +1372,10 @@ namespace ElviRix.Silverlight.Forms
                             this._TimelineListBox.ScrollIntoView(NorroNexCache.HomeTimeline.First());
                         }
                     }
-
-                    this.progressIndicator.IsIndeterminate = false;
-                    this._IsGetingLatestStatus = false;
                 }
+
+                this.progressIndicator.IsIndeterminate = false;
+                this._IsGetingLatestStatus = false;
             });
         }
         #endregion 获取第一页的最新一切时间线

@@ -16,18 +16,18 @@ namespace ElviRix.Silverlight.Utility
         public static FrameworkElement targetElement { get; internal set; }
 
         /// <summary>
-        /// Depth-first search that records the last match it finds. A node is tested only while
-        /// looping over its children, so leaf elements are never matched. Because level is passed
-        /// as ++level, it grows with each sibling and not only with depth.
+        /// Depth-first search that records the last match it finds, the node itself before its
+        /// children. Because level is passed as ++level, it grows with each sibling and not only
+        /// with depth.
         /// </summary>
         public static void FindByName(DependencyObject obj, int level, string name)
         {
+            if (obj.GetValue(FrameworkElement.NameProperty).ToString() == name)
+            {
+                targetElement = obj as FrameworkElement;
+            }
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
             {
-                if (obj.GetValue(FrameworkElement.NameProperty).ToString() == name)
-                {
-                    targetElement = obj as FrameworkElement;
-                }
                 FindByName(VisualTreeHelper.GetChild(obj, i), ++level, name);
             }
         }
